@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// Monk will take the crital if resources are ok
+/// 
+/// </summary>
+public class MonkTakeCristal : TaskNpc
+{
+    private GameObject monk;
+    
+    public override void Do()
+    {
+		if (!IsDependentTaskComplete()) {
+		return;
+		}		
+        ResourceRequire requires = GetComponent<ResourceRequire>();
+        // Nothing is taken unless all required resources are present.
+        if (!MainBuilding.GetInstance().HasResources(requires.needResourceTypeAndAmount))
+        {
+            Logger.Log("Not enough resouces");
+            return;
+        }
+        MainBuilding.GetInstance().GetResources(requires.needResourceTypeAndAmount);
+        monk = GameObject.Find("Monk");
+
+        // If no Monk object exists, the resources have already been taken and the task stays
+        // incomplete.
+        if (monk == null)
+        {
+            Logger.Log("Monk is not found");
+            return;
+        }
+        WayPoint waypoint = PathManager.GetInstance().FindGameObjectWayPoint(monk);
+        // Completion does not require the Monk to be on a waypoint.
+        if (waypoint != null)
+        {
+            waypoint.DetachGameObject(monk);
+        }
+        CompleteTask(this);
+        
+    }
+}

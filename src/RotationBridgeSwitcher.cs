@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class RotationBridgeSwitcher : MonoBehaviour
+{
+
+    public GameObject architect;
+	
+	// Use this for initialization
+	void Start ()
+	{
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+	/// <summary>
+	/// Forwards the click to architect's Act only while enabled; architect must be assigned.
+	/// </summary>
+	void OnMouseUp()
+	{
+		Logger.Log("RotationBridgeSwitcher: Mouse Click");
+		if (enabled)
+		{
+			architect.SendMessage("Act");
+		}
+	}
+	
+	void OnInteract()
+	{
+	}
+
+}
