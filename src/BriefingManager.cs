@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TorroRo.Model;
 
 /// <summary>
 /// Drives the start briefing and the final summary panels, plus the shared dimming backdrop.

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ProfileSystem;
 using UnityEngine;
 
 /// <summary>
@@ -30,13 +29,13 @@ public class ComicsManager : MonoBehaviour {
 
 
     private void Awake() {
-        Managers.Managers.Init();
+        Managers.Init();
     }
 
     private void Start() {
         _preloader = Preloader.GetInstance();
-        BriefingManager.BriefingManager.GetInstance().MakeBriefingsActive( false );
-        PauseManager.PauseManager.GetInstance().MakePauseManagerActive( false );
+        BriefingManager.GetInstance().MakeBriefingsActive( false );
+        PauseManager.GetInstance().MakePauseManagerActive( false );
 
         _page = gameObject.transform.FindChild("page").gameObject;
         _comicsSprite = _page.GetComponent<tk2dSprite>();
@@ -57,7 +56,7 @@ public class ComicsManager : MonoBehaviour {
         _textPerScreen = new string[ComicsPages];
         for( int i = 1; i <= ComicsPages; i++ ) {
             string key = "game.comics." + ComicsNumber + ".screen." + i;
-            _textPerScreen[i - 1] = LocalizationManager.LocalizationManager.GetInstance().Get( key, ComicsCharsPerLine );
+            _textPerScreen[i - 1] = LocalizationManager.GetInstance().Get( key, ComicsCharsPerLine );
         }
 
         Next();
@@ -95,8 +94,8 @@ public class ComicsManager : MonoBehaviour {
         StartCoroutine( _NextScene() );
     }
     private IEnumerator _NextScene() {
-        ProfileSystem.ProfileSystem.GetInstance().GetCurrentProfile().IsComicsWatched = true;
-        ProfileSystem.ProfileSystem.GetInstance().Save();
+        ProfileSystem.GetInstance().GetCurrentProfile().IsComicsWatched = true;
+        ProfileSystem.GetInstance().Save();
         if( ShowAuthors ) {
             _preloader.ShowThrophies();
             yield return new WaitForSeconds( 1.0f );

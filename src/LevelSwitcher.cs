@@ -1,5 +1,4 @@
 using UnityEngine;
-using ResourceManager = Assets.Scripts.Managers.ResourceManager;
 
 /// <summary>
 /// Debug keys that persist across scenes; a second copy destroys itself, keeping the first.
@@ -18,7 +17,7 @@ public class LevelSwitcher : MonoBehaviour {
 			Destroy(gameObject);
 		}
 		
-		_cheatEnabled = ProfileSystem.ProfileSystem.GetInstance().
+		_cheatEnabled = ProfileSystem.GetInstance().
             GetCurrentOrDefaultProfile().IsCheatEnabled();
 		Logger.Log("== CHEAT ENABLED =="+_cheatEnabled);
 	}

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ResourceManager = Assets.Scripts.Managers.ResourceManager;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -36,15 +35,15 @@ public class MainBuilding : BaseBehaviour {
     /// other scripts can reach it from their own Start.
     /// </summary>
     private void Awake() {
-        Managers.Managers.Init();
+        Managers.Init();
         instance = this;
 
-        AudioManager.AudioManager.GetInstance().UpdateTheme();
+        AudioManager.GetInstance().UpdateTheme();
     }
 
     private void Start() {
-        BriefingManager.BriefingManager.GetInstance().MakeBriefingsActive( true );
-        PauseManager.PauseManager.GetInstance().MakePauseManagerActive( true );
+        BriefingManager.GetInstance().MakeBriefingsActive( true );
+        PauseManager.GetInstance().MakePauseManagerActive( true );
 
         CreateActionIcons();
 
@@ -65,17 +64,17 @@ public class MainBuilding : BaseBehaviour {
     /// </summary>
     public override void GetConfig() {
         base.GetConfig();
-        if( ConfigManager.ConfigManager.GetInstance() == null ) {
+        if( ConfigManager.GetInstance() == null ) {
             return;
         }
-        DelayBetweenWorkers = ConfigManager.ConfigManager.GetInstance().
+        DelayBetweenWorkers = ConfigManager.GetInstance().
             GetFloatGameParam( "game.main.delay.between.workers" );
-        DelayBetweenSendPeople = ConfigManager.ConfigManager.GetInstance().
+        DelayBetweenSendPeople = ConfigManager.GetInstance().
             GetFloatGameParam( "game.main.delay.between.send.people" );
 
         Logger.Log("level name="+Application.loadedLevelName);
 
-        var level = ConfigManager.ConfigManager.GetInstance().GetLevel(Application.loadedLevelName);
+        var level = ConfigManager.GetInstance().GetLevel(Application.loadedLevelName);
         // Without a level config the building starts with 2 workers and 1000 of each other
         // resource.
         if (level == null) {
@@ -109,7 +108,7 @@ public class MainBuilding : BaseBehaviour {
 
                 parameterKey = "game.scale.main.camp";
             }
-            transform.localScale = ConfigManager.ConfigManager.GetInstance().
+            transform.localScale = ConfigManager.GetInstance().
                 GetVector3GameParam( parameterKey );
         }
          
@@ -175,7 +174,7 @@ public class MainBuilding : BaseBehaviour {
     /// enough workers are available; the task leaves the queue only after workers got it.
     /// </summary>
     public void SendWorker() {
-        var task = SelectionManager.SelectionManager.GetInstance().GetNextTaskForWorker();
+        var task = SelectionManager.GetInstance().GetNextTaskForWorker();
 
         if( task == null || Worker.stopNextTask ) {
             return;
@@ -195,18 +194,18 @@ public class MainBuilding : BaseBehaviour {
             }
         }
 
-        SelectionManager.SelectionManager.RemoveFromQueue( task );
+        SelectionManager.RemoveFromQueue( task );
     }
 
     /// <summary>
     /// GetHero spends one HERO resource and releases the hero through the door.
     /// </summary>
     public void SendHero() {
-        GameObject task = SelectionManager.SelectionManager.GetInstance().GetNextTaskForHero();
+        GameObject task = SelectionManager.GetInstance().GetNextTaskForHero();
         if( task != null ) {
             BotBehaviour botBehaviour = GetHero().GetComponent<BotBehaviour>();
             botBehaviour.AddSubGoal( new Goal_Slave( hero, task ) );
-            SelectionManager.SelectionManager.RemoveFromQueue( task );
+            SelectionManager.RemoveFromQueue( task );
         }
     }
 
@@ -377,7 +376,7 @@ public class MainBuilding : BaseBehaviour {
     /// </summary>
     public void UpdateHireWorkerPrice() {
         string configKey = "actions.hire.worker.default.require." + _hireCount;
-        var resources = ConfigManager.ConfigManager.GetInstance().GetActionConfig(configKey);
+        var resources = ConfigManager.GetInstance().GetActionConfig(configKey);
 
         var resourceRequire = ResourceRequire.GetResourceRequire(gameObject);
         BaseBehaviour baseBehaviour = GetBaseBehaviour(gameObject);
@@ -423,7 +422,7 @@ public class MainBuilding : BaseBehaviour {
         bool isBarrierAtPath = p != null && p.HasBarrier();
         var barrier = p != null ? p.GetBarrier() : null;
         if ( highlight && p != null && isBarrierAtPath && ShowPathIfError ) {
-            AudioManager.AudioManager.GetInstance().PlaySound( "SoundWrong" );
+            AudioManager.GetInstance().PlaySound( "SoundWrong" );
             AnimationEffects.GetInstance().ShowPath( pathGo, p, ShowBarrierIfError );
         }
 
@@ -483,7 +482,7 @@ public class MainBuilding : BaseBehaviour {
     /// </summary>
     private GameObject createWorker() {
         var worker = (GameObject)Instantiate(Init.WorkerPrefab, GetWorkerInitPosition(), transform.rotation);
-        worker.transform.localScale = ConfigManager.ConfigManager.GetInstance().
+        worker.transform.localScale = ConfigManager.GetInstance().
             GetVector3GameParam( "game.scale.worker", worker.transform.localScale );
         worker.SetActiveRecursively( false );
         return worker;
@@ -494,7 +493,7 @@ public class MainBuilding : BaseBehaviour {
             return hero;
         }
         hero = (GameObject)Instantiate(Init.HeroPrefab, GetWorkerInitPosition(), transform.rotation);
-        hero.transform.localScale = ConfigManager.ConfigManager.GetInstance().
+        hero.transform.localScale = ConfigManager.GetInstance().
             GetVector3GameParam( "game.scale.hero", hero.transform.localScale);
         hero.SetActiveRecursively(false);
         return hero;
@@ -519,7 +518,7 @@ public class MainBuilding : BaseBehaviour {
         if( audio != null ) {
             audio.Play();
         }
-        AudioManager.AudioManager.GetInstance().PlaySound( "SoundSalut" );
+        AudioManager.GetInstance().PlaySound( "SoundSalut" );
 
         GameObject endWp = null;
         if ( !returnToMain ) {
@@ -579,7 +578,7 @@ public class MainBuilding : BaseBehaviour {
     /// </summary>
     private IEnumerator HireWorkerProcess(IconButton icon, ResourceManager.ResourceType resourceType) {
         float progress = 0;
-        var progressBar = ProgressBar.ProgressBar.Create();
+        var progressBar = ProgressBar.Create();
         progressBar.transform.parent = icon.GetContext().transform;
         progressBar.Show(icon.GetContext());
 
@@ -594,7 +593,7 @@ public class MainBuilding : BaseBehaviour {
 
         Hire(icon, resourceType);
         progressBar.Hide();
-        SelectionManager.SelectionManager.GetInstance().RemoveFromQueue(icon.gameObject, true);
+        SelectionManager.GetInstance().RemoveFromQueue(icon.gameObject, true);
     }
 
     /// <summary>
@@ -619,8 +618,8 @@ public class MainBuilding : BaseBehaviour {
         resourceManager.AddResource(resourceType, 1);
 
         if (icon.GetAction().audio != null) {
-            icon.GetAction().audio.mute = ProfileSystem.ProfileSystem.GetInstance().GetCurrentOrDefaultProfile().IsMuteSound;
-            icon.GetAction().audio.volume = ProfileSystem.ProfileSystem.GetInstance().GetCurrentOrDefaultProfile().SoundValue;
+            icon.GetAction().audio.mute = ProfileSystem.GetInstance().GetCurrentOrDefaultProfile().IsMuteSound;
+            icon.GetAction().audio.volume = ProfileSystem.GetInstance().GetCurrentOrDefaultProfile().SoundValue;
             icon.GetAction().audio.Play();
         }
         AnimationEffects.GetInstance().ShowIncomeText(
@@ -655,7 +654,7 @@ public class MainBuilding : BaseBehaviour {
             return;
         }
         string configKey = "actions.hire.soldier.default.require." + _hireSoldierCount;
-        var resources = ConfigManager.ConfigManager.GetInstance().GetActionConfig( configKey );
+        var resources = ConfigManager.GetInstance().GetActionConfig( configKey );
 
         var resourceRequire = ResourceRequire.GetResourceRequire(Barrack.GetInstance().gameObject);
         BaseBehaviour baseBehaviour = GetBaseBehaviour(Barrack.GetInstance().gameObject);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Persistent scene loader that hides the switch behind a fade and a progress screen, and also

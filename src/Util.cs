@@ -422,7 +422,6 @@ public static class Util
 	public static void CheckToPreventMultipleExecutionOfTheGame()
 	{
 		Process proc = Process.GetCurrentProcess();
-		proc.StartInfo.Arguments = "-single-instance";
 		string procName = proc.ProcessName;
 		int n = 0;
 		Process[] procs = Process.GetProcesses();
