@@ -9,18 +9,19 @@ public static class Init {
     public static GameObject WorkerPrefab { get { return Load("Units/Worker"); } }
     public static GameObject HeroPrefab { get { return Load("Units/Hero"); } }
     /// <summary>
-    /// Its root is named "Soldier", so knights in the scene are "Soldier(Clone)".
+    /// Knights in the scene are "Soldier(Clone)", the name SelectionManager looks for.
     /// </summary>
     public static GameObject KnightPrefab { get { return Load("Units/Soldier"); } }
 
     /// <summary>
-    /// Its root is named "IconButton", so icons in the scene are "IconButton(Clone)".
+    /// Icons in the scene are "IconButton(Clone)", the name BuildingManager and SelectionManager
+    /// look for.
     /// </summary>
     public static GameObject IconButtonPrefab { get { return Load("UI/Game/IconButton"); } }
     /// <summary>
-    /// Its root is named "Marker", so markers in the scene are "Marker(Clone)".
+    /// The check or cross over a clicked object: a tk2dSprite with the sprites "check" and "cross".
     /// </summary>
-    public static GameObject ActionMarkerPrefab { get { return Load("UI/Game/ActionMarker"); } }
+    public static GameObject ActionMarkerPrefab { get { return Load("UI/Game/Marker"); } }
     public static GameObject TutorialArrow { get { return Load("UI/Game/TutorialArrow"); } }
     public static GameObject PathContainerPrefab { get { return Load("UI/Game/PathContainer"); } }
     public static GameObject MarkerForPathPrefab { get { return Load("UI/Game/MarkerForPath"); } }
