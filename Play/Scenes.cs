@@ -24,6 +24,13 @@ public static class Scenes
     public static void BuildLogo()
     {
         Camera();
+        Services();
+        new GameObject("LogoManager").AddComponent<LogoManager>();
+    }
+
+    /// <summary>The services the first scene leaves for every later scene.</summary>
+    public static void Services()
+    {
         GameObject config = new GameObject("ConfigManager");
         config.AddComponent<ConfigManager>();
         // Kept with the persistent config object, since the preloader moves it in every scene.
@@ -42,7 +49,6 @@ public static class Scenes
         new GameObject("BuildingManager").AddComponent<BuildingManager>();
         new GameObject("SelectionManager").AddComponent<SelectionManager>();
         new GameObject("LevelSwitcher").AddComponent<LevelSwitcher>();
-        new GameObject("LogoManager").AddComponent<LogoManager>();
     }
 
     private static AnimationClip Clip(string name, float length, WrapMode wrap)

@@ -29,7 +29,7 @@ public class Bridge : MonoBehaviour {
 	{
 		GetComponent<TaskCompleterObject>().isComplete = true;
 		// The dust fades out over 0.5 s and is then turned off in OnDustEnd.
-		AnimationEffects.GetInstance().FadeChangeSprite(1.0f, 0.0f, 0.5f, transform.FindChild("Dust").gameObject, "OnDustEnd");
+		AnimationEffects.GetInstance().FadeChangeSprite(1.0f, 0.0f, 0.5f, transform.FindChild("Dust").gameObject, "OnDustEnd", gameObject);
 		AnimationEffects.GetInstance().MakeBuildingEmit(transform.position);
 		
 		SelectionManager.HideMarker(gameObject);

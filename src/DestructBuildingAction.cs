@@ -35,6 +35,11 @@ public class DestructBuildingAction : BaseAction {
         List<GameObject> objects = wayPoint.GetGameObjects();
 
         foreach (GameObject obj in objects) {
+            // Icons and other objects without a construction type on the waypoint are neither
+            // spots nor buildings.
+            if (GetConstructionType(obj) == BuildingManager.ConstructionType.DEFAULT) {
+                continue;
+            }
             // The first spot-like object becomes the replacement; buildings seen before it are
             // marked for deletion.
             if (replaceObject == null) {
@@ -115,6 +120,11 @@ public class DestructBuildingAction : BaseAction {
         yield return new WaitForSeconds(destroyTime);
         _go.SetActiveRecursively(false);
         _go.active = true;
+        // The spot's icon comes back with it, as BuildingManager shows a spot.
+        Transform icon = _go.transform.FindChild("IconButton(Clone)");
+        if (icon != null) {
+            icon.gameObject.SetActiveRecursively(true);
+        }
         AnimationEffects.GetInstance().MakeBuildingEmit(_go.transform.position);
     }
 

@@ -40,7 +40,12 @@ public class Goal_ProcessSlave : GoalComposite {
 		IconButton iconButton = IconButton.GetIconButton(_masterObject);
 		if (iconButton != null && iconButton.GetAction() != null) {
 			_context = iconButton.GetContext();
-			AddSubgoals(iconButton.GetAction().GetGoals(Owner, _context).ToArray());
+			Goal[] goals = iconButton.GetAction().GetGoals(Owner, _context).ToArray();
+			// An action without goals for the unit (destruct) acts on the object itself.
+			if (goals.Length == 0) {
+				iconButton.GetAction().Act(_context);
+			}
+			AddSubgoals(goals);
 			return;
 		}
 
@@ -53,11 +58,13 @@ public class Goal_ProcessSlave : GoalComposite {
 	/// <summary>
 	/// A click on an icon locked the icon's object; once the action's goals are done the object is
 	/// unlocked so its icons take clicks again. An object the action replaced is gone and stays so.
+	/// The task's check marker goes, so no later revision of the queues takes the task again.
 	/// </summary>
 	public override GoalStatus Process () {
 		ActivateIfInactive ();
 		if (ProcessSubgoals () == GoalStatus.completed) {
 			Status = GoalStatus.completed;
+			SelectionManager.HideMarker(_masterObject);
 			BaseBehaviour context = BaseBehaviour.GetBaseBehaviour(_context);
 			if (context != null) {
 				context.UnlockObject();

@@ -202,7 +202,8 @@ public class MainBuilding : BaseBehaviour {
     /// </summary>
     public void SendHero() {
         GameObject task = SelectionManager.GetInstance().GetNextTaskForHero();
-        if( task != null ) {
+        // A hero out on a task takes the next one itself when done (Hero.GoToNextTask).
+        if( task != null && !(hero != null && hero.active && !BotBehaviour.GetBotBehaviour(hero).IsIdle()) ) {
             BotBehaviour botBehaviour = GetHero().GetComponent<BotBehaviour>();
             botBehaviour.AddSubGoal( new Goal_Slave( hero, task ) );
             SelectionManager.RemoveFromQueue( task );
@@ -445,6 +446,8 @@ public class MainBuilding : BaseBehaviour {
 
         if (unit.IsQuestPerson) {
             GetComponent<ResourceManager>().AddResource(ResourceManager.ResourceType.HERO, 1);
+            // The hero back home is destroyed after this, so a task waiting goes to a new one.
+            hero = null;
             SendHero();
         }
 

@@ -15,14 +15,15 @@ public class RotationBridgeSwitcher : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Forwards the click to architect's Act only while enabled; architect must be assigned.
+	/// Forwards the click to the architect's StartRotateBridge (BridgeRotation) only while enabled;
+	/// architect must be assigned.
 	/// </summary>
 	void OnMouseUp()
 	{
 		Logger.Log("RotationBridgeSwitcher: Mouse Click");
 		if (enabled)
 		{
-			architect.SendMessage("Act");
+			architect.SendMessage("StartRotateBridge");
 		}
 	}
 	

@@ -34,6 +34,8 @@ public class TaskCollect : TaskAtom
         {
             foreach (KeyValuePair<ResourceManager.ResourceType, int> entry in resourceStore)
             {
+                // The store holds every type; those not asked for would overwrite the status.
+                if (entry.Value <= 0) continue;
                 int mainBuildingValue = MainBuilding.GetInstance().GetResourceCount(entry.Key);
                 // The displayed count is capped at the target, so holding 80 of 50 shows "50/50".
                 if (mainBuildingValue > entry.Value)

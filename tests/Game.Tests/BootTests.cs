@@ -33,4 +33,81 @@ public class BootTests : GameTest
         Assert.Contains("text \"Create a player\"", Host.Describe());
         Assert.Empty(Host.Errors);
     }
+
+    private string Logos(params string[] names)
+    {
+        string logos = Directory.CreateDirectory(Path.Combine(Root, "Logos")).FullName;
+        foreach (string name in names) File.WriteAllBytes(Path.Combine(logos, name), new byte[0]);
+        return logos;
+    }
+
+    [Fact]
+    public void AKeyOrAClickOnTheLogoSkipsItAndAfterTheLastTheMenuLoads()
+    {
+        Logos("a.png", "b.png", "c.png", "d.png", "e.png");
+        Boot();
+        Host.Step();
+        Assert.Contains("logo0: image", Host.Describe());
+        Host.PressKey(KeyCode.Space);
+        Host.Step(2);
+        Assert.DoesNotContain("logo0: image", Host.Describe());
+        Assert.Contains("logo1: image", Host.Describe());
+
+        Run(1.2f);
+        Assert.True(Host.Click("logo1"));
+        Host.Step(2);
+        Assert.DoesNotContain("logo1: image", Host.Describe());
+        Run(1.2f);
+        for (int i = 0; i < 3; i++)
+        {
+            Host.PressKey(KeyCode.Space);
+            Run(1.2f);
+        }
+        Run(9f);
+        Assert.Equal("MainScreen", Application.loadedLevelName);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheLogoMaskMatchesTheNameFromItsEnd()
+    {
+        Logos("logo1.png", "logo12.png", "xlogo2.png", "logo3.jpg", "LOGO5.png");
+        File.WriteAllText(Path.Combine(Root, "config.txt"), "game.logo.folder=Logos\ngame.logo.file.mask=*logo?.png\ngame.logo.delay=3\n");
+        Boot();
+        Host.Step();
+        Assert.Equal(2, Log.FindAll(l => l.StartsWith("logo file=")).Count);
+        Assert.True(Logged("/logo1.png"));
+        Assert.True(Logged("/xlogo2.png"));
+    }
+
+    [Fact]
+    public void ConfigBesideTheDataFolderWinsOverTheBuiltInOneAndBadLinesAreSkipped()
+    {
+        File.WriteAllText(Path.Combine(Root, "config.txt"), string.Join("\n",
+            "# a comment=1", "", "game.logo.delay=7", "game.logo.folder=Logos", "game.logo.file.mask=*.png", "no separator", "game.bad=a=b",
+            "game.scale.unit=1,2,1.5", "level.3.main.wood=40", "level.3.main.WORKER=2", "level.3.time.gold=120",
+            "level.3.time.silver=200", "actions.hire.worker=money:5, food:2"));
+        Logos();
+        Boot();
+        Host.Step();
+        Assert.Equal(7f, LogoManager.GetInstance().Delay);
+        ConfigManager config = ConfigManager.GetInstance();
+        Assert.Null(config.GetGameParam("game.bad"));
+        Assert.Null(config.GetString("game.sound.theme.credits"));
+        Assert.Equal(new Vector3(1, 2, 1.5f), config.GetVector3GameParam("game.scale.unit"));
+        LevelConfig level = config.GetLevel("level3");
+        Assert.Equal(40, level.MainBuildingResources[ResourceManager.ResourceType.WOOD]);
+        Assert.Equal(2, level.MainBuildingResources[ResourceManager.ResourceType.WORKER]);
+        Assert.Equal(120f, level.GoldTime);
+        Assert.Equal(200f, level.SilverTime);
+        Assert.Equal(5, config.GetActionConfig("actions.hire.worker")[ResourceManager.ResourceType.MONEY]);
+        Assert.Equal(2, config.GetActionConfig("actions.hire.worker")[ResourceManager.ResourceType.FOOD]);
+
+        File.Delete(Path.Combine(Root, "config.txt"));
+        ResetStatics();
+        Host.Reset();
+        Host.DataPath = Path.Combine(Root, "Data");
+        Boot();
+        Assert.Equal("ThemeCredits", ConfigManager.GetInstance().GetString("game.sound.theme.credits"));
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
@@ -16,12 +17,34 @@ public abstract class GameTest : IDisposable
     protected readonly string Root = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
     protected readonly List<string> Log = new List<string>();
 
+    /// <summary>The game's writable static fields (singletons, flags, counters) as a fresh process
+    /// has them; put back before each test, since each test is a run of its own.</summary>
+    private static readonly List<KeyValuePair<FieldInfo, object>> FreshStatics = ReadStatics();
+
+    private static List<KeyValuePair<FieldInfo, object>> ReadStatics()
+    {
+        List<KeyValuePair<FieldInfo, object>> list = new List<KeyValuePair<FieldInfo, object>>();
+        foreach (Type t in typeof(Util).Assembly.GetTypes())
+            if (!t.IsGenericTypeDefinition)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly) list.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+        return list;
+    }
+
+    /// <summary>Puts the game's statics back as a fresh process has them.</summary>
+    protected static void ResetStatics()
+    {
+        foreach (KeyValuePair<FieldInfo, object> field in FreshStatics) field.Key.SetValue(null, field.Value);
+    }
+
     protected GameTest()
     {
+        ResetStatics();
         Host.Reset();
         Host.Log = (kind, text) => Log.Add(kind + text);
         Host.DataPath = Path.Combine(Root, "Data");
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+        // Created, since the application-data folder is taken as missing (an empty path) otherwise.
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Root, "config")).FullName);
     }
 
     public virtual void Dispose()

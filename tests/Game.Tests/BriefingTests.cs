@@ -1,0 +1,200 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+using Xunit.Abstractions;
+using Res = ResourceManager.ResourceType;
+
+/// <summary>The level's start briefing and final summary, and the HUD's medal timer.</summary>
+public class BriefingTests : LevelFixture
+{
+    private readonly ITestOutputHelper _out;
+    public BriefingTests(ITestOutputHelper o) { _out = o; }
+
+    private GameObject _rock;
+
+    /// <summary>A level with two goals in its first group and one in the second.</summary>
+    private void Level(string name = "level1", bool start = true)
+    {
+        LoadLevel("0-1-2", () =>
+        {
+            ProfileSystem.GetInstance().AddProfile("Ann");
+            TaskCollect wood = LevelPlay.Atom<TaskCollect>("Atom1", "level1.goal.1");
+            wood.resourceStore[Res.WOOD] = 15;
+            wood.Serialize();
+            TaskDestroyObject rockGone = LevelPlay.Atom<TaskDestroyObject>("Atom2", "level1.goal.2");
+            rockGone.go = _rock = Put(Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
+            TaskBuildConstructions hovel = LevelPlay.Atom<TaskBuildConstructions>("Atom1", "level1.goal.3");
+            LevelPlay.Tasks(LevelPlay.Group("Group1", wood, rockGone), LevelPlay.Group("Group2", hovel));
+            LevelPlay.Hud();
+            LevelPlay.Dialogs();
+        }, name: name, start: start);
+    }
+
+    [Fact]
+    public void TheBriefingShowsTheGoalsStartsTheLevelAndTheSummaryLeadsToTheMap()
+    {
+        Level(start: false);
+        Run(0.6f);
+        string briefing = Host.Describe();
+        Assert.Contains("title: text \"Level 1\"", briefing);
+        Assert.Contains("task_text: text \"1. Gather wood\\n2. Clear the rock\\n3. Build a hovel", briefing);
+        Assert.Contains("text: text \"Finish the tasks\\nbelow.", briefing);
+
+        Assert.True(Host.Click("Managers(Clone)/BriefingManager/Briefing/Button"));
+        Flush();
+        Run(0.6f);
+        Assert.DoesNotContain("task_text", Host.Describe());
+        // Each goal of the first group gets its star track.
+        Assert.Equal(2, Object.FindObjectsOfType(typeof(ParticleEmitter)).Count(p => p.name == "StarTrack(Clone)"));
+        Run(0.6f);
+        Assert.Contains("text: text \"Let's get to work!\"", Host.Describe());
+        ClickOn(GameObject.Find("text_background"));
+        Run(1f);
+
+        TaskManager.GetInstance().FinishLevel();
+        Run(5f);
+        string summary = Host.Describe();
+        Assert.Contains("BriefingFinal: sprite briefing_window", summary);
+        Assert.Contains("text_your_time: text \"Your time: 0:00:02\"", summary);
+        Assert.Contains("text_best_time: text \"Best time: 0:00:02\"", summary);
+        Assert.Matches("advice_text: text \"[A-Z]", summary);
+        Assert.DoesNotContain("medal: sprite", summary);
+        Run(3f);
+        Assert.Contains("medal: sprite gold_medal", Host.Describe());
+        Host.AddScene("MainMap", () => Scenes.Camera());
+        Assert.True(Host.Click("Managers(Clone)/BriefingManager/BriefingFinal/Button"));
+        Run(5f);
+        Assert.Equal("MainMap", Application.loadedLevelName);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheLastLevelsSummaryKeepsTheBetterTimeAndLeadsToTheNextScene()
+    {
+        LoadLevel("0-1", () =>
+        {
+            ProfileSystem.GetInstance().AddProfile("Ann");
+            ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level55", 1f, ActionMenu.RegDisabledTutorial.None);
+            LevelPlay.Hud();
+            LevelPlay.Dialogs();
+        }, name: "level55");
+        Host.AddScene("Ending", () => Scenes.Camera());
+        ClickOn(GameObject.Find("text_background"));
+        Run(1f);
+
+        TaskManager.GetInstance().FinishLevel();
+        Run(5f);
+        Assert.Contains("title: text \"Level 55\"", Host.Describe());
+        Assert.Contains("text_best_time: text \"Best time: 0:00:01\"", Host.Describe());
+        // Closed before the medal comes, the summary shows none.
+        Assert.True(Host.Click("Managers(Clone)/BriefingManager/BriefingFinal/Button"));
+        Run(3f);
+        Assert.DoesNotContain("medal: sprite", Host.Describe());
+        Assert.Equal(1f, ProfileSystem.GetInstance().GetCurrentProfile().GetLevelInfo("level55").BestTime);
+        Run(3f);
+        Assert.Equal("Ending", Application.loadedLevelName);
+    }
+
+    private static tk2dSprite Hud(string part)
+    {
+        return ActionMenu.GetInstance().transform.Find(part).GetComponent<tk2dSprite>();
+    }
+
+    private static bool Blinks(string part)
+    {
+        Animation a = Hud(part).animation;
+        return a != null && a.IsPlaying("LoopBlinking");
+    }
+
+    [Fact]
+    public void TheHudsMedalBarsFollowTheClockBlinkBeforeEachDeadlineAndStepDownAfter()
+    {
+        LoadLevel("0-1", () =>
+        {
+            // The clock starts at 88 s: two seconds before the gold deadline (120 s) starts to blink.
+            Resource goblin = new GameObject("Goblin").AddComponent<Resource>();
+            goblin.Type = Res.TIME;
+            goblin.Count = 88;
+            goblin.actName = "resource.act.goblin";
+            LevelPlay.Hud();
+            LevelPlay.Dialogs();
+        });
+        ClickOn(GameObject.Find("text_background"));
+        Assert.Contains("LevelName: text \"Level 1\"", Host.Describe());
+        Assert.InRange(Hud("Progress_gold").scale.x, 1 - 90f / 360, 1 - 89f / 360);
+        Assert.False(Blinks("Progress_gold"));
+        Assert.Equal(0, ActionMenu.GetInstance().GetMedal());
+
+        Run(2f);
+        Assert.True(Blinks("Progress_gold") && Blinks("medal_mini_gold"));
+        Time.timeScale = 10;
+        Run(3f);
+        Time.timeScale = 1;
+        Assert.Equal(0f, Hud("Progress_gold").scale.x);
+        Assert.False(Hud("medal_mini_gold").gameObject.active);
+        Assert.NotNull(GameObject.Find("SoundTimeOut"));
+        Assert.InRange(Hud("Progress_silver").scale.x, 1 - 124f / 360, 1 - 120f / 360);
+        Assert.False(Blinks("Progress_silver"));
+        Assert.Equal(1, ActionMenu.GetInstance().GetMedal());
+
+        // The menu button pauses the level behind the pause window.
+        Assert.True(Host.Click("Hud/ActionMenu/Button"));
+        Run(0.3f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Contains("PauseWindow", Host.Describe());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void BelowAPassedDeadlineTheMedalComesBackAndPastTheLastBarNothingMoves()
+    {
+        // A level the config has no times for: gold up to 250 s, silver up to 400, bronze to 650.
+        LoadLevel("0-1", () => { LevelPlay.Hud(); LevelPlay.Dialogs(); }, name: "level7");
+        ActionMenu menu = ActionMenu.GetInstance();
+
+        menu.UpdateLevelTime(260);
+        Assert.Equal(1, menu.GetMedal());
+        menu.UpdateLevelTime(200);
+        Assert.Equal(0, menu.GetMedal());
+        Assert.True(Hud("medal_mini_gold").gameObject.active);
+        Assert.Equal(1 - 250f / 650, Hud("Progress_silver").scale.x, 3);
+        menu.UpdateLevelTime(420);
+        menu.UpdateLevelTime(420);
+        Assert.Equal(2, menu.GetMedal());
+        Assert.Equal(1 - 420f / 650, Hud("Progress_bronze").scale.x, 3);
+        menu.UpdateLevelTime(800);
+        Assert.Equal(1 - 420f / 650, Hud("Progress_bronze").scale.x, 3);
+    }
+
+    [Fact]
+    public void TheTutorialSwitchCyclesItsModesAndOffForThisLevelEndsWithTheLevel()
+    {
+        TutorialManager tutorial = null;
+        LoadLevel("0-1", () =>
+        {
+            ProfileSystem.GetInstance().AddProfile("Ann");
+            LevelPlay.Hud();
+            LevelPlay.Dialogs();
+            tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+            tutorial.Tasks = new TutorialTask[0];
+        });
+        tk2dTextMesh text = GameObject.Find("Hud/ActionMenu/Button_s/text").GetComponent<tk2dTextMesh>();
+        Assert.Equal("Tutorial: on", text.text);
+        string[] seen = new string[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Host.Click("Hud/ActionMenu/Button_s");
+            Run(0.3f);
+            seen[i] = text.text + (tutorial.enable ? "" : " (tutorial off)");
+        }
+        Assert.Equal(new[] { "Tutorial: off for this level (tutorial off)", "Tutorial: off (tutorial off)", "Tutorial: on" }, seen);
+
+        Host.Click("Hud/ActionMenu/Button_s");
+        Run(0.3f);
+        TaskManager.GetInstance().FinishLevel();
+        Run(0.1f);
+        Assert.Equal("None", ProfileSystem.GetInstance().GetCurrentProfile().TutorialMode);
+        Assert.True(tutorial.enable);
+    }
+}

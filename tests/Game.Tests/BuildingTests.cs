@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+using Res = ResourceManager.ResourceType;
+using Kind = BuildingManager.ConstructionType;
+
+/// <summary>Job 7, build, improve and destruct, and job 8, hiring workers and soldiers.</summary>
+public class BuildingTests : LevelFixture
+{
+    private static GameObject Icon(GameObject building, string sprite)
+    {
+        return Icons(building).First(i => i.GetComponent<tk2dSprite>().spriteName == sprite).gameObject;
+    }
+
+    private static int Price(GameObject icon, Res type)
+    {
+        return icon.GetComponent<ResourceRequire>().needResourceTypeAndAmount[type];
+    }
+
+    private GameObject BuildHovel(out GameObject spot)
+    {
+        GameObject s = null;
+        LoadLevel("0-1-2", () => s = Spawn("Constructions/SPOT_BUILDS", 2));
+        spot = s;
+        ClickOn(Icon(spot, "build"));
+        Run(6);
+        return GameObject.Find("HOVEL(Clone)");
+    }
+
+    [Fact]
+    public void ABuildTurnsTheSpotIntoAHovel()
+    {
+        GameObject spot = null;
+        LoadLevel("0-1-2", () => spot = Spawn("Constructions/SPOT_BUILDS", 2));
+        ClickOn(Icon(spot, "build"));
+        Assert.Equal(0, Store.GetCount(Res.WOOD));
+        Run(3.5f);                                               // the worker is there and works
+        Assert.True(spot.transform.Find("Build").gameObject.active);
+        Assert.Contains("ProgressBar", Host.Describe());
+        Run(2.5f);
+        GameObject hovel = GameObject.Find("HOVEL(Clone)");
+        Assert.NotNull(hovel);
+        Assert.False(spot.active);
+        Assert.Same(Points[2], PathManager.GetInstance().FindGameObjectWayPoint(hovel));
+        Assert.Equal(new[] { "improve", "destruct" }, Icons(hovel).Select(i => i.GetComponent<tk2dSprite>().spriteName));
+        Assert.DoesNotContain("ProgressBar", Host.Describe());
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnImproveRaisesTheLevelAndThePrice()
+    {
+        GameObject spot;
+        GameObject hovel = BuildHovel(out spot);
+        Store.AddResource(Res.WOOD, 4);
+        Assert.Equal(4, Price(Icon(hovel, "improve"), Res.WOOD));
+        ClickOn(Icon(hovel, "improve"));
+        Assert.Equal(0, Store.GetCount(Res.WOOD));
+        Run(6);
+        Assert.Equal(2, hovel.GetComponent<BaseBehaviour>().UpgradeLevel);
+        Assert.Equal(8, Price(Icon(hovel, "improve"), Res.WOOD));
+        Assert.False(hovel.GetComponent<BaseBehaviour>().IsObjectLocked());
+        NoErrors();
+    }
+
+    [Fact]
+    public void ADestructBringsTheSpotBackAndRefundsAPartOfThePrice()
+    {
+        GameObject spot;
+        GameObject hovel = BuildHovel(out spot);
+        Run(4);
+        ClickOn(Icon(hovel, "destruct"));
+        Run(8);
+        Assert.True(hovel == null);
+        Assert.True(spot.active);
+        Assert.Equal(3, Store.GetCount(Res.WOOD));               // 30 per cent of 10
+        Assert.Equal(new[] { spot }, Points[2].GetGameObjects().Where(g => g != null && g.GetComponent<IconButton>() == null));
+        Assert.True(Icon(spot, "build").active);             // it can be built on again
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheHireIconAddsAWorkerAtTheNextTiersPriceAndHidesPastItsLimit()
+    {
+        LoadLevel("0-1");
+        Store.AddResource(Res.FOOD, 20);
+        GameObject hire = Icon(Main, "hire_worker");
+        ClickOn(hire);
+        Assert.Equal(35, Store.GetCount(Res.FOOD));
+        Run(2);
+        Assert.Contains("ProgressBar", Host.Describe());
+        Run(2.5f);
+        Assert.Equal(3, Store.GetCount(Res.WORKER));
+        Assert.Equal(3, Store.GetCount(Res.TOTAL_WORKER));
+        Assert.Equal(10, Price(Icon(Main, "hire_worker"), Res.FOOD));
+
+        ClickOn(Icon(Main, "hire_worker"));
+        Run(4.5f);
+        ClickOn(Icon(Main, "hire_worker"));
+        Run(4.5f);
+        Assert.Equal(5, Store.GetCount(Res.WORKER));
+        Assert.Equal(10, Store.GetCount(Res.FOOD));
+        Assert.Empty(Icons(Main));
+        NoErrors();
+    }
+
+    private GameObject Barrack(int at)
+    {
+        GameObject barrack = Construction(at, Kind.BARRACK, Action<SellBuyAction>("actions.hire", Kind.DEFAULT, "hire_soldier",
+            new Dictionary<Res, int> { { Res.SOLDIER, 1 } }));
+        barrack.AddComponent<Barrack>();
+        return barrack;
+    }
+
+    [Fact]
+    public void TheBarracksIconAddsASoldierWhoFightsAWarTarget()
+    {
+        GameObject barrack = null, bandit = null;
+        LoadLevel("0-1-2 1-3", () =>
+        {
+            barrack = Barrack(2);
+            bandit = Spawn("Enemies/Bandit", 3);
+        });
+        Assert.Equal(10, Price(Icon(barrack, "hire_soldier"), Res.MONEY));
+        ClickOn(Icon(barrack, "hire_soldier"));
+        Run(4.5f);
+        Assert.Equal(1, Store.GetCount(Res.SOLDIER));
+        Assert.Equal(20, Store.GetCount(Res.MONEY));
+        Assert.Equal(20, Price(Icon(barrack, "hire_soldier"), Res.MONEY));
+
+        ClickOn(bandit);
+        Assert.Equal("check", MarkerOn(bandit));
+        Run(0.5f);
+        Assert.Equal(0, Store.GetCount(Res.SOLDIER));
+        Assert.NotNull(GameObject.Find("Soldier(Clone)"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void NoSoldierIsHiredWithoutAPathToTheBarrack()
+    {
+        GameObject barrack = null;
+        LoadLevel("0-1-2", () =>
+        {
+            Put(Clickable("Rock", Constructions, "spot"), 1);
+            barrack = Barrack(2);
+        });
+        GameObject hire = Icon(barrack, "hire_soldier");
+        ClickOn(hire);
+        Assert.Equal("cross", MarkerOn(hire));
+        Run(4.5f);
+        Assert.Equal(0, Store.GetCount(Res.SOLDIER));
+        Assert.Equal(30, Store.GetCount(Res.MONEY));
+        NoErrors();
+    }
+}

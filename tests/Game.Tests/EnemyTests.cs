@@ -1,0 +1,158 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+using Type = BuildingManager.ConstructionType;
+
+/// <summary>Level play on the level fixture: enemies (Enemy and Target assets, the
+/// EnemyManager), and waiting for what happens.</summary>
+public abstract class LevelPlayFixture : LevelFixture
+{
+    protected EnemyManager Manager;
+    protected TaskDestroyObjects Goal;
+
+    /// <summary>An Enemy asset: it starts on waypoint start, raids the targets, ends on end.</summary>
+    protected Enemy Raider(EnemyManager.EnemyType type, int start, int end, params Target[] targets)
+    {
+        Enemy e = ScriptableObject.CreateInstance<Enemy>();
+        e.enemyType = type;
+        e.StartPosition = Points[start].gameObject;
+        e.EndPosition = Points[end].gameObject;
+        e.Targets = targets;
+        e.Delay = 1f;
+        return e;
+    }
+
+    protected Target Raid(int at, Type type)
+    {
+        Target t = ScriptableObject.CreateInstance<Target>();
+        t.TargetPoint = Points[at];
+        t.TypeObjects = type;
+        return t;
+    }
+
+    /// <summary>The level's EnemyManager, with a destroy-them-all goal listing its enemies.</summary>
+    protected EnemyManager Enemies(EnemyManager.SendingType send, params Enemy[] enemies)
+    {
+        Manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+        Manager.SendType = send;
+        Manager.Enemies = enemies;
+        Goal = new GameObject("DestroyEnemies").AddComponent<TaskDestroyObjects>();
+        Manager.taskDestroyObjects = Goal;
+        return Manager;
+    }
+
+    protected static bool Near(GameObject go, Vector3 p, float within = 5f)
+    {
+        return Vector2.Distance(go.transform.position, p) < within;
+    }
+
+    /// <summary>Runs frames until the condition holds (true) or the seconds are up (false).</summary>
+    protected static bool Until(System.Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameTime)
+        {
+            if (condition()) return true;
+            Host.Step();
+        }
+        return condition();
+    }
+}
+
+/// <summary>Enemy raids: EnemyManager spawns and sends the enemies, each EnemyBrain raids its
+/// targets' buildings and walks to its end and back.</summary>
+public class EnemyTests : LevelPlayFixture
+{
+    [Fact]
+    public void AnEnemyBombsAndBreaksTheHovelItRaidsThenWalksToItsEndAndBack()
+    {
+        GameObject hovel = null;
+        // 4 (start) - 2 - 3 (the hovel), and 2 - 1 (the end).
+        LoadLevel("0-1-2-3 2-4", () =>
+        {
+            hovel = Construction(3, Type.HOVEL);
+            Enemy bandit = Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Raid(3, Type.HOVEL));
+            bandit.IsNeedToReturn = true;
+            Enemies(EnemyManager.SendingType.ON_START, bandit);
+        }, mainAt: -1);
+        GameObject enemy = GameObject.Find("Bandit(Clone)1");
+        Assert.Equal(new[] { enemy }, Goal.gameObjects);
+
+        Assert.True(Until(() => GameObject.Find("Bomb(Clone)") != null, 3));
+        GameObject bomb = GameObject.Find("Bomb(Clone)");
+        Assert.True(Until(() => Near(bomb, hovel.transform.position, 1), 1));
+        Assert.True(Until(() => hovel == null, 6));
+        GameObject ruin = GameObject.Find("HOVEL_BROKEN(Clone)");
+        Assert.NotNull(ruin);
+        Assert.True(Points[3].HasGameObject(ruin));
+        Assert.NotNull(ruin.transform.FindChild("Dust(Clone)"));
+
+        Assert.True(Until(() => Points[1].HasGameObject(enemy), 8));
+        Assert.True(Near(enemy, Points[1].transform.position - new Vector3(40, 0, 0)));
+        Assert.True(Until(() => Points[4].HasGameObject(enemy), 8));
+        Assert.True(Near(enemy, Points[4].transform.position));
+        Assert.False(Points[1].HasGameObject(enemy));
+        NoErrors();
+    }
+
+    [Fact]
+    public void OnStartEnemiesLeaveInTurnDelayBetweenEnemiesApartAndAreNotRespawned()
+    {
+        LoadLevel("0-1-2-3", () => Enemies(EnemyManager.SendingType.ON_START,
+            Raider(EnemyManager.EnemyType.BEAR, 3, 0), Raider(EnemyManager.EnemyType.SKELETON, 3, 0)).DelayBetweenEnemies = 2f, mainAt: -1);
+        GameObject bear = GameObject.Find("Bear(Clone)1"), skeleton = GameObject.Find("Skeleton(Clone)2");
+        Vector3 spawn = Points[3].transform.position - new Vector3(20, 10, 0);
+
+        Run(1f);
+        Assert.Equal(1, new[] { bear, skeleton }.Count(e => !Near(e, spawn)));
+        Run(2f);
+        Assert.Equal(0, new[] { bear, skeleton }.Count(e => Near(e, spawn)));
+
+        Object.Destroy(bear);
+        Host.Step();
+        Manager.OnEmemyDestroy();
+        Assert.True(Manager.GetEnemyInstances()[0] == null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AlwaysSendingRespawnsADestroyedEnemyInItsPlaceAndSendsIt()
+    {
+        LoadLevel("0-1-2-3", () => Enemies(EnemyManager.SendingType.ALWAYS, Raider(EnemyManager.EnemyType.GARGOYLE, 3, 0)), mainAt: -1);
+        GameObject first = Manager.GetEnemyInstances()[0];
+        Object.Destroy(first);
+        Host.Step();
+        Manager.OnEmemyDestroy();
+
+        GameObject second = Manager.GetEnemyInstances()[0];
+        Assert.True(second != null && second != first);
+        Assert.True(Until(() => Points[0].HasGameObject(second), 8));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ARaidOnAnEmptySpotIsSkippedAndABuildingWithoutARuinStandsItsRaid()
+    {
+        GameObject sawmill = null;
+        LoadLevel("0-1-2-3 2-4 2-5", () =>
+        {
+            sawmill = Construction(4, Type.SAWMILL);
+            Enemies(EnemyManager.SendingType.ON_START,
+                Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Raid(5, Type.HOVEL)),
+                Raider(EnemyManager.EnemyType.BEAR, 3, 0, Raid(4, Type.SAWMILL)));
+        }, mainAt: -1);
+        GameObject bandit = GameObject.Find("Bandit(Clone)1"), bear = GameObject.Find("Bear(Clone)2");
+        bool banditAtEmptySpot = false, bearAtSawmill = false;
+
+        Assert.True(Until(() =>
+        {
+            banditAtEmptySpot |= Near(bandit, Points[5].transform.position);
+            bearAtSawmill |= Near(bear, Points[4].transform.position);
+            return Points[0].HasGameObject(bandit) && Points[0].HasGameObject(bear);
+        }, 20));
+        Assert.False(banditAtEmptySpot);
+        Assert.True(bearAtSawmill);
+        Assert.True(sawmill != null && Points[4].HasGameObject(sawmill));
+        NoErrors();
+    }
+}
