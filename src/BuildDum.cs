@@ -42,6 +42,6 @@ public class BuildDum : TaskNpc
 		// Activated before its fade starts.
 		canelWater.active = true;
 		AnimationEffects.GetInstance().FadeChangeSprite(0,1,12f, canelWater,null);
-		
+		CompleteTask(this);
     }
 }

@@ -24,6 +24,8 @@ public class MarkerHint : MonoBehaviour
     /// </summary>
     private void Start()
     {
+        // The hint's title: the level's name by its place on the map.
+        BaseBehaviour.GetBaseBehaviour(gameObject).description = ConfigManager.GetScneneNameWithOrder(GetComponent<MapMarker>());
         ConfigManager.LevelInfo level = ConfigManager.GetLevelInfo(GetComponent<MapMarker>());
         Profile profile = ProfileSystem.GetInstance().GetCurrentProfile();
         if (level == null || profile == null)

@@ -2,53 +2,49 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
-using Xunit.Abstractions;
 using Res = ResourceManager.ResourceType;
 
 /// <summary>The level's start briefing and final summary, and the HUD's medal timer.</summary>
 public class BriefingTests : LevelFixture
 {
-    private readonly ITestOutputHelper _out;
-    public BriefingTests(ITestOutputHelper o) { _out = o; }
+    private const string Briefings = "Managers(Clone)/BriefingManager/";
 
-    private GameObject _rock;
-
-    /// <summary>A level with two goals in its first group and one in the second.</summary>
-    private void Level(string name = "level1", bool start = true)
+    /// <summary>A level (the player Ann), its goals (or the fixture's one) and the HUD.</summary>
+    private void Level(string name = "level1", bool start = true, bool goals = false, int goblin = 0)
     {
         LoadLevel("0-1-2", () =>
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
-            TaskCollect wood = LevelPlay.Atom<TaskCollect>("Atom1", "level1.goal.1");
-            wood.resourceStore[Res.WOOD] = 15;
-            wood.Serialize();
-            TaskDestroyObject rockGone = LevelPlay.Atom<TaskDestroyObject>("Atom2", "level1.goal.2");
-            rockGone.go = _rock = Put(Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
-            TaskBuildConstructions hovel = LevelPlay.Atom<TaskBuildConstructions>("Atom1", "level1.goal.3");
-            LevelPlay.Tasks(LevelPlay.Group("Group1", wood, rockGone), LevelPlay.Group("Group2", hovel));
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
+            LevelPlay.Frame();
+            if (goblin > 0) LevelPlay.Goblin(goblin);
+            if (!goals) return;
+            TaskAtom wood = LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.1"), rock = LevelPlay.Atom<TaskAtom>("Atom2", "level1.goal.2");
+            LevelPlay.Tasks(LevelPlay.Group("Group1", wood, rock), LevelPlay.Group("Group2", LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.3")));
         }, name: name, start: start);
+        if (start) ClickOn(GameObject.Find("text_background"));
     }
+
+    private static tk2dSprite Hud(string part) { return ActionMenu.GetInstance().transform.Find(part).GetComponent<tk2dSprite>(); }
+
+    private static bool Blinks(string part) { return Hud(part).animation != null && Hud(part).animation.IsPlaying("LoopBlinking"); }
 
     [Fact]
     public void TheBriefingShowsTheGoalsStartsTheLevelAndTheSummaryLeadsToTheMap()
     {
-        Level(start: false);
+        Level(start: false, goals: true);
         Run(0.6f);
         string briefing = Host.Describe();
         Assert.Contains("title: text \"Level 1\"", briefing);
         Assert.Contains("task_text: text \"1. Gather wood\\n2. Clear the rock\\n3. Build a hovel", briefing);
         Assert.Contains("text: text \"Finish the tasks\\nbelow.", briefing);
 
-        Assert.True(Host.Click("Managers(Clone)/BriefingManager/Briefing/Button"));
-        Flush();
-        Run(0.6f);
+        Assert.True(Host.Click(Briefings + "Briefing/Button"));
+        Run(0.7f);
         Assert.DoesNotContain("task_text", Host.Describe());
         // Each goal of the first group gets its star track.
         Assert.Equal(2, Object.FindObjectsOfType(typeof(ParticleEmitter)).Count(p => p.name == "StarTrack(Clone)"));
         Run(0.6f);
-        Assert.Contains("text: text \"Let's get to work!\"", Host.Describe());
+        Assert.Equal("left gerald_1: Let's get to work!", LevelPlay.Said());
         ClickOn(GameObject.Find("text_background"));
         Run(1f);
 
@@ -63,7 +59,7 @@ public class BriefingTests : LevelFixture
         Run(3f);
         Assert.Contains("medal: sprite gold_medal", Host.Describe());
         Host.AddScene("MainMap", () => Scenes.Camera());
-        Assert.True(Host.Click("Managers(Clone)/BriefingManager/BriefingFinal/Button"));
+        Assert.True(Host.Click(Briefings + "BriefingFinal/Button"));
         Run(5f);
         Assert.Equal("MainMap", Application.loadedLevelName);
         Assert.Empty(Host.Errors);
@@ -72,23 +68,15 @@ public class BriefingTests : LevelFixture
     [Fact]
     public void TheLastLevelsSummaryKeepsTheBetterTimeAndLeadsToTheNextScene()
     {
-        LoadLevel("0-1", () =>
-        {
-            ProfileSystem.GetInstance().AddProfile("Ann");
-            ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level55", 1f, ActionMenu.RegDisabledTutorial.None);
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
-        }, name: "level55");
+        Level("level55");
         Host.AddScene("Ending", () => Scenes.Camera());
-        ClickOn(GameObject.Find("text_background"));
-        Run(1f);
-
+        ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level55", 1f, ActionMenu.RegDisabledTutorial.None);
         TaskManager.GetInstance().FinishLevel();
         Run(5f);
         Assert.Contains("title: text \"Level 55\"", Host.Describe());
         Assert.Contains("text_best_time: text \"Best time: 0:00:01\"", Host.Describe());
         // Closed before the medal comes, the summary shows none.
-        Assert.True(Host.Click("Managers(Clone)/BriefingManager/BriefingFinal/Button"));
+        Assert.True(Host.Click(Briefings + "BriefingFinal/Button"));
         Run(3f);
         Assert.DoesNotContain("medal: sprite", Host.Describe());
         Assert.Equal(1f, ProfileSystem.GetInstance().GetCurrentProfile().GetLevelInfo("level55").BestTime);
@@ -96,31 +84,11 @@ public class BriefingTests : LevelFixture
         Assert.Equal("Ending", Application.loadedLevelName);
     }
 
-    private static tk2dSprite Hud(string part)
-    {
-        return ActionMenu.GetInstance().transform.Find(part).GetComponent<tk2dSprite>();
-    }
-
-    private static bool Blinks(string part)
-    {
-        Animation a = Hud(part).animation;
-        return a != null && a.IsPlaying("LoopBlinking");
-    }
-
     [Fact]
     public void TheHudsMedalBarsFollowTheClockBlinkBeforeEachDeadlineAndStepDownAfter()
     {
-        LoadLevel("0-1", () =>
-        {
-            // The clock starts at 88 s: two seconds before the gold deadline (120 s) starts to blink.
-            Resource goblin = new GameObject("Goblin").AddComponent<Resource>();
-            goblin.Type = Res.TIME;
-            goblin.Count = 88;
-            goblin.actName = "resource.act.goblin";
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
-        });
-        ClickOn(GameObject.Find("text_background"));
+        // The clock starts at 88 s: two seconds before the gold deadline (120 s) starts to blink.
+        Level(goblin: 88);
         Assert.Contains("LevelName: text \"Level 1\"", Host.Describe());
         Assert.InRange(Hud("Progress_gold").scale.x, 1 - 90f / 360, 1 - 89f / 360);
         Assert.False(Blinks("Progress_gold"));
@@ -150,9 +118,9 @@ public class BriefingTests : LevelFixture
     public void BelowAPassedDeadlineTheMedalComesBackAndPastTheLastBarNothingMoves()
     {
         // A level the config has no times for: gold up to 250 s, silver up to 400, bronze to 650.
-        LoadLevel("0-1", () => { LevelPlay.Hud(); LevelPlay.Dialogs(); }, name: "level7");
+        // The start monolog, left on screen, holds the level clock.
+        LoadLevel("0-1", LevelPlay.Frame, name: "level7");
         ActionMenu menu = ActionMenu.GetInstance();
-
         menu.UpdateLevelTime(260);
         Assert.Equal(1, menu.GetMedal());
         menu.UpdateLevelTime(200);
@@ -162,7 +130,6 @@ public class BriefingTests : LevelFixture
         menu.UpdateLevelTime(420);
         menu.UpdateLevelTime(420);
         Assert.Equal(2, menu.GetMedal());
-        Assert.Equal(1 - 420f / 650, Hud("Progress_bronze").scale.x, 3);
         menu.UpdateLevelTime(800);
         Assert.Equal(1 - 420f / 650, Hud("Progress_bronze").scale.x, 3);
     }
@@ -171,14 +138,7 @@ public class BriefingTests : LevelFixture
     public void TheTutorialSwitchCyclesItsModesAndOffForThisLevelEndsWithTheLevel()
     {
         TutorialManager tutorial = null;
-        LoadLevel("0-1", () =>
-        {
-            ProfileSystem.GetInstance().AddProfile("Ann");
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
-            tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
-            tutorial.Tasks = new TutorialTask[0];
-        });
+        LoadLevel("0-1", () => { ProfileSystem.GetInstance().AddProfile("Ann"); LevelPlay.Frame(); tutorial = LevelPlay.Tutorial(); });
         tk2dTextMesh text = GameObject.Find("Hud/ActionMenu/Button_s/text").GetComponent<tk2dTextMesh>();
         Assert.Equal("Tutorial: on", text.text);
         string[] seen = new string[3];

@@ -1,66 +1,74 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>Speech bubbles: monologs and the hero's dialogs with quest characters.</summary>
 public class DialogTests : LevelFixture
 {
-    private readonly ITestOutputHelper _out;
-    public DialogTests(ITestOutputHelper o) { _out = o; }
+    private TaskNpc _monk;
+    private GameObject _hero;
 
-    /// <summary>The bubble on screen: its side, portrait and text.</summary>
-    private static string Bubble()
+    private void Level(params string[] npcTexts)
     {
-        GameObject item = GameObject.Find("DialogItem(Clone)");
-        if (item == null) return null;
-        string side = item.transform.localScale.x > 0 ? "left" : "right";
-        string who = item.transform.Find("character").GetComponent<tk2dSprite>().spriteName;
-        return side + " " + who + ": " + item.transform.Find("text_background/text").GetComponent<tk2dTextMesh>().text;
-    }
-
-    private static void ClickBubble()
-    {
+        LoadLevel("0-1-2", () =>
+        {
+            LevelPlay.Frame();
+            _monk = LevelPlay.Npc<TaskNpc>("Monk", npcTexts, "level1.hero.1");
+            Put(_monk.gameObject, 2);
+        });
         ClickOn(GameObject.Find("text_background"));
+        _hero = (GameObject)Object.Instantiate(Init.HeroPrefab, Points[1].transform.position, Quaternion.identity);
     }
 
     [Fact]
     public void TheHeroAndAQuestCharacterTakeTurnsThenAQueuedMonologFollows()
     {
-        TaskNpc talk = null;
-        LoadLevel("0-1-2", () =>
-        {
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
-            talk = LevelPlay.Npc<TaskNpc>("Monk", new[] { "level1.npc.1", "level1.npc.2" }, "level1.hero.1");
-            Put(talk.gameObject, 2);
-        });
-        ClickBubble();
-        GameObject hero = (GameObject)Object.Instantiate(Init.HeroPrefab, Points[1].transform.position, Quaternion.identity);
+        Level("level1.npc.1", "level1.npc.2");
         GameObject marker = (GameObject)Object.Instantiate(Init.ActionMarkerPrefab);
-        marker.transform.parent = talk.transform;
+        marker.transform.parent = _monk.transform;
 
-        DialogManager.GetInstance().Dialog(hero, talk.gameObject);
+        DialogManager.GetInstance().Dialog(_hero, _monk.gameObject);
         DialogManager.GetInstance().Monolog("gerald_1", "level1.elder.rock");
         Host.Step();
-        Assert.Equal("talk_right", hero.GetComponent<tk2dAnimatedSprite>().clipName);
-        Assert.Equal("talk_", talk.GetComponent<tk2dAnimatedSprite>().clipName);
+        Assert.Equal("talk_right", _hero.GetComponent<tk2dAnimatedSprite>().clipName);
+        Assert.Equal("talk_", _monk.GetComponent<tk2dAnimatedSprite>().clipName);
+        // Long lines are broken for the bubble.
+        Assert.Contains("text: text \"Who goes there? Nobody\\ncrosses this old bridge\\nwithout a\\nword.\"", Host.Describe());
         string[] lines = new string[4];
         for (int i = 0; i < 4; i++)
         {
-            lines[i] = Bubble();
-            ClickBubble();
+            lines[i] = LevelPlay.Said();
+            ClickOn(GameObject.Find("text_background"));
         }
         Assert.Equal(new[]
         {
-            "left _elder_1: Who goes there? Nobody\ncrosses this old bridge without a\nword.",
+            "left _elder_1: Who goes there? Nobody crosses this old bridge without a word.",
             "right gerald_1: A friend of the village.",
-            "left _elder_1: Then bring me wood, and the\nway is yours.",
+            "left _elder_1: Then bring me wood, and the way is yours.",
             "left gerald_1: The road is free again!"
         }, lines);
-        Assert.Null(Bubble());
-        Assert.True(talk.transform.Find("Marker(Clone)") == null);
+        Assert.Null(LevelPlay.Said());
+        Assert.True(_monk.transform.Find("Marker(Clone)") == null);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void NoBubbleShowsForACharacterWithNothingLeftToSayOrWithSpeechOff()
+    {
+        Level("level1.npc.1");
+        _monk.completed = true;
+        DialogManager dialogs = DialogManager.GetInstance();
+
+        dialogs.Dialog(_hero, _monk.gameObject);
+        Host.Step();
+        Assert.Equal("talk_", _monk.GetComponent<tk2dAnimatedSprite>().clipName);
+        Assert.Null(LevelPlay.Said());
+        Assert.False(dialogs.IsStillTalking());
+
+        dialogs.IsEnabled = false;
+        dialogs.Monolog("gerald_1", "level1.elder.rock");
+        Host.Step();
+        Assert.Null(LevelPlay.Said());
         Assert.Empty(Host.Errors);
     }
 }

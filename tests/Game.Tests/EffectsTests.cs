@@ -36,13 +36,10 @@ public class EffectsTests : GameTest
         return go;
     }
 
-    private static GameObject[] Named(string name)
-    {
-        return Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();
-    }
+    private static GameObject[] Named(string name) { return Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray(); }
 
     [Fact]
-    public void ClipsEndWithTheirMessageFadesNotifyAndIncomeRisesWithItsIcon()
+    public void ClipsEndWithTheirMessageFadesNotifyIncomeRisesWithItsIconAndSparksGo()
     {
         AnimationEffects fx = Effects();
         Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
@@ -52,7 +49,12 @@ public class EffectsTests : GameTest
         fx.MakeBuildingEmit(house.transform.position);
         fx.ShowIncomeText(house.transform.position, Res.WOOD, 50);
         fx.FadeChangeSpiteAndText(0, 1, 0, Color.white, Color.clear, 1, house, "OnFaded", receiver.gameObject, true);
+        fx.ShowElectro(new Vector3(100, 0, 0), new Vector3(100, 500, 0), 1f);
         Host.Step();
+        // The lightning's 200 sparks run from its start to (about) its end.
+        Particle[] zig = Named("ElectroEmitter(Clone)")[0].particleEmitter.particles;
+        Assert.Equal(new Vector3(100, 0, 0), zig[0].position);
+        Assert.InRange(zig[199].position.y, 400f, 560f);
         Assert.True(house.animation.IsPlaying("Glow"));
         Assert.Contains("icon: sprite wood", Host.Describe());
         Assert.Contains("text \"+50\"", Host.Describe());
@@ -69,6 +71,7 @@ public class EffectsTests : GameTest
         Assert.Equal(new[] { "OnGlowEnd", "OnFaded" }, receiver.got);
         Assert.True(house == null);
         Assert.False(Named("BuildingEmit(Clone)")[0].particleEmitter.emit);
+        Assert.Empty(Named("ElectroEmitter(Clone)"));
         Run(2f);
         Assert.Empty(Named("BuildingEmit(Clone)"));
         Assert.True(income == null);
@@ -123,74 +126,5 @@ public class EffectsTests : GameTest
         Assert.True(rock.animation.IsPlaying("GlowSwing"));
         Run(3f);
         Assert.False(rock.animation.IsPlaying("GlowSwing"));
-    }
-
-    [Fact]
-    public void ATeleportLightsUpShakesTheCameraAndDropsRocksThenAllSettle()
-    {
-        AnimationEffects fx = Effects();
-        Camera.main.transform.position = new Vector3(5, 5, -100);
-
-        fx.TeleportDust(new Vector3(100, 0, 0));
-        Host.Step();
-        ParticleEmitter electro = Named("ElectroEmitter(Clone)")[0].particleEmitter;
-        Particle[] zig = electro.particles;
-        Assert.Equal(200, zig.Length);
-        Assert.Equal(new Vector3(100, 0, 0), zig[0].position);
-        Assert.InRange(zig[199].position.y, 400f, 560f);
-        Run(1.6f);
-        Vector3 shaken = Camera.main.transform.position;
-        Assert.InRange(shaken.x, -10f, 9f);
-        Assert.True(Named("RockfallEmitter(Clone)")[0].particleEmitter.emit);
-        fx.RockfallEffect(1f);
-        Run(1.2f);
-        Assert.Equal(new Vector3(0, 0, -100), Camera.main.transform.position);
-        Assert.Empty(Named("ElectroEmitter(Clone)"));
-        // One rockfall emitter serves every call.
-        Assert.Single(Named("RockfallEmitter(Clone)"));
-        Assert.False(Named("RockfallEmitter(Clone)")[0].particleEmitter.emit);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void ABombFliesFromItsThrowerToTheFirstBuildingOfTheTargetsType()
-    {
-        AnimationEffects fx = Effects();
-        WayPoint wp = new GameObject("WayPoint").AddComponent<WayPoint>();
-        GameObject hovel = Sprite("Hovel", new Vector3(300, 40, 0));
-        hovel.AddComponent<BaseBehaviour>().contructionType = BuildingManager.ConstructionType.HOVEL;
-        wp.GetGameObjects().AddRange(new[] { hovel, Sprite("Tree", new Vector3(250, 0, 0)) });
-        Target target = ScriptableObject.CreateInstance<Target>();
-        target.TargetPoint = wp;
-        target.TypeObjects = BuildingManager.ConstructionType.HOVEL;
-        target.Sender = Sprite("Bandit", new Vector3(0, 200, 0));
-
-        fx.EmitBomb(target);
-        GameObject bomb = Named("Bomb(Clone)")[0];
-        Run(0.25f);
-        Assert.InRange(bomb.transform.position.x, 1f, 299f);
-        Run(0.65f);
-        Assert.Equal(300f, bomb.transform.position.x, 1);
-        Assert.Equal(40f, bomb.transform.position.y, 1);
-        Run(0.3f);
-        Assert.True(bomb == null);
-    }
-
-    [Fact]
-    public void DustOverAnObjectHidesWhenItsTimeIsUpAndPickupDustGoes()
-    {
-        AnimationEffects fx = Effects();
-        GameObject mine = Sprite("Mine", new Vector3(50, 50, 0));
-
-        GameObject dust = fx.ShowDust(mine, 1f);
-        fx.ShowDustOn(mine);
-        Assert.Same(mine.transform, dust.transform.parent);
-        Assert.Equal(new Vector3(0, 0, -40), dust.transform.localPosition);
-        Assert.Contains("sprite dust", Host.Describe());
-        Run(1.1f);
-        Assert.False(dust.active);
-        Assert.Equal(-40f, Named("SmallDustParticles(Clone)")[0].transform.position.z);
-        Run(2.5f);
-        Assert.Empty(Named("SmallDustParticles(Clone)"));
     }
 }

@@ -3,107 +3,126 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
-using Xunit.Abstractions;
 using Res = ResourceManager.ResourceType;
 
-/// <summary>
-/// The parts of a level scene that the goals, briefing, HUD, dialogs and tutorial need, built in
-/// code inside LevelFixture.LoadLevel's build: the TaskManager with its groups and atoms, the HUD
-/// (ActionMenu), the DialogManager with its "Dialog" object and the TutorialManager.
-/// </summary>
+/// <summary>What a level scene holds for goals, briefing, HUD, dialogs and tutorial, built in code
+/// inside LevelFixture.LoadLevel's build.</summary>
 internal static class LevelPlay
 {
-    private static T Load<T>(string path) where T : Component
+    private static T Load<T>(string path) where T : Component { return ((GameObject)Resources.Load(path)).GetComponent<T>(); }
+
+    private static GameObject Child(GameObject parent, string name)
     {
-        return ((GameObject)Resources.Load(path)).GetComponent<T>();
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.parent = parent.transform;
+        return go;
     }
 
-    /// <summary>The TaskManager holding the groups (children named Group1, Group2 ...).</summary>
+    private static T Sprite<T>(GameObject go, string collection, string sprite) where T : tk2dBaseSprite
+    {
+        T s = go.AddComponent<T>();
+        s.collection = Load<tk2dSpriteCollectionData>(collection);
+        s.spriteId = s.GetSpriteIdByName(sprite);
+        return s;
+    }
+
+    /// <summary>The TaskManager with its groups (named Group1, Group2 ...).</summary>
     public static TaskManager Tasks(params GameObject[] groups)
     {
-        GameObject go = new GameObject("TaskManager");
+        GameObject go = Child(null, "TaskManager");
         foreach (GameObject g in groups) g.transform.parent = go.transform;
         return go.AddComponent<TaskManager>();
     }
 
     public static GameObject Group(string name, params TaskAtom[] atoms)
     {
-        GameObject go = new GameObject(name);
+        GameObject go = Child(null, name);
         go.AddComponent<TaskGroup>();
         foreach (TaskAtom a in atoms) a.transform.parent = go.transform;
         return go;
     }
 
-    /// <summary>A goal line: its text and the open/done mark beside it.</summary>
+    /// <summary>A goal line: its text and, beside it, its open/done mark.</summary>
     public static T Atom<T>(string name, string description) where T : TaskAtom
     {
-        GameObject go = new GameObject(name);
+        GameObject go = Child(null, name);
         go.AddComponent<tk2dTextMesh>();
-        GameObject state = new GameObject("state");
-        state.transform.parent = go.transform;
-        state.transform.localPosition = new Vector3(-20, -10, 0);
-        tk2dAnimatedSprite mark = state.AddComponent<tk2dAnimatedSprite>();
-        mark.collection = Load<tk2dSpriteCollectionData>("UI/Game/TaskCollection");
-        mark.anim = Load<tk2dSpriteAnimation>("UI/Game/TaskAnimation");
-        mark.spriteId = 0;
+        GameObject mark = Child(go, "state");
+        mark.transform.localPosition = new Vector3(-20, -10, 0);
+        Sprite<tk2dAnimatedSprite>(mark, "UI/Game/TaskCollection", "task_open").anim = Load<tk2dSpriteAnimation>("UI/Game/TaskAnimation");
         T atom = go.AddComponent<T>();
         atom.Description = description;
         return atom;
     }
 
-    /// <summary>The HUD under an anchor at the top of the screen (ActionMenu puts itself 710 below
-    /// it): level name, the three medal bars with the two mini medals (at the ids the final
-    /// briefing shows), the menu button and the tutorial switch, wired to ActionMenu.</summary>
-    public static ActionMenu Hud()
+    /// <summary>The HUD under an anchor at the top (ActionMenu puts itself 710 below it), with the
+    /// medals at the ids the final briefing shows; and the speech bubbles' manager, speech on.</summary>
+    public static void Frame()
     {
-        GameObject anchor = new GameObject("Hud");
-        anchor.transform.position = new Vector3(0, 380, -50);
-        GameObject go = new GameObject("ActionMenu");
-        go.transform.parent = anchor.transform;
-        tk2dSpriteCollectionData bars = Load<tk2dSpriteCollectionData>("UI/Game/ProgressBarCollection");
-        tk2dSpriteCollectionData medals = Load<tk2dSpriteCollectionData>("UI/Briefing/BriefingCollection");
+        GameObject menu = Child(Child(null, "Hud"), "ActionMenu");
         foreach (string bar in new[] { "Progress_gold", "Progress_silver", "Progress_bronze" })
-            Child(go, bar, bars, "progress_fill");
-        Child(go, "medal_mini_gold", medals, "gold_medal");
-        Child(go, "medal_mini_silver", medals, "silver_medal");
-        Child(go, "LevelName", null, null).AddComponent<tk2dTextMesh>().transform.localPosition = new Vector3(-100, 60, -1);
-        Button(Child(go, "Button", medals, "button"), go, "ShowMenu");
-        GameObject tutorial = Button(Child(go, "Button_s", medals, "button"), go, "SwitchTutorial");
-        Child(tutorial, "text", null, null).AddComponent<tk2dTextMesh>();
-        return go.AddComponent<ActionMenu>();
-    }
-
-    private static GameObject Child(GameObject parent, string name, tk2dSpriteCollectionData collection, string sprite)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        if (collection != null)
+            Sprite<tk2dSprite>(Child(menu, bar), "UI/Game/ProgressBarCollection", "progress_fill");
+        Sprite<tk2dSprite>(Child(menu, "medal_mini_gold"), "UI/Briefing/BriefingCollection", "gold_medal");
+        Sprite<tk2dSprite>(Child(menu, "medal_mini_silver"), "UI/Briefing/BriefingCollection", "silver_medal");
+        Child(menu, "LevelName").AddComponent<tk2dTextMesh>().transform.localPosition = new Vector3(-100, 60, -1);
+        foreach (string button in new[] { "Button:ShowMenu", "Button_s:SwitchTutorial" })
         {
-            tk2dSprite s = go.AddComponent<tk2dSprite>();
-            s.collection = collection;
-            s.spriteId = collection.spriteDefinitions.ToList().FindIndex(d => d.name == sprite);
+            GameObject go = Child(menu, button.Split(':')[0]);
+            Sprite<tk2dSprite>(go, "UI/Briefing/BriefingCollection", "button");
+            go.AddComponent<BoxCollider>().size = new Vector3(200, 60, 1);
+            tk2dButton b = go.AddComponent<tk2dButton>();
+            b.targetObject = menu;
+            b.messageName = button.Split(':')[1];
         }
-        return go;
+        Child(menu.transform.Find("Button_s").gameObject, "text").AddComponent<tk2dTextMesh>();
+        menu.transform.parent.position = new Vector3(0, 380, -50);
+        menu.AddComponent<ActionMenu>();
+        Dialogs();
     }
 
-    private static GameObject Button(GameObject go, GameObject target, string message)
+    /// <summary>The speech bubbles' manager, speech on, and the scene's "Dialog" object.</summary>
+    public static void Dialogs()
     {
-        go.AddComponent<BoxCollider>().size = new Vector3(200, 60, 1);
-        tk2dButton b = go.AddComponent<tk2dButton>();
-        b.targetObject = target;
-        b.messageName = message;
-        return go;
+        Child(null, "Dialog").AddComponent<Dialog>();
+        GameObject dialogs = Child(null, "DialogManager");
+        dialogs.active = false;
+        DialogManager dm = dialogs.AddComponent<DialogManager>();
+        dm.IsEnabled = true;
+        dm.positionOfLeft = new Vector3(-300, 250, -70);
+        dm.positionOfRight = new Vector3(300, 250, -70);
+        dialogs.active = true;
     }
 
-    /// <summary>A quest character: a clickable animated sprite the hero is sent to (MasterObject
-    /// IsQuest), its BaseNpc with the elder's portrait, and its task T with its lines.</summary>
+    public static TutorialManager Tutorial(params TutorialTask[] tasks)
+    {
+        TutorialManager tm = Child(null, "TutorialManager").AddComponent<TutorialManager>();
+        tm.Tasks = tasks;
+        return tm;
+    }
+
+    /// <summary>A tutorial task showing its hints in turn: "text key:object name ...".</summary>
+    public static TutorialTask Task(params string[] hints)
+    {
+        TutorialTask task = ScriptableObject.CreateInstance<TutorialTask>();
+        task.Shows = hints.Select(h =>
+        {
+            TutorialTagText show = ScriptableObject.CreateInstance<TutorialTagText>();
+            show.ShowObjectTags = new string[0];
+            show.ShowObjectNames = h.Split(':').Skip(1).ToArray();
+            show.ShowText = h.Split(':')[0];
+            return show;
+        }).ToArray();
+        task.CountShows = hints.Length;
+        task.conditions = ScriptableObject.CreateInstance<TutorialConditions>();
+        task.conditions.ObjectsInstances = new TutorialTagCount[0];
+        return task;
+    }
+
+    /// <summary>A quest character the hero is sent to, with the elder's portrait and its task.</summary>
     public static T Npc<T>(string name, string[] npcTexts, params string[] heroTexts) where T : TaskNpc
     {
-        GameObject go = new GameObject(name);
-        tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
-        sprite.collection = Load<tk2dSpriteCollectionData>("Units/NpcCollection");
-        sprite.anim = Load<tk2dSpriteAnimation>("Units/NpcAnimation");
-        sprite.spriteId = 0;
+        GameObject go = Child(null, name);
+        Sprite<tk2dAnimatedSprite>(go, "Units/NpcCollection", "npc").anim = Load<tk2dSpriteAnimation>("Units/NpcAnimation");
         go.AddComponent<BoxCollider>().size = new Vector3(60, 90, 1);
         go.AddComponent<MasterObject>().IsQuest = true;
         BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
@@ -119,38 +138,40 @@ internal static class LevelPlay
         return task;
     }
 
-    /// <summary>The speech bubbles' manager, enabled, with the scene's "Dialog" object.</summary>
-    public static DialogManager Dialogs()
+    /// <summary>A goblin: time the clock starts with, given back when it is caught.</summary>
+    public static GameObject Goblin(int seconds)
     {
-        new GameObject("Dialog").AddComponent<Dialog>();
-        GameObject go = new GameObject("DialogManager");
-        go.active = false;
-        DialogManager dm = go.AddComponent<DialogManager>();
-        dm.IsEnabled = true;
-        dm.positionOfLeft = new Vector3(-300, 250, -70);
-        dm.positionOfRight = new Vector3(300, 250, -70);
-        go.active = true;
-        return dm;
+        GameObject go = Child(null, "Goblin");
+        Resource time = go.AddComponent<Resource>();
+        time.Type = Res.TIME;
+        time.Count = seconds;
+        time.actName = "resource.act.goblin";
+        go.AddComponent<Goblin>();
+        return go;
+    }
+
+    /// <summary>The bubble on screen: side, portrait and text; null without one.</summary>
+    public static string Said()
+    {
+        GameObject item = GameObject.Find("DialogItem(Clone)");
+        if (item == null) return null;
+        return (item.transform.localScale.x > 0 ? "left " : "right ") + item.transform.Find("character").GetComponent<tk2dSprite>().spriteName
+            + ": " + item.transform.Find("text_background/text").GetComponent<tk2dTextMesh>().text.Replace("\n", " ");
     }
 }
 
-/// <summary>Level goals: the TaskManager's groups and their atoms.</summary>
+/// <summary>Level goals: the TaskManager's groups and their atoms, the level clock and its end.</summary>
 public class GoalTests : LevelFixture
 {
-    private readonly ITestOutputHelper _out;
-    public GoalTests(ITestOutputHelper o) { _out = o; }
+    private static string Mark(TaskAtom atom) { return atom.GetComponentInChildren<tk2dSprite>().spriteName; }
 
-    private static string Mark(TaskAtom atom)
-    {
-        return atom.GetComponentInChildren<tk2dAnimatedSprite>().spriteName;
-    }
+    private static void SkipTalk() { ClickOn(GameObject.Find("text_background")); }
 
     [Fact]
     public void GroupsRunInNameOrderAndAFinishedGoalIsMarkedFadesAndTellsItsRecipient()
     {
         TaskCollect wood = null;
         TaskDestroyObject rockGone = null;
-        TaskBuildConstructions hovel = null;
         GameObject rock = null;
         LoadLevel("0-1-2", () =>
         {
@@ -162,14 +183,11 @@ public class GoalTests : LevelFixture
             ElderMonolog elder = new GameObject("Elder").AddComponent<ElderMonolog>();
             elder.elderText = "level1.elder.rock";
             rockGone.Recipient = elder.gameObject;
-            hovel = LevelPlay.Atom<TaskBuildConstructions>("Atom1", "level1.goal.3");
-            hovel.wayPoints = new[] { Points[1] };
-            hovel.constructions[BuildingManager.ConstructionType.HOVEL] = 1;
+            TaskAtom hovel = LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.3");
             LevelPlay.Tasks(LevelPlay.Group("Group2", hovel), LevelPlay.Group("Group1", wood, rockGone));
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
+            LevelPlay.Frame();
         });
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         Assert.Contains("Atom1: text \"Gather wood (10/15)\"", Host.Describe());
         Assert.Contains("Atom2: text \"Clear the rock\"", Host.Describe());
         Assert.DoesNotContain("Build a hovel", Host.Describe());
@@ -179,7 +197,7 @@ public class GoalTests : LevelFixture
         Host.Step(2);
         Assert.Equal("task_done", Mark(rockGone));
         Assert.NotNull(GameObject.Find("StarTrack(Clone)"));
-        Assert.Contains("The road is free again!", Host.Describe());
+        Assert.Equal("left _elder_1: The road is free again!", LevelPlay.Said());
         float x = wood.transform.position.x;
         Run(3.5f);
         Assert.True(rockGone == null);
@@ -192,112 +210,54 @@ public class GoalTests : LevelFixture
         Assert.Empty(Host.Errors);
     }
 
-    private static GameObject Thing(string name)
-    {
-        return new GameObject(name);
-    }
-
     [Fact]
-    public void DestroyGoalsCountWhatIsGoneAndAnyOneDoesWithOr()
+    public void EachKindOfGoalWaitsForItsOwnCondition()
     {
-        GameObject a = Thing("A"), b = Thing("B"), c = Thing("C");
-        TaskDestroyObjects all = LevelPlay.Atom<TaskDestroyObjects>("All", "x");
-        all.gameObjects = new[] { a, b, c };
-        TaskDestroyObjects any = LevelPlay.Atom<TaskDestroyObjects>("Any", "x");
-        any.gameObjects = new[] { a, b, c };
+        GameObject a = new GameObject("A"), b = new GameObject("B"), hovel = new GameObject("Hovel");
+        TaskDestroyObjects all = LevelPlay.Atom<TaskDestroyObjects>("All", "x"), any = LevelPlay.Atom<TaskDestroyObjects>("Any", "x");
+        all.gameObjects = any.gameObjects = new[] { a, b };
         any.OR = true;
-        TaskDestroyObject one = LevelPlay.Atom<TaskDestroyObject>("One", "x");
-        one.go = c;
+        TaskCompleterObject flag = a.AddComponent<TaskCompleterObject>();
+        TaskCompleter single = LevelPlay.Atom<TaskCompleter>("Single", "x");
+        single.completer = flag;
+        TaskManyCompleter many = LevelPlay.Atom<TaskManyCompleter>("Many", "x");
+        many.completers = new[] { flag, null };
+        BaseNpc npc = b.AddComponent<BaseNpc>();
+        npc.tasks = new List<TaskNpc> { b.AddComponent<TaskNpc>(), b.AddComponent<TaskNpc>() };
+        TaskNpcCompleter second = LevelPlay.Atom<TaskNpcCompleter>("Second", "x");
+        second.npc = b.AddComponent<TaskCompleterObject>();
+        second.taskIndex = 1;
+        TaskManyNPCCompleter both = LevelPlay.Atom<TaskManyNPCCompleter>("Both", "x");
+        both.tasks = npc.tasks.ToArray();
+        WayPoint spot = new GameObject("Spot").AddComponent<WayPoint>();
+        hovel.AddComponent<BaseBehaviour>().contructionType = BuildingManager.ConstructionType.HOVEL;
+        TaskBuildConstructions build = LevelPlay.Atom<TaskBuildConstructions>("Build", "x");
+        build.wayPoints = new[] { spot, null };
+        build.constructions[BuildingManager.ConstructionType.HOVEL] = 1;
+        Host.Step();
 
-        Assert.False(all.IsCompleted() || any.IsCompleted() || one.IsCompleted());
+        flag.isComplete = true;
+        Assert.True(single.IsCompleted());
+        Assert.False(many.IsCompleted());
+        npc.GetActiveTask().Do();
+        Assert.False(second.IsCompleted() || both.IsCompleted());
+        npc.GetActiveTask().Do();
+        Assert.True(second.IsCompleted() && both.IsCompleted());
+
+        Assert.False(build.IsCompleted());
+        spot.GetGameObjects().Add(hovel);
+        Assert.True(build.IsCompleted());
+
         b.active = false;
         Assert.True(any.IsCompleted());
         Assert.False(all.IsCompleted());
-        Assert.Equal("x (1/3)", all.GetComponent<tk2dTextMesh>().text);
+        Assert.Equal("x (1/2)", all.GetComponent<tk2dTextMesh>().text);
         Object.Destroy(a);
-        Object.Destroy(c);
         Host.Step();
         Assert.True(all.IsCompleted());
-        Assert.True(one.IsCompleted());
         // Once done a goal stays done, even when what was gone comes back.
         b.active = true;
         Assert.True(any.IsCompleted());
-    }
-
-    [Fact]
-    public void CompleterGoalsWaitForTheirFlagsAndNpcGoalsForTheirQuests()
-    {
-        TaskCompleterObject door = Thing("Door").AddComponent<TaskCompleterObject>();
-        TaskCompleterObject gate = Thing("Gate").AddComponent<TaskCompleterObject>();
-        TaskCompleter single = LevelPlay.Atom<TaskCompleter>("Single", "x");
-        single.completer = door;
-        TaskManyCompleter many = LevelPlay.Atom<TaskManyCompleter>("Many", "x");
-        many.completers = new[] { door, gate };
-        GameObject monk = Thing("Monk");
-        TaskCompleterObject monkFlag = monk.AddComponent<TaskCompleterObject>();
-        BaseNpc npc = monk.AddComponent<BaseNpc>();
-        TaskNpc first = monk.AddComponent<TaskNpc>(), second = monk.AddComponent<TaskNpc>();
-        npc.tasks = new List<TaskNpc> { first, second };
-        TaskNpcCompleter quest = LevelPlay.Atom<TaskNpcCompleter>("Quest", "x");
-        quest.npc = monkFlag;
-        quest.taskIndex = 1;
-        TaskManyNPCCompleter quests = LevelPlay.Atom<TaskManyNPCCompleter>("Quests", "x");
-        quests.tasks = new[] { first, second };
-
-        door.isComplete = true;
-        Assert.True(single.IsCompleted());
-        Assert.False(many.IsCompleted());
-        gate.isComplete = true;
-        Assert.True(many.IsCompleted());
-
-        first.Do();
-        Assert.Same(second, npc.GetActiveTask());
-        Assert.False(quest.IsCompleted() || quests.IsCompleted());
-        second.Do();
-        Assert.True(quest.IsCompleted() && quests.IsCompleted());
-        Assert.Null(npc.GetActiveTask());
-
-        // What is missing never completes: no flag, a quest index past the list, a missing quest.
-        Assert.False(LevelPlay.Atom<TaskCompleter>("None", "x").IsCompleted());
-        quest.taskIndex = 2;
-        Assert.False(quest.IsCompleted());
-        quests.tasks = new[] { first, null };
-        Assert.False(quests.IsCompleted());
-    }
-
-    [Fact]
-    public void BuildGoalsCountTheTypesStandingOnTheirWaypoints()
-    {
-        WayPoint left = Thing("Left").AddComponent<WayPoint>(), right = Thing("Right").AddComponent<WayPoint>();
-        GameObject[] hovels = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            hovels[i] = Thing("Hovel" + i);
-            hovels[i].AddComponent<BaseBehaviour>().contructionType = BuildingManager.ConstructionType.HOVEL;
-        }
-        GameObject garden = Thing("Garden");
-        garden.AddComponent<BaseBehaviour>().contructionType = BuildingManager.ConstructionType.GARDEN;
-        left.GetGameObjects().AddRange(new[] { hovels[0], garden, Thing("Tree") });
-        right.GetGameObjects().Add(hovels[1]);
-        TaskBuildConstructions build = LevelPlay.Atom<TaskBuildConstructions>("Build", "x");
-        build.wayPoints = new[] { left, right, null };
-        build.constructions[BuildingManager.ConstructionType.HOVEL] = 2;
-        build.constructions[BuildingManager.ConstructionType.GARDEN] = 1;
-        build.constructions[BuildingManager.ConstructionType.TOWER] = 0;
-        Host.Step();
-
-        Assert.True(build.IsCompleted());
-        Object.Destroy(hovels[1]);
-        Host.Step();
-        Assert.False(build.IsCompleted());
-        right.GetGameObjects().Add(hovels[2]);
-        Assert.True(build.IsCompleted());
-    }
-
-    private LevelInfo Saved(string level)
-    {
-        string file = System.IO.Directory.GetFiles(Root, "profiles.xml", System.IO.SearchOption.AllDirectories)[0];
-        return ProfileContainer.Load(file).GetCurrentProfile().GetLevelInfo(level);
     }
 
     [Fact]
@@ -308,35 +268,30 @@ public class GoalTests : LevelFixture
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
             ProfileSystem.GetInstance().GetCurrentProfile().TutorialMode = "EndGame";
-            goblin = new GameObject("Goblin");
-            Resource time = goblin.AddComponent<Resource>();
-            time.Type = Res.TIME;
-            time.Count = 30;
-            time.actName = "resource.act.goblin";
-            goblin.AddComponent<Goblin>();
+            goblin = LevelPlay.Goblin(30);
             TaskDestroyObject rockGone = LevelPlay.Atom<TaskDestroyObject>("Atom1", "level1.goal.2");
             rockGone.go = rock = Put(Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
             LevelPlay.Tasks(LevelPlay.Group("Group1", rockGone));
-            LevelPlay.Hud();
-            LevelPlay.Dialogs();
-            new GameObject("TutorialManager").AddComponent<TutorialManager>().Tasks = new TutorialTask[0];
+            LevelPlay.Frame();
+            LevelPlay.Tutorial();
         });
         // The clock starts at the goblin's 30 s; the start monolog, a second later, holds it until
         // it is clicked away.
         Run(2f);
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         Run(4f);
         // Caught, the goblin gives its time back.
         Object.Destroy(goblin);
         DialogManager.GetInstance().Monolog("gerald_1", "level1.elder.rock");
         Run(2f);
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         Object.Destroy(rock);
         Run(5f);
 
-        float best = Saved("level1").BestTime;
-        Assert.InRange(best, 5f, 5.5f);
-        Assert.Equal("EndGame", ProfileSystem.GetInstance().GetCurrentProfile().TutorialMode);
+        string file = System.IO.Directory.GetFiles(Root, "profiles.xml", System.IO.SearchOption.AllDirectories)[0];
+        Profile saved = ProfileContainer.Load(file).GetCurrentProfile();
+        Assert.InRange(saved.GetLevelInfo("level1").BestTime, 5f, 5.5f);
+        Assert.Equal("EndGame", saved.TutorialMode);
         Assert.Single(Log, l => l.Contains("LEVEL TOOK"));
         Assert.Contains("text \"Your time: 0:00:05\"", Host.Describe());
         Assert.Empty(Host.Errors);

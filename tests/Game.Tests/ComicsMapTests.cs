@@ -1,0 +1,150 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+/// <summary>The comics between chapters and the world map.</summary>
+public class ComicsMapTests : GameTest
+{
+    /// <summary>The first scene's services and the managers, with a player who has finished the
+    /// first level in 100 s.</summary>
+    private static void Services()
+    {
+        Scenes.Camera();
+        Scenes.Services();
+        Managers.Init();
+        ProfileSystem.GetInstance().AddProfile("Ann");
+        ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level1", 100f, ActionMenu.RegDisabledTutorial.None);
+    }
+
+    /// <summary>A map marker as the map scene holds it: a hoverable sprite with its hint.</summary>
+    private static GameObject Marker(string name, float x)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = new Vector3(x, 0, 0);
+        tk2dSprite s = go.AddComponent<tk2dSprite>();
+        s.collection = ((GameObject)Resources.Load("UI/Briefing/BriefingCollection")).GetComponent<tk2dSpriteCollectionData>();
+        s.spriteId = 0;
+        go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+        go.AddComponent<BaseBehaviour>();
+        go.AddComponent<MapMarker>().SceneName = name;
+        go.AddComponent<MarkerHint>();
+        go.AddComponent<ResourceHint>();
+        return go;
+    }
+
+    private static string HintOver(GameObject marker)
+    {
+        Host.MoveMouse((Vector2)Camera.main.WorldToScreenPoint(marker.transform.position));
+        Flush();
+        Run(0.7f);
+        string shown = Host.Describe();
+        Host.MoveMouse(Vector2.zero);
+        Flush();
+        Run(0.3f);
+        return shown;
+    }
+
+    [Fact]
+    public void TheMapOpensAsThePlayerGetsOnTitlesMarkersByTheirPlaceAndOpensWhole()
+    {
+        GameObject[] markers = null;
+        Host.AddScene("MainMap", () =>
+        {
+            Services();
+            markers = new[] { Marker("Marker1", -300), Marker("Marker2", -150), Marker("Marker3", 0), Marker("Marker26", 150) };
+            new GameObject("MapManager").AddComponent<MapManager>();
+        });
+        Host.LoadScene("MainMap");
+        Host.Step();
+        Assert.Equal(new[] { true, true, false, false }, markers.Select(m => m.active));
+        string first = HintOver(markers[0]);
+        Assert.Contains("description: text \"Level 1 \"", first);
+        Assert.Contains("Line1: text \"0:01:40\"", first);
+        Assert.Contains("sprite gold_medal", first);
+
+        MapManager.GetInstance().OpenEntireMap();
+        Host.Step();
+        Assert.All(markers, m => Assert.True(m.active));
+        // Marker26 leads to level37, but its title is that of its place on the map.
+        Assert.Equal("level37", ConfigManager.GetLevelInfo(markers[3].GetComponent<MapMarker>()).Name);
+        Assert.Contains("description: text \"Level 26 \"", HintOver(markers[3]));
+        Assert.Empty(Host.Errors);
+    }
+
+    /// <summary>A comics scene: the page with its text, and the skip button.</summary>
+    private static ComicsManager Comics(int number, int pages, bool authors)
+    {
+        Services();
+        GameObject go = new GameObject("ComicsManager");
+        go.active = false;
+        ComicsManager comics = go.AddComponent<ComicsManager>();
+        comics.ComicsNumber = number;
+        comics.ComicsPages = pages;
+        comics.ShowAuthors = authors;
+        comics.NextSceneName = "MainMap";
+        GameObject page = new GameObject("page");
+        page.transform.parent = go.transform;
+        tk2dSprite sprite = page.AddComponent<tk2dSprite>();
+        sprite.collection = ((GameObject)Resources.Load("UI/Comics/ComicsCollection")).GetComponent<tk2dSpriteCollectionData>();
+        GameObject text = new GameObject("text");
+        text.transform.parent = page.transform;
+        text.transform.position = new Vector3(-500, -330, -1);
+        text.AddComponent<tk2dTextMesh>();
+        GameObject skip = Scenes.Button(go, "ButtonSkip", "main.menu.buttons.skip", "Skip", -4);
+        skip.transform.position = new Vector3(500, -360, -2);
+        go.active = true;
+        return comics;
+    }
+
+    private static string Page()
+    {
+        GameObject page = GameObject.Find("ComicsManager/page");
+        return page.GetComponent<tk2dSprite>().spriteName + ": " + page.transform.Find("text").GetComponent<tk2dTextMesh>().text;
+    }
+
+    [Fact]
+    public void ComicsPagesTurnWithTheirTextsThenThePlayerGoesOnHavingWatchedThem()
+    {
+        Host.AddScene("Comics1", () => Comics(2, 4, false));
+        Host.AddScene("MainMap", () => Scenes.Camera());
+        Host.LoadScene("Comics1");
+        Host.Step();
+        string[] pages = new string[4];
+        for (int i = 0; i < 4; i++)
+        {
+            pages[i] = Page();
+            Run(3.1f);
+        }
+        Assert.Equal(new[]
+        {
+            "2_1: The roads are open again, and travellers return.",
+            "2_2: But bandits have heard of the village's new wealth.",
+            "2_3: The village needs knights as much as workers now.",
+            "2_4: The work goes on."
+        }, pages);
+        Assert.True(ProfileSystem.GetInstance().GetCurrentProfile().IsComicsWatched);
+        Run(5f);
+        Assert.Equal("MainMap", Application.loadedLevelName);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SkippingEndsTheComicsAtOnceAndTheLastComicsRollsTheCreditsFirst()
+    {
+        Host.AddScene("Comics4", () => Comics(4, 3, true));
+        Host.AddScene("MainMap", () => Scenes.Camera());
+        Host.LoadScene("Comics4");
+        Run(1f);
+        Assert.StartsWith("4_1: ", Page());
+        Assert.False(ProfileSystem.GetInstance().GetCurrentProfile().IsComicsWatched);
+
+        Assert.True(Host.Click("ButtonSkip"));
+        Run(0.5f);
+        Assert.True(ProfileSystem.GetInstance().GetCurrentProfile().IsComicsWatched);
+        Assert.True(Logged("= Show Authors ="));
+        Assert.Equal("Comics4", Application.loadedLevelName);
+        Run(2f);
+        Assert.Equal("MainMap", Application.loadedLevelName);
+    }
+}
