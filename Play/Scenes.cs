@@ -9,6 +9,11 @@ public static class Scenes
     {
         Host.AddScene("Logo", BuildLogo);
         Host.AddScene("MainScreen", BuildMainScreen);
+        Host.AddScene("MainMap", BuildMainMap);
+        Host.AddScene("Comics1", () => Comics(1, 4, false));
+        Host.AddScene("Comics2", () => Comics(2, 4, false));
+        Host.AddScene("Comics3", () => Comics(3, 4, false));
+        Host.AddScene("Comics4", () => Comics(4, 3, true));
     }
 
     public static GameObject Camera()
@@ -84,5 +89,62 @@ public static class Scenes
         tk2d.targetObject = target;
         tk2d.messageName = message;
         return button;
+    }
+
+    /// <summary>The world map: a marker for each entry of ConfigManager's marker table, and the
+    /// map's manager.</summary>
+    public static void BuildMainMap()
+    {
+        Camera();
+        new GameObject("MusicTheme").AddComponent<MusicTheme>().theme = "ThemeMap";
+        int i = 0;
+        foreach (string name in ConfigManager.Markers.Keys)
+        {
+            Marker(name, -600 + i % 11 * 120, 300 - i / 11 * 120);
+            i++;
+        }
+        new GameObject("MapManager").AddComponent<MapManager>();
+    }
+
+    /// <summary>A map marker: a hoverable sprite with its hint, naming its scene.</summary>
+    public static GameObject Marker(string name, float x, float y)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = new Vector3(x, y, 0);
+        tk2dSprite s = go.AddComponent<tk2dSprite>();
+        s.collection = ((GameObject)Resources.Load("UI/Briefing/BriefingCollection")).GetComponent<tk2dSpriteCollectionData>();
+        s.spriteId = 0;
+        go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+        go.AddComponent<BaseBehaviour>();
+        go.AddComponent<MapMarker>().SceneName = name;
+        go.AddComponent<MarkerHint>();
+        go.AddComponent<ResourceHint>();
+        return go;
+    }
+
+    /// <summary>A comics scene: the page with its text and the skip button; then the map.</summary>
+    public static ComicsManager Comics(int number, int pages, bool authors)
+    {
+        Camera();
+        new GameObject("MusicTheme").AddComponent<MusicTheme>().theme = "ThemeComics";
+        GameObject go = new GameObject("ComicsManager");
+        go.active = false;
+        ComicsManager comics = go.AddComponent<ComicsManager>();
+        comics.ComicsNumber = number;
+        comics.ComicsPages = pages;
+        comics.ShowAuthors = authors;
+        comics.NextSceneName = "MainMap";
+        GameObject page = new GameObject("page");
+        page.transform.parent = go.transform;
+        tk2dSprite sprite = page.AddComponent<tk2dSprite>();
+        sprite.collection = ((GameObject)Resources.Load("UI/Comics/ComicsCollection")).GetComponent<tk2dSpriteCollectionData>();
+        GameObject text = new GameObject("text");
+        text.transform.parent = page.transform;
+        text.transform.position = new Vector3(-500, -330, -1);
+        text.AddComponent<tk2dTextMesh>();
+        GameObject skip = Button(go, "ButtonSkip", "main.menu.buttons.skip", "Skip", -4);
+        skip.transform.position = new Vector3(500, -360, -2);
+        go.active = true;
+        return comics;
     }
 }

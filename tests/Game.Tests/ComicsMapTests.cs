@@ -10,27 +10,10 @@ public class ComicsMapTests : GameTest
     /// first level in 100 s.</summary>
     private static void Services()
     {
-        Scenes.Camera();
         Scenes.Services();
         Managers.Init();
         ProfileSystem.GetInstance().AddProfile("Ann");
         ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level1", 100f, ActionMenu.RegDisabledTutorial.None);
-    }
-
-    /// <summary>A map marker as the map scene holds it: a hoverable sprite with its hint.</summary>
-    private static GameObject Marker(string name, float x)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.position = new Vector3(x, 0, 0);
-        tk2dSprite s = go.AddComponent<tk2dSprite>();
-        s.collection = ((GameObject)Resources.Load("UI/Briefing/BriefingCollection")).GetComponent<tk2dSpriteCollectionData>();
-        s.spriteId = 0;
-        go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
-        go.AddComponent<BaseBehaviour>();
-        go.AddComponent<MapMarker>().SceneName = name;
-        go.AddComponent<MarkerHint>();
-        go.AddComponent<ResourceHint>();
-        return go;
     }
 
     private static string HintOver(GameObject marker)
@@ -52,7 +35,8 @@ public class ComicsMapTests : GameTest
         Host.AddScene("MainMap", () =>
         {
             Services();
-            markers = new[] { Marker("Marker1", -300), Marker("Marker2", -150), Marker("Marker3", 0), Marker("Marker26", 150) };
+            Scenes.Camera();
+            markers = new[] { Scenes.Marker("Marker1", -300, 0), Scenes.Marker("Marker2", -150, 0), Scenes.Marker("Marker3", 0, 0), Scenes.Marker("Marker26", 150, 0) };
             new GameObject("MapManager").AddComponent<MapManager>();
         });
         Host.LoadScene("MainMap");
@@ -72,31 +56,6 @@ public class ComicsMapTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    /// <summary>A comics scene: the page with its text, and the skip button.</summary>
-    private static ComicsManager Comics(int number, int pages, bool authors)
-    {
-        Services();
-        GameObject go = new GameObject("ComicsManager");
-        go.active = false;
-        ComicsManager comics = go.AddComponent<ComicsManager>();
-        comics.ComicsNumber = number;
-        comics.ComicsPages = pages;
-        comics.ShowAuthors = authors;
-        comics.NextSceneName = "MainMap";
-        GameObject page = new GameObject("page");
-        page.transform.parent = go.transform;
-        tk2dSprite sprite = page.AddComponent<tk2dSprite>();
-        sprite.collection = ((GameObject)Resources.Load("UI/Comics/ComicsCollection")).GetComponent<tk2dSpriteCollectionData>();
-        GameObject text = new GameObject("text");
-        text.transform.parent = page.transform;
-        text.transform.position = new Vector3(-500, -330, -1);
-        text.AddComponent<tk2dTextMesh>();
-        GameObject skip = Scenes.Button(go, "ButtonSkip", "main.menu.buttons.skip", "Skip", -4);
-        skip.transform.position = new Vector3(500, -360, -2);
-        go.active = true;
-        return comics;
-    }
-
     private static string Page()
     {
         GameObject page = GameObject.Find("ComicsManager/page");
@@ -106,7 +65,7 @@ public class ComicsMapTests : GameTest
     [Fact]
     public void ComicsPagesTurnWithTheirTextsThenThePlayerGoesOnHavingWatchedThem()
     {
-        Host.AddScene("Comics1", () => Comics(2, 4, false));
+        Host.AddScene("Comics1", () => { Services(); Scenes.Comics(2, 4, false); });
         Host.AddScene("MainMap", () => Scenes.Camera());
         Host.LoadScene("Comics1");
         Host.Step();
@@ -132,7 +91,7 @@ public class ComicsMapTests : GameTest
     [Fact]
     public void SkippingEndsTheComicsAtOnceAndTheLastComicsRollsTheCreditsFirst()
     {
-        Host.AddScene("Comics4", () => Comics(4, 3, true));
+        Host.AddScene("Comics4", () => { Services(); Scenes.Comics(4, 3, true); });
         Host.AddScene("MainMap", () => Scenes.Camera());
         Host.LoadScene("Comics4");
         Run(1f);

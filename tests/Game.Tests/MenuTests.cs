@@ -96,8 +96,6 @@ public class MenuTests : MenuTest
 
         SaveProfiles("name=\"Ann\" current=\"true\"");
         Restart();
-        AddScene("Comics1");
-        AddScene("MainMap");
         Assert.Contains("text \"Welcome, Ann\"", Shown);
         Assert.Contains("text \"Change player\"", Shown);
         Press("ButtonPlay");
@@ -180,7 +178,6 @@ public class MenuTests : MenuTest
     {
         SaveProfiles("name=\"Ann\" current=\"true\"");
         BootToMenu();
-        AddScene("Next");
         Host.Type("easygam");
         Key(KeyCode.F12);
         Assert.Equal(1f, Time.timeScale);
@@ -194,7 +191,7 @@ public class MenuTests : MenuTest
         Key(KeyCode.F12);
         Assert.Equal(1f, Time.timeScale);
         Key(KeyCode.N);
-        Assert.Equal("Next", Application.loadedLevelName);
+        Assert.Equal("MainMap", Application.loadedLevelName);
         Key(KeyCode.M);
         Assert.Equal("MainScreen", Application.loadedLevelName);
         NoErrors();
@@ -220,7 +217,6 @@ public class MenuTests : MenuTest
     {
         SaveProfiles("name=\"Ann\" current=\"true\"");
         BootToMenu();
-        AddScene("MainMap");
         int starts = 0;
         Host.AddScene("level1", () =>
         {
@@ -279,9 +275,8 @@ public class MenuTests : MenuTest
     public void ButtonsShowTheirKeysTextInTheMenuFontAndASceneButtonLoadsItsScene()
     {
         BootToMenu();
-        AddScene("MainMap");
         SceneLoadButton map = null;
-        Host.AddScene("Comics1", () =>
+        Host.AddScene("Extras", () =>
         {
             Scenes.Camera();
             GameObject button = new GameObject("MapButton");
@@ -295,7 +290,7 @@ public class MenuTests : MenuTest
             text.transform.parent = button.transform;
             text.AddComponent<tk2dTextMesh>();
         });
-        Preloader.GetInstance().LoadLevel("Comics1");
+        Preloader.GetInstance().LoadLevel("Extras");
         Run(6.5f);
         Assert.Contains("MapButton\n  text: text \"Map\"", Shown);
         Assert.NotNull(Init.GetPrefabButtonTextMesh().font);
@@ -304,7 +299,7 @@ public class MenuTests : MenuTest
 
         Press("MapButton");
         Run(6.5f);
-        Assert.Equal("Comics1", Application.loadedLevelName);
+        Assert.Equal("Extras", Application.loadedLevelName);
         map.SceneName = "MainMap";
         Press("MapButton");
         Run(6.5f);
