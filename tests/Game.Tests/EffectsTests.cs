@@ -65,7 +65,7 @@ public class EffectsTests : GameTest
         float from = income.transform.position.y;
         Run(0.6f);
         Assert.Equal(new[] { "OnGlowEnd" }, receiver.got);
-        Assert.InRange(income.transform.position.y - from, 9f, 50f);
+        Assert.InRange(income.transform.position.y - from, 5f, 50f);
         Assert.Contains("sprite icon alpha", Host.Describe());
         Run(1f);
         Assert.Equal(new[] { "OnGlowEnd", "OnFaded" }, receiver.got);

@@ -41,6 +41,8 @@ public abstract class GameTest : IDisposable
     {
         ResetStatics();
         Host.Reset();
+        // The same draws in every run, so what depends on chance is repeatable.
+        UnityEngine.Random.seed = 1;
         Host.Log = (kind, text) => Log.Add(kind + text);
         Host.DataPath = Path.Combine(Root, "Data");
         // Created, since the application-data folder is taken as missing (an empty path) otherwise.
