@@ -18,7 +18,8 @@ public class Goal_ReturnUnit : GoalComposite {
 
 	/// <summary>
 	/// At the main building the unit first unloads what it carries, so the store is full before
-	/// the building sends the next units out.
+	/// the building sends the next units out; a worker is inside by then (hidden, nothing left to
+	/// do), so the building can send it out again at once.
 	/// </summary>
 	public override void Activate () {
 		Status = GoalStatus.active;
@@ -26,6 +27,10 @@ public class Goal_ReturnUnit : GoalComposite {
 			_barrack.GetComponent<Barrack>().ReturnUnit(Bot);
 		} else {
 			Bot.UnloadResources();
+			if (!Bot.IsQuestPerson) {
+				Bot.RemoveAllSubGoals();
+				Owner.SetActiveRecursively(false);
+			}
 			MainBuilding.GetInstance().ReturnUnit(Bot);
 		}
 	}

@@ -30,7 +30,6 @@ public class Managers : MonoBehaviour
         }
         var managers = (GameObject) Instantiate(Resources.Load(ManagersPrefab), Vector3.zero, Quaternion.identity);
         DontDestroyOnLoad(managers);
-        _instance = managers.GetComponent<Managers>();
         Logger.Log("== Managers Created ==");
     }
 

@@ -6,15 +6,11 @@ public class Perlin
 {
     private readonly int[] _perm = new int[512];
 
-    public Perlin() : this(0)
-    {
-    }
-
-    public Perlin(int seed)
+    public Perlin()
     {
         int[] p = new int[256];
         for (int i = 0; i < 256; i++) p[i] = i;
-        Random rnd = new Random(seed);
+        Random rnd = new Random(0);
         for (int i = 255; i > 0; i--)
         {
             int j = rnd.Next(i + 1);

@@ -2,7 +2,6 @@
 // audio, animation, particles and GUI elements keep state only (what is shown or playing, for how
 // long); nothing is drawn or heard.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,13 +17,9 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
+    public enum TextureFormat { RGBA32 = 4, DXT1 = 10 }
 
     /// <summary>An image: its size, and the pixels only where a script set them. Loaded images are
     /// placeholders with a name; their size is read from the PNG header when there is one.</summary>
@@ -34,7 +29,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         public void SetPixel(int x, int y, Color c) { _pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { Color c; return _pixels.TryGetValue(y * width + x, out c) ? c : Color.clear; }
         public void Apply() { }
         /// <summary>The file the image came from, if any.</summary>
         public string source { get; internal set; }
@@ -64,7 +58,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
         public void SetColor(string property, Color c) { color = c; }
-        public Color GetColor(string property) { return color; }
         internal override Object CloneShallow() { return new Material(this) { name = name }; }
     }
 
@@ -85,7 +78,6 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
-        public static ScriptableObject CreateInstance(Type t) { return (ScriptableObject)Activator.CreateInstance(t, true); }
     }
 
     public class Mesh : Object
@@ -108,15 +100,12 @@ namespace UnityEngine
         }
 
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component
     {
         private Mesh _mesh;
         public Mesh mesh { get { return _mesh ?? (_mesh = new Mesh()); } set { _mesh = value; } }
-        public Mesh sharedMesh { get { return mesh; } set { _mesh = value; } }
     }
 
     public class Renderer : Component
@@ -124,9 +113,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         private Material _material;
         public Material material { get { return _material ?? (_material = new Material((Shader)null)); } set { _material = value; } }
-        public Material sharedMaterial { get { return material; } set { _material = value; } }
-        public Material[] materials { get { return new[] { material }; } set { _material = value.Length > 0 ? value[0] : null; } }
-        public bool isVisible { get { return enabled && gameObject.activeSelf; } }
 
         /// <summary>The world box of the object's mesh (a point at its position without one).</summary>
         public Bounds bounds
@@ -148,7 +134,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -173,22 +158,14 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     /// <summary>A camera looking down +z (rotated with its transform); orthographic or perspective.</summary>
     public class Camera : Behaviour
     {
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public float pixelWidth { get { return Screen.width; } }
-        public float pixelHeight { get { return Screen.height; } }
         public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
@@ -203,7 +180,6 @@ namespace UnityEngine
 
         public static Camera mainCamera { get { return main; } }
 
-        public float GetScreenWidth() { return Screen.width; }
         public float GetScreenHeight() { return Screen.height; }
 
         public Ray ScreenPointToRay(Vector3 p)
@@ -235,8 +211,6 @@ namespace UnityEngine
             float z = local.z == 0 ? 1e-6f : local.z;
             return new Vector3((local.x / (z * t * aspect) + 1f) / 2f * Screen.width, (local.y / (z * t) + 1f) / 2f * Screen.height, local.z);
         }
-
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
     }
 
     /// <summary>A sound: its name and length. Loaded clips are placeholders; a WAV header gives the length.</summary>
@@ -265,27 +239,16 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float pitch { get; set; } = 1f;
         private float _playingUntil = -1f;
 
         public bool isPlaying { get { return clip != null && (loop ? _playingUntil >= 0 : Time.time < _playingUntil); } }
         public void Play() { _playingUntil = clip == null ? -1f : Time.time + clip.length; }
         public void Stop() { _playingUntil = -1f; }
-        public void Pause() { _playingUntil = -1f; }
-        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Debug.Log("Sound " + c.name); }
+        public void PlayOneShot(AudioClip c) { if (c != null) Debug.Log("Sound " + c.name); }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
-
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimationPlayMode { Stop = 0, Queue = 1, Mix = 2 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+    public enum AnimationPlayMode { Mix = 2 }
 
     public class AnimationClip : Object
     {
@@ -303,29 +266,26 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationState
+    internal class AnimationState
     {
         public string name { get; internal set; }
         public AnimationClip clip { get; internal set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
     }
 
     /// <summary>Named clips with lengths; Play starts one, time runs it on, a clip that does not
     /// loop stops at its end.</summary>
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         private readonly List<AnimationState> _states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
-        public AnimationState this[string name] { get { return _states.FirstOrDefault(s => s.name == name); } }
+        internal AnimationState this[string name] { get { return _states.FirstOrDefault(s => s.name == name); } }
 
         public void AddClip(AnimationClip c, string name)
         {
@@ -335,11 +295,8 @@ namespace UnityEngine
         }
 
         public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
-        public int GetClipCount() { return _states.Count; }
 
         public bool Play() { return clip != null && Play(this[clip.name] != null ? clip.name : _states[0].name); }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string name, PlayMode mode) { return Play(name); }
         public bool Play(string name, AnimationPlayMode mode) { return Play(name); }
 
         public bool Play(string name)
@@ -353,9 +310,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string name) { Play(name); }
-        public void CrossFade(string name, float fadeLength) { Play(name); }
-
         private float _startedAt;
 
         private void Advance()
@@ -363,9 +317,9 @@ namespace UnityEngine
             foreach (AnimationState s in _states)
             {
                 if (!s.enabled) continue;
-                s.time = (Time.time - _startedAt) * s.speed;
+                s.time = Time.time - _startedAt;
                 WrapMode w = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-                if (s.time >= s.length && w != WrapMode.Loop && w != WrapMode.PingPong && w != WrapMode.ClampForever)
+                if (s.time >= s.length && w != WrapMode.Loop)
                     s.enabled = false;
             }
         }
@@ -385,17 +339,11 @@ namespace UnityEngine
 
         public bool isPlaying { get { Advance(); return _states.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { Advance(); AnimationState s = this[name]; return s != null && s.enabled; }
-        public void Stop() { foreach (AnimationState s in _states) s.enabled = false; }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
-        public void Sample() { }
-
-        public IEnumerator GetEnumerator() { return _states.GetEnumerator(); }
     }
 
     public struct Particle
     {
         public Vector3 position;
-        public Vector3 velocity;
         public float energy;
         public float size;
         public Color color;
@@ -407,21 +355,15 @@ namespace UnityEngine
         private Particle[] _particles = new Particle[0];
         public Particle[] particles { get { return (Particle[])_particles.Clone(); } set { _particles = value ?? new Particle[0]; particleCount = _particles.Length; } }
         public bool emit { get; set; } = true;
-        public bool enabled { get; set; } = true;
-        public float minEmission { get; set; }
         public float maxEmission { get; set; }
-        public float minEnergy { get; set; }
-        public float maxEnergy { get; set; }
         public int particleCount { get; private set; }
-        public void Emit() { Emit(1); }
         public void Emit(int count) { Array.Resize(ref _particles, _particles.Length + count); particleCount = _particles.Length; }
-        public void ClearParticles() { _particles = new Particle[0]; particleCount = 0; }
         public void Simulate(float deltaTime) { if (emit) particleCount += Math.Max(1, (int)(maxEmission * deltaTime)); }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperRight = 2 }
+    public enum TextAlignment { Left, Right = 2 }
+    public enum FontStyle { Bold = 1 }
 
     public class GUIElement : Behaviour
     {
@@ -433,7 +375,6 @@ namespace UnityEngine
     {
         public string text { get; set; } = "";
         public Font font { get; set; }
-        public Material material { get; set; } = new Material((Shader)null);
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
         public Vector2 pixelOffset { get; set; }
@@ -456,36 +397,25 @@ namespace UnityEngine
     {
         public Texture texture { get; set; }
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-        public Rect pixelInset { get; set; }
     }
 
     /// <summary>A download; here only file:// addresses, read at once.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         public string url { get; private set; }
         public byte[] bytes { get; private set; }
-        public string error { get; private set; }
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 
         public WWW(string url)
         {
             this.url = url;
             try
             {
-                if (!url.StartsWith("file://")) throw new IOException("only file:// addresses are served");
-                bytes = File.ReadAllBytes(url.Substring("file://".Length));
+                if (url.StartsWith("file://")) bytes = File.ReadAllBytes(url.Substring("file://".Length));
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
+                // A file that cannot be read, as a failed download, leaves no bytes.
             }
-        }
-
-        public Texture2D texture
-        {
-            get { Texture2D t = new Texture2D(0, 0); LoadImageIntoTexture(t); return t; }
         }
 
         public void LoadImageIntoTexture(Texture2D tex)
@@ -495,7 +425,5 @@ namespace UnityEngine
             tex.name = Path.GetFileNameWithoutExtension(url);
             tex.ReadSize(bytes);
         }
-
-        public void Dispose() { }
     }
 }

@@ -9,47 +9,35 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float unscaledDelta = 1f / 30f;
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, AltGr = 313,
-        Mouse0 = 323, Mouse1, Mouse2
+        F12 = 293, RightAlt = 307, LeftAlt, AltGr = 313
     }
 
     public static class Input
     {
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly bool[] mouseDown = new bool[8];
         internal static readonly bool[] mouseUp = new bool[8];
-        internal static readonly bool[] mouseHeld = new bool[8];
 
         public static Vector3 mousePosition { get; internal set; }
         public static string inputString { get; internal set; } = "";
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool anyKeyDown { get { return down.Count > 0 || mouseDown.Any(b => b); } }
-        public static bool anyKey { get { return held.Count > 0 || mouseHeld.Any(b => b); } }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
-        public static bool GetMouseButton(int button) { return mouseHeld[button]; }
-        public static float GetAxis(string name) { return 0f; }
     }
 
     public struct Resolution
@@ -65,7 +53,6 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1280;
         public static int height { get; internal set; } = 800;
         public static bool fullScreen { get; set; }
-        public static bool showCursor { get; set; } = true;
         internal static Resolution[] modes = new Resolution[0];
         /// <summary>The monitor's modes, smallest first.</summary>
         public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
@@ -78,22 +65,17 @@ namespace UnityEngine
             fullScreen = full;
             Debug.Log("Screen set to " + w + "x" + h + (full ? " full screen" : " windowed"));
         }
-
-        public static void SetResolution(int w, int h, bool full, int refreshRate) { SetResolution(w, h, full); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
+    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7 }
 
     public static class Application
     {
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.WindowsPlayer;
         public static string dataPath { get; internal set; } = "";
         public static bool runInBackground { get; set; }
-        public static bool isLoadingLevel { get { return false; } }
         public static int loadedLevel { get { return Runtime.loadedLevel; } }
         public static string loadedLevelName { get { return Runtime.loadedLevelName; } }
-        public static int levelCount { get { return Runtime.Scenes.Count; } }
-        public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
         internal static bool quitRequested;
 
         public static void Quit()
@@ -129,7 +111,6 @@ namespace UnityEngine
         /// <summary>Where log lines go; the host may redirect them.</summary>
         internal static Action<string, string> sink = (kind, text) => Console.Error.WriteLine(kind + text);
         internal static readonly List<string> errors = new List<string>();
-        public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { sink("", message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { sink("Warning: ", message == null ? "Null" : message.ToString()); }
@@ -146,37 +127,30 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
     }
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
-
         /// <summary>The nearest enabled collider of an active object along the ray.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance)
+        public static bool Raycast(Ray ray, out RaycastHit hit)
         {
             hit = new RaycastHit();
             bool found = false;
             foreach (Collider c in Runtime.AllLiveObjects(typeof(Collider), false).Cast<Collider>())
             {
                 float d;
-                if (!c.enabled || !c.bounds.IntersectRay(ray, out d) || d > distance) continue;
+                if (!c.enabled || !c.bounds.IntersectRay(ray, out d)) continue;
                 if (found && d >= hit.distance) continue;
                 hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
                 found = true;
             }
             return found;
         }
-
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Raycast(ray, out hit, distance); }
     }
 
     public static class Resources
@@ -196,16 +170,6 @@ namespace UnityEngine
             Cache[path] = found;
             return found;
         }
-
-        public static Object Load(string path, Type type)
-        {
-            Object o = Load(path);
-            return o != null && type.IsInstanceOfType(o) ? o : null;
-        }
-
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
-        public static void UnloadUnusedAssets() { }
 
         internal static void ClearCache() { Cache.Clear(); }
 
@@ -238,8 +202,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 }

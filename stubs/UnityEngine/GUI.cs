@@ -4,35 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class GUIStyleState
-    {
-        public Color textColor = Color.white;
-        public Texture2D background;
-    }
-
     public class GUIStyle
     {
         public int fontSize;
-        public Font font;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
-        public bool wordWrap;
-        public GUIStyleState normal = new GUIStyleState();
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            fontSize = other.fontSize; font = other.font; fontStyle = other.fontStyle;
-            alignment = other.alignment; wordWrap = other.wordWrap; normal = other.normal;
-        }
     }
 
     public class GUISkin : Object
     {
-        public Font font;
-        public GUIStyle label = new GUIStyle();
-        public GUIStyle button = new GUIStyle();
         public GUIStyle textField = new GUIStyle();
-        public GUIStyle box = new GUIStyle();
     }
 
     public static class GUI
@@ -45,9 +24,6 @@ namespace UnityEngine
         internal static readonly List<string> drawn = new List<string>();
 
         public static GUISkin skin { get; set; } = new GUISkin();
-        public static Color color { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
 
         internal static void BeginFrame(Vector2? clickAt, string text)
         {
@@ -58,7 +34,6 @@ namespace UnityEngine
 
         public static void SetNextControlName(string name) { _nextName = name; }
         public static void FocusControl(string name) { _focused = name; }
-        public static string GetNameOfFocusedControl() { return _focused ?? ""; }
 
         private static string TakeName()
         {
@@ -74,17 +49,13 @@ namespace UnityEngine
             return true;
         }
 
-        public static string TextField(Rect position, string text) { return TextField(position, text, -1, skin.textField); }
-        public static string TextField(Rect position, string text, int maxLength) { return TextField(position, text, maxLength, skin.textField); }
-        public static string TextField(Rect position, string text, GUIStyle style) { return TextField(position, text, -1, style); }
-
         /// <summary>When focused, takes the frame's typed characters (backspace removes one).</summary>
         public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
         {
             string name = TakeName() ?? "#textfield" + drawn.Count;
             if (Clicked(position)) _focused = name;
             text = text ?? "";
-            if (_focused == name && enabled)
+            if (_focused == name)
             {
                 foreach (char c in typed)
                 {
@@ -96,10 +67,8 @@ namespace UnityEngine
             return text;
         }
 
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return SelectionGrid(position, selected, texts, xCount, skin.button); }
-
         /// <summary>Cells laid out xCount to a row; a click on one selects it.</summary>
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style)
+        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
         {
             TakeName();
             int rows = (texts.Length + xCount - 1) / System.Math.Max(1, xCount);
@@ -107,24 +76,11 @@ namespace UnityEngine
             for (int i = 0; i < texts.Length; i++)
             {
                 Rect cell = new Rect(position.x + (i % xCount) * w, position.y + (i / xCount) * h, w, h);
-                if (enabled && Clicked(cell)) selected = i;
+                if (Clicked(cell)) selected = i;
             }
             for (int i = 0; i < texts.Length; i++)
                 drawn.Add("SelectionGrid cell " + i + (i == selected ? " [selected]" : "") + ": " + texts[i].Replace("\n", " "));
             return selected;
         }
-
-        public static void Label(Rect position, string text) { TakeName(); drawn.Add("Label \"" + text + "\" at " + position); }
-        public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
-
-        public static bool Button(Rect position, string text)
-        {
-            TakeName();
-            drawn.Add("Button \"" + text + "\" at " + position);
-            return enabled && Clicked(position);
-        }
-
-        public static void Box(Rect position, string text) { TakeName(); drawn.Add("Box \"" + text + "\" at " + position); }
-        public static void DrawTexture(Rect position, Texture image) { drawn.Add("Texture " + (image == null ? "" : image.name) + " at " + position); }
     }
 }

@@ -28,14 +28,11 @@ namespace UnityEngine.Hosting
 
         public static bool QuitRequested { get { return Application.quitRequested; } }
         public static IList<string> Errors { get { return Debug.errors; } }
-        /// <summary>What the GUI drew in the last frame.</summary>
-        public static IList<string> GuiControls { get { return GUI.drawn; } }
 
         /// <summary>Receives every log line (kind is "", "Warning: " or "Error: ").</summary>
         public static Action<string, string> Log { set { Debug.sink = value; } }
 
         public static RuntimePlatform Platform { set { Application.platform = value; } }
-        public static int AsyncLoadFrames { set { Runtime.AsyncLoadFrames = value; } }
 
         /// <summary>Where Application.dataPath points; created if missing.</summary>
         public static string DataPath
@@ -51,8 +48,6 @@ namespace UnityEngine.Hosting
             Resources.ClearCache();
             Inputs.Clear();
             ClearInput();
-            Input.held.Clear();
-            Array.Clear(Input.mouseHeld, 0, Input.mouseHeld.Length);
             _hover = _pressed = null;
             Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0;
             Time.frameCount = 0;
@@ -163,8 +158,8 @@ namespace UnityEngine.Hosting
 
         private static void PressKey(KeyCode key, string text)
         {
-            Inputs.Enqueue(() => { Input.down.Add(key); Input.held.Add(key); Input.inputString = text; });
-            Inputs.Enqueue(() => { Input.up.Add(key); Input.held.Remove(key); });
+            Inputs.Enqueue(() => { Input.down.Add(key); Input.inputString = text; });
+            Inputs.Enqueue(() => Input.up.Add(key));
         }
 
         /// <summary>Types text, one character per key press ('\n' is Return, '\b' Backspace).</summary>
@@ -189,29 +184,22 @@ namespace UnityEngine.Hosting
         /// <summary>The left button goes down at a screen point (pixels, y up) and comes up a frame later.</summary>
         public static void ClickAt(Vector2 screenPoint)
         {
-            Inputs.Enqueue(() => { Input.mousePosition = screenPoint; Input.mouseDown[0] = Input.mouseHeld[0] = true; });
-            Inputs.Enqueue(() => { Input.mouseUp[0] = true; Input.mouseHeld[0] = false; });
+            Inputs.Enqueue(() => { Input.mousePosition = screenPoint; Input.mouseDown[0] = true; });
+            Inputs.Enqueue(() => Input.mouseUp[0] = true);
         }
 
         /// <summary>A click in GUI space (pixels from the top left), as the immediate GUI measures.</summary>
         public static void ClickGui(Vector2 guiPoint) { ClickAt(new Vector2(guiPoint.x, Screen.height - guiPoint.y)); }
 
-        /// <summary>The screen point over the centre of an active object's collider, or null.</summary>
-        public static Vector2? ScreenPointOf(string objectName)
+        /// <summary>Clicks over the centre of a named active object's collider; false when it or the
+        /// main camera is missing.</summary>
+        public static bool Click(string objectName)
         {
             GameObject go = GameObject.Find(objectName);
             Camera cam = Camera.main;
-            if (go == null || cam == null) return null;
+            if (go == null || cam == null) return false;
             Collider c = go.GetComponent<Collider>();
-            return (Vector2)cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
-        }
-
-        /// <summary>Clicks over a named active object; false when it or the main camera is missing.</summary>
-        public static bool Click(string objectName)
-        {
-            Vector2? p = ScreenPointOf(objectName);
-            if (p == null) return false;
-            ClickAt(p.Value);
+            ClickAt(cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position));
             return true;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's script component, its coroutines, Invoke and SendMessage.
+// Stand-in for the Unity engine's script component, its coroutines and SendMessage.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,30 +12,9 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
 
-        public bool useGUILayout = true;
+        public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
 
-        public static void print(object message) { Debug.Log(message); }
-
-        public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
-
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Pick(GetType(), methodName, value, value != null);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            object result = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : new object[0]);
-            return Runtime.StartCoroutine(this, result as IEnumerator, methodName);
-        }
-
-        public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { Runtime.StopCoroutines(this, null); }
-
-        public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Runtime.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Runtime.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Runtime.IsInvoking(this, methodName); }
+        public void StopAllCoroutines() { Runtime.StopCoroutines(this); }
     }
 
     public class YieldInstruction { }
@@ -54,18 +33,16 @@ namespace UnityEngine
 
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal readonly string methodName;
         internal bool done;
         internal Wait wait;
         internal float resumeAt;
         internal object waitingOn;
         internal int lastStepFrame;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             this.routine = routine;
-            this.methodName = methodName;
         }
 
         internal bool Ready(bool endOfFrame)
@@ -77,7 +54,7 @@ namespace UnityEngine
             {
                 case Wait.Seconds: return Time.time >= resumeAt;
                 case Wait.Routine: return ((Coroutine)waitingOn).done;
-                case Wait.Operation: return waitingOn is AsyncOperation ? ((AsyncOperation)waitingOn).isDone : ((WWW)waitingOn).isDone;
+                case Wait.Operation: return ((AsyncOperation)waitingOn).isDone;
                 default: return true;
             }
         }
@@ -100,7 +77,7 @@ namespace UnityEngine
             if (current is WaitForSeconds) { wait = Wait.Seconds; resumeAt = Time.time + ((WaitForSeconds)current).seconds; }
             else if (current is WaitForEndOfFrame) wait = Wait.EndOfFrame;
             else if (current is Coroutine) wait = Wait.Routine;
-            else if (current is AsyncOperation || current is WWW) wait = Wait.Operation;
+            else if (current is AsyncOperation) wait = Wait.Operation;
             else wait = Wait.NextFrame;
         }
     }
@@ -128,10 +105,10 @@ namespace UnityEngine
 
         /// <summary>With an argument, the one-parameter overload it fits, else the parameterless one;
         /// without, the parameterless one, else one whose parameter takes a default.</summary>
-        internal static MethodInfo Pick(Type type, string name, object value, bool hasValue)
+        internal static MethodInfo Pick(Type type, string name, object value)
         {
             MethodInfo[] all = Candidates(type, name);
-            if (hasValue && value != null)
+            if (value != null)
             {
                 foreach (MethodInfo m in all)
                 {
@@ -189,7 +166,7 @@ namespace UnityEngine
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb == null || mb.destroyed) continue;
-                MethodInfo m = Pick(mb.GetType(), name, value, true);
+                MethodInfo m = Pick(mb.GetType(), name, value);
                 if (m == null) continue;
                 received = true;
                 Invoke(mb, m, value);

@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 13 }
-
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public class Object
@@ -19,8 +17,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return _id; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -38,12 +34,9 @@ namespace UnityEngine
         public override int GetHashCode() { return _id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        /// <summary>Removed at the end of the frame, or after t seconds.</summary>
-        public static void Destroy(Object obj, float t) { Runtime.ScheduleDestroy(obj, t); }
-        public static void Destroy(Object obj) { Runtime.ScheduleDestroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
+        /// <summary>Removed at the end of the frame.</summary>
+        public static void Destroy(Object obj) { Runtime.ScheduleDestroy(obj); }
+        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -95,16 +88,8 @@ namespace UnityEngine
         private Transform _transform;
 
         public string tag = "Untagged";
-        public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool asset)
         {
@@ -146,8 +131,6 @@ namespace UnityEngine
             foreach (Transform child in transform.Children) child.gameObject.SetActiveRecursively(state);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T GetComponent<T>() where T : class
         {
             foreach (Component c in components) if (!c.destroyed && c is T) return c as T;
@@ -157,12 +140,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
             return null;
         }
 
@@ -195,8 +172,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(string className) { return AddComponent(Runtime.FindType(className)); }
-
         public Component AddComponent(Type type)
         {
             Component c = Runtime.CreateComponent(type);
@@ -222,27 +197,12 @@ namespace UnityEngine
             Messages.Send(this, methodName, value, options);
         }
 
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            for (Transform t = transform; t != null; t = t.parent) Messages.Send(t.gameObject, methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            Messages.Send(this, methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform.Children) child.gameObject.BroadcastMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver); }
-
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         /// <summary>An active scene object by name, or by a path of names from a root.</summary>
         public static GameObject Find(string name)
@@ -261,9 +221,6 @@ namespace UnityEngine
             return Runtime.LiveGameObjects().FirstOrDefault(g => g.activeSelf && g.name == name);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Runtime.LiveGameObjects().Where(g => g.activeSelf && g.tag == tag).ToArray();
@@ -280,12 +237,8 @@ namespace UnityEngine
         public Transform transform { get { return _gameObject != null ? _gameObject.transform : null; } }
         public override string name { get { return _gameObject != null ? _gameObject.name : base.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-        public bool CompareTag(string t) { return _gameObject.tag == t; }
 
         public T GetComponent<T>() where T : class { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() where T : class { return _gameObject.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInChildren<T>() where T : class { return _gameObject.GetComponentInChildren<T>(); }
@@ -293,17 +246,13 @@ namespace UnityEngine
         public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { _gameObject.BroadcastMessage(methodName); }
 
         public Renderer renderer { get { return _gameObject.renderer; } }
         public Collider collider { get { return _gameObject.collider; } }
         public AudioSource audio { get { return _gameObject.audio; } }
         public Animation animation { get { return _gameObject.animation; } }
         public ParticleEmitter particleEmitter { get { return _gameObject.particleEmitter; } }
-        public GUIText guiText { get { return _gameObject.guiText; } }
-        public GUITexture guiTexture { get { return _gameObject.guiTexture; } }
-        public Camera camera { get { return _gameObject.camera; } }
+        public Camera camera { get { return _gameObject.GetComponent<Camera>(); } }
     }
 
     public class Behaviour : Component
@@ -340,7 +289,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -354,24 +302,18 @@ namespace UnityEngine
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale
         {
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -408,10 +350,6 @@ namespace UnityEngine
             if (p != null) p.children.Add(this);
         }
 
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-
         /// <summary>A child by name, or by a path of names; inactive children count too.</summary>
         public Transform Find(string name)
         {
@@ -428,21 +366,7 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
-        }
-
         public void Translate(Vector3 v) { position = position + rotation * v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler) { _localRotation = _localRotation * Quaternion.Euler(euler); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in Children) c.parent = null;
-        }
 
         public IEnumerator GetEnumerator() { return children.Where(c => !c.destroyed).ToList().GetEnumerator(); }
     }

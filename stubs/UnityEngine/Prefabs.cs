@@ -44,7 +44,6 @@ namespace UnityEngine
         {
             GameObject dst = new GameObject(src.name);
             dst.tag = src.tag;
-            dst.layer = src.layer;
             dst.activeSelf = src.activeSelf;
             map[src] = dst;
             map[src.transform] = dst.transform;
@@ -212,7 +211,6 @@ namespace UnityEngine
                 case "scale": go.transform.localScale = (Vector3)Parse(typeof(Vector3), value, null, where); break;
                 case "rotation": go.transform.localRotation = Quaternion.Euler((Vector3)Parse(typeof(Vector3), value, null, where)); break;
                 case "tag": go.tag = value; break;
-                case "layer": go.layer = int.Parse(value); break;
                 case "active": go.activeSelf = bool.Parse(value); break;
                 default: throw new FormatException(where + ": unknown object property " + key);
             }

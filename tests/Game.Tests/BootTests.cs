@@ -9,11 +9,8 @@ public class BootTests : GameTest
     [Fact]
     public void LogosShowInTurnThenThePreloaderLoadsTheMainMenu()
     {
-        string logos = Path.Combine(Root, "Logos");
-        Directory.CreateDirectory(logos);
-        File.WriteAllBytes(Path.Combine(logos, "first.png"), new byte[0]);
-        File.WriteAllBytes(Path.Combine(logos, "second.png"), new byte[0]);
-        File.WriteAllText(Path.Combine(logos, "notes.txt"), "not a logo");
+        Logos("first.png", "second.png");
+        File.WriteAllText(Path.Combine(Root, "Logos", "notes.txt"), "not a logo");
         Boot();
 
         Host.Step();
@@ -32,13 +29,6 @@ public class BootTests : GameTest
         Assert.NotNull(MainScreen.GetInstance());
         Assert.Contains("text \"Create a player\"", Host.Describe());
         Assert.Empty(Host.Errors);
-    }
-
-    private string Logos(params string[] names)
-    {
-        string logos = Directory.CreateDirectory(Path.Combine(Root, "Logos")).FullName;
-        foreach (string name in names) File.WriteAllBytes(Path.Combine(logos, name), new byte[0]);
-        return logos;
     }
 
     [Fact]
@@ -104,9 +94,7 @@ public class BootTests : GameTest
         Assert.Equal(2, config.GetActionConfig("actions.hire.worker")[ResourceManager.ResourceType.FOOD]);
 
         File.Delete(Path.Combine(Root, "config.txt"));
-        ResetStatics();
-        Host.Reset();
-        Host.DataPath = Path.Combine(Root, "Data");
+        Restart();
         Boot();
         Assert.Equal("ThemeCredits", ConfigManager.GetInstance().GetString("game.sound.theme.credits"));
     }

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
-using Res = ResourceManager.ResourceType;
 
 /// <summary>The level's start briefing and final summary, and the HUD's medal timer.</summary>
 public class BriefingTests : LevelFixture
@@ -21,7 +20,7 @@ public class BriefingTests : LevelFixture
             TaskAtom wood = LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.1"), rock = LevelPlay.Atom<TaskAtom>("Atom2", "level1.goal.2");
             LevelPlay.Tasks(LevelPlay.Group("Group1", wood, rock), LevelPlay.Group("Group2", LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.3")));
         }, name: name, start: start);
-        if (start) ClickOn(GameObject.Find("text_background"));
+        if (start) SkipTalk();
     }
 
     private static tk2dSprite Hud(string part) { return ActionMenu.GetInstance().transform.Find(part).GetComponent<tk2dSprite>(); }
@@ -45,7 +44,7 @@ public class BriefingTests : LevelFixture
         Assert.Equal(2, Object.FindObjectsOfType(typeof(ParticleEmitter)).Count(p => p.name == "StarTrack(Clone)"));
         Run(0.6f);
         Assert.Equal("left gerald_1: Let's get to work!", LevelPlay.Said());
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         Run(1f);
 
         TaskManager.GetInstance().FinishLevel();
@@ -58,7 +57,7 @@ public class BriefingTests : LevelFixture
         Assert.DoesNotContain("medal: sprite", summary);
         Run(3f);
         Assert.Contains("medal: sprite gold_medal", Host.Describe());
-        Host.AddScene("MainMap", () => Scenes.Camera());
+        AddScene("MainMap");
         Assert.True(Host.Click(Briefings + "BriefingFinal/Button"));
         Run(5f);
         Assert.Equal("MainMap", Application.loadedLevelName);
@@ -69,7 +68,7 @@ public class BriefingTests : LevelFixture
     public void TheLastLevelsSummaryKeepsTheBetterTimeAndLeadsToTheNextScene()
     {
         Level("level55");
-        Host.AddScene("Ending", () => Scenes.Camera());
+        AddScene("Ending");
         ProfileSystem.GetInstance().SaveProgress(ProfileSystem.GetInstance().GetCurrentProfile(), "level55", 1f, ActionMenu.RegDisabledTutorial.None);
         TaskManager.GetInstance().FinishLevel();
         Run(5f);

@@ -9,16 +9,6 @@ using Kind = BuildingManager.ConstructionType;
 /// <summary>Job 7, build, improve and destruct, and job 8, hiring workers and soldiers.</summary>
 public class BuildingTests : LevelFixture
 {
-    private static GameObject Icon(GameObject building, string sprite)
-    {
-        return Icons(building).First(i => i.GetComponent<tk2dSprite>().spriteName == sprite).gameObject;
-    }
-
-    private static int Price(GameObject icon, Res type)
-    {
-        return icon.GetComponent<ResourceRequire>().needResourceTypeAndAmount[type];
-    }
-
     private GameObject BuildHovel(out GameObject spot)
     {
         GameObject s = null;

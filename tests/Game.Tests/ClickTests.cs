@@ -6,7 +6,7 @@ using Xunit;
 using Res = ResourceManager.ResourceType;
 using Kind = BuildingManager.ConstructionType;
 
-/// <summary>Jobs 3-5: click routing, action icons with their prices and hints, queueing a task.</summary>
+/// <summary>Jobs 3-5: click routing, action icons with their prices and hints, queueing a task; job 12, tooltips.</summary>
 public class ClickTests : LevelFixture
 {
     private GameObject _wood, _spot;
@@ -19,8 +19,6 @@ public class ClickTests : LevelFixture
             _spot = Construction(4, Kind.SPOT_BUILDS, Action<BuildConstructionAction>("actions.build", Kind.HOVEL, "build"));
         });
     }
-
-    private static GameObject Icon(GameObject building) { return Icons(building)[0].gameObject; }
 
     [Fact]
     public void HoverGlowsAndAClickQueuesTheObject()
@@ -46,8 +44,7 @@ public class ClickTests : LevelFixture
         LoadLevel("0-1-2-3", () =>
         {
             _wood = Resource(3, Res.WOOD, 5);
-            new GameObject("Dialog");
-            new GameObject("DialogManager").AddComponent<DialogManager>().IsEnabled = true;
+            LevelPlay.Dialogs();
         });
         Assert.True(DialogManager.GetInstance().IsStillTalking());   // the level's start monolog
         DialogManager.GetInstance().Monolog("gerald_1", "level1.text.end");
@@ -75,9 +72,9 @@ public class ClickTests : LevelFixture
         // Beside the collider's top right corner (100 x 100), each next one an icon further right.
         Assert.Equal(new Vector2(50, 50), (Vector2)icons[0].transform.localPosition);
         Assert.Equal(new Vector2(114, 50), (Vector2)icons[1].transform.localPosition);
-        Assert.Equal(4, icons[0].GetComponent<ResourceRequire>().needResourceTypeAndAmount[Res.WOOD]);
-        Assert.Equal(1, icons[1].GetComponent<ResourceRequire>().needResourceTypeAndAmount[Res.WORKER]);
-        Assert.Equal(5, Icon(Main).GetComponent<ResourceRequire>().needResourceTypeAndAmount[Res.FOOD]);
+        Assert.Equal(4, Price(icons[0].gameObject, Res.WOOD));
+        Assert.Equal(1, Price(icons[1].gameObject, Res.WORKER));
+        Assert.Equal(5, Price(Icon(Main, "hire_worker"), Res.FOOD));
         NoErrors();
     }
 
@@ -102,7 +99,7 @@ public class ClickTests : LevelFixture
     {
         Village();
         Store.GetResource(Res.WOOD, 8);
-        GameObject icon = Icon(_spot);
+        GameObject icon = Icon(_spot, "build");
         Host.MoveMouse((Vector2)Camera.main.WorldToScreenPoint(icon.transform.position));
         Flush();
         Run(1);
@@ -117,7 +114,7 @@ public class ClickTests : LevelFixture
     public void AnIconClickTakesThePriceAndQueuesTheTask()
     {
         Village();
-        GameObject icon = Icon(_spot);
+        GameObject icon = Icon(_spot, "build");
         ClickOn(icon);
         Assert.Equal("check", MarkerOn(icon));
         Assert.Equal(0, Store.GetCount(Res.WOOD));
@@ -132,7 +129,7 @@ public class ClickTests : LevelFixture
     {
         Village();
         Store.GetResource(Res.WOOD, 6);
-        GameObject icon = Icon(_spot);
+        GameObject icon = Icon(_spot, "build");
         ClickOn(icon);
         Assert.Equal("cross", MarkerOn(icon));
         Assert.Equal(4, Store.GetCount(Res.WOOD));
@@ -163,6 +160,36 @@ public class ClickTests : LevelFixture
         Assert.Contains("PathContainer", Host.Describe());
         Assert.Null(Selection.GetNextTaskForWorker());
         Assert.Equal(2, Store.GetCount(Res.WORKER));
+        NoErrors();
+    }
+
+    private static void Hover(GameObject go)
+    {
+        Host.MoveMouse((Vector2)Camera.main.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center));
+        Flush();
+    }
+
+    [Fact]
+    public void AnObjectsHintShowsWhatItNeedsRedWhenShortWhatItGivesAndItsLevelAndGoesOnExit()
+    {
+        GameObject hovel = null;
+        LoadLevel("0-1-2-3 1-4", () =>
+        {
+            _wood = Resource(3, Res.WOOD, 5, workers: 3);
+            hovel = Spawn("Constructions/HOVEL", 4);
+        });
+        Hover(_wood);
+        Run(0.2f);
+        Assert.Null(_wood.transform.Find("Hint(Clone)"));      // not before the delay
+        Run(0.2f);
+        tk2dTextMesh[] amounts = _wood.GetComponentsInChildren<tk2dTextMesh>().Where(t => t.name == "Line1").ToArray();
+        Assert.Equal(new[] { "3", "5" }, amounts.Select(t => t.text));
+        Assert.Equal(new[] { Color.red, Color.black }, amounts.Select(t => t.color));
+
+        Hover(hovel);
+        Run(0.4f);
+        Assert.Null(_wood.transform.Find("Hint(Clone)"));
+        Assert.Contains("description: text \"Hovel (level 1)\"", Host.Describe());
         NoErrors();
     }
 }

@@ -66,7 +66,7 @@ public class ComicsMapTests : GameTest
     public void ComicsPagesTurnWithTheirTextsThenThePlayerGoesOnHavingWatchedThem()
     {
         Host.AddScene("Comics1", () => { Services(); Scenes.Comics(2, 4, false); });
-        Host.AddScene("MainMap", () => Scenes.Camera());
+        AddScene("MainMap");
         Host.LoadScene("Comics1");
         Host.Step();
         string[] pages = new string[4];
@@ -92,7 +92,7 @@ public class ComicsMapTests : GameTest
     public void SkippingEndsTheComicsAtOnceAndTheLastComicsRollsTheCreditsFirst()
     {
         Host.AddScene("Comics4", () => { Services(); Scenes.Comics(4, 3, true); });
-        Host.AddScene("MainMap", () => Scenes.Camera());
+        AddScene("MainMap");
         Host.LoadScene("Comics4");
         Run(1f);
         Assert.StartsWith("4_1: ", Page());

@@ -16,7 +16,7 @@ public class DialogTests : LevelFixture
             _monk = LevelPlay.Npc<TaskNpc>("Monk", npcTexts, "level1.hero.1");
             Put(_monk.gameObject, 2);
         });
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         _hero = (GameObject)Object.Instantiate(Init.HeroPrefab, Points[1].transform.position, Quaternion.identity);
     }
 
@@ -38,7 +38,7 @@ public class DialogTests : LevelFixture
         for (int i = 0; i < 4; i++)
         {
             lines[i] = LevelPlay.Said();
-            ClickOn(GameObject.Find("text_background"));
+            SkipTalk();
         }
         Assert.Equal(new[]
         {

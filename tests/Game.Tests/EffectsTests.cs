@@ -8,14 +8,6 @@ using Res = ResourceManager.ResourceType;
 /// <summary>The effects service (AnimationEffects) as the first scene leaves it.</summary>
 public class EffectsTests : GameTest
 {
-    /// <summary>Records the messages the effects send it.</summary>
-    private class Receiver : MonoBehaviour
-    {
-        public readonly List<string> got = new List<string>();
-        void OnGlowEnd() { got.Add("OnGlowEnd"); }
-        void OnFaded() { got.Add("OnFaded"); }
-    }
-
     private static AnimationEffects Effects()
     {
         Scenes.Camera();
@@ -26,13 +18,11 @@ public class EffectsTests : GameTest
     }
 
     /// <summary>An object showing a sprite of the icon collection.</summary>
-    internal static GameObject Sprite(string name, Vector3 at)
+    private static GameObject Sprite(string name, Vector3 at)
     {
         GameObject go = new GameObject(name);
         go.transform.position = at;
-        tk2dSprite s = go.AddComponent<tk2dSprite>();
-        s.collection = ((GameObject)Resources.Load("UI/Game/IconCollection")).GetComponent<tk2dSpriteCollectionData>();
-        s.spriteId = 0;
+        LevelPlay.Sprite<tk2dSprite>(go, "UI/Game/IconCollection", "icon");
         return go;
     }
 
@@ -42,7 +32,7 @@ public class EffectsTests : GameTest
     public void ClipsEndWithTheirMessageFadesNotifyIncomeRisesWithItsIconAndSparksGo()
     {
         AnimationEffects fx = Effects();
-        Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
+        Recorder receiver = new GameObject("Receiver").AddComponent<Recorder>();
         GameObject house = Sprite("House", new Vector3(100, 0, 0));
 
         fx.PlayClipOn(house, "Glow", "OnGlowEnd", receiver.gameObject);
@@ -64,11 +54,11 @@ public class EffectsTests : GameTest
         Assert.Equal(-71f, income.transform.position.z);
         float from = income.transform.position.y;
         Run(0.6f);
-        Assert.Equal(new[] { "OnGlowEnd" }, receiver.got);
+        Assert.Equal(new[] { "OnGlowEnd" }, receiver.Got);
         Assert.InRange(income.transform.position.y - from, 5f, 50f);
         Assert.Contains("sprite icon alpha", Host.Describe());
         Run(1f);
-        Assert.Equal(new[] { "OnGlowEnd", "OnFaded" }, receiver.got);
+        Assert.Equal(new[] { "OnGlowEnd", "OnFaded" }, receiver.Got);
         Assert.True(house == null);
         Assert.False(Named("BuildingEmit(Clone)")[0].particleEmitter.emit);
         Assert.Empty(Named("ElectroEmitter(Clone)"));

@@ -4,64 +4,9 @@ using UnityEngine.Hosting;
 using Xunit;
 using Type = BuildingManager.ConstructionType;
 
-/// <summary>Level play on the level fixture: enemies (Enemy and Target assets, the
-/// EnemyManager), and waiting for what happens.</summary>
-public abstract class LevelPlayFixture : LevelFixture
-{
-    protected EnemyManager Manager;
-    protected TaskDestroyObjects Goal;
-
-    /// <summary>An Enemy asset: it starts on waypoint start, raids the targets, ends on end.</summary>
-    protected Enemy Raider(EnemyManager.EnemyType type, int start, int end, params Target[] targets)
-    {
-        Enemy e = ScriptableObject.CreateInstance<Enemy>();
-        e.enemyType = type;
-        e.StartPosition = Points[start].gameObject;
-        e.EndPosition = Points[end].gameObject;
-        e.Targets = targets;
-        e.Delay = 1f;
-        return e;
-    }
-
-    protected Target Raid(int at, Type type)
-    {
-        Target t = ScriptableObject.CreateInstance<Target>();
-        t.TargetPoint = Points[at];
-        t.TypeObjects = type;
-        return t;
-    }
-
-    /// <summary>The level's EnemyManager, with a destroy-them-all goal listing its enemies.</summary>
-    protected EnemyManager Enemies(EnemyManager.SendingType send, params Enemy[] enemies)
-    {
-        Manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
-        Manager.SendType = send;
-        Manager.Enemies = enemies;
-        Goal = new GameObject("DestroyEnemies").AddComponent<TaskDestroyObjects>();
-        Manager.taskDestroyObjects = Goal;
-        return Manager;
-    }
-
-    protected static bool Near(GameObject go, Vector3 p, float within = 5f)
-    {
-        return Vector2.Distance(go.transform.position, p) < within;
-    }
-
-    /// <summary>Runs frames until the condition holds (true) or the seconds are up (false).</summary>
-    protected static bool Until(System.Func<bool> condition, float seconds)
-    {
-        for (float t = 0; t < seconds; t += Host.FrameTime)
-        {
-            if (condition()) return true;
-            Host.Step();
-        }
-        return condition();
-    }
-}
-
 /// <summary>Enemy raids: EnemyManager spawns and sends the enemies, each EnemyBrain raids its
 /// targets' buildings and walks to its end and back.</summary>
-public class EnemyTests : LevelPlayFixture
+public class EnemyTests : LevelFixture
 {
     [Fact]
     public void AnEnemyBombsAndBreaksTheHovelItRaidsThenWalksToItsEndAndBack()

@@ -31,20 +31,21 @@ public abstract class GameTest : IDisposable
         return list;
     }
 
-    /// <summary>Puts the game's statics back as a fresh process has them.</summary>
-    protected static void ResetStatics()
+    /// <summary>Ends the run: the game's statics as a fresh process has them and a fresh engine,
+    /// on the same data and profiles folders (the next Boot starts the game again).</summary>
+    protected void Restart()
     {
         foreach (KeyValuePair<FieldInfo, object> field in FreshStatics) field.Key.SetValue(null, field.Value);
+        Host.Reset();
+        Host.DataPath = Path.Combine(Root, "Data");
     }
 
     protected GameTest()
     {
-        ResetStatics();
-        Host.Reset();
+        Restart();
         // The same draws in every run, so what depends on chance is repeatable.
         UnityEngine.Random.seed = 1;
         Host.Log = (kind, text) => Log.Add(kind + text);
-        Host.DataPath = Path.Combine(Root, "Data");
         // Created, since the application-data folder is taken as missing (an empty path) otherwise.
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Root, "config")).FullName);
     }
@@ -73,4 +74,57 @@ public abstract class GameTest : IDisposable
     protected static void Flush() { Host.Step(Host.PendingInput); }
 
     protected bool Logged(string text) { return Log.Exists(l => l.Contains(text)); }
+
+    /// <summary>Fails with the errors logged, if any.</summary>
+    protected static void NoErrors() { Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors)); }
+
+    protected static void Key(KeyCode key)
+    {
+        Host.PressKey(key);
+        Flush();
+    }
+
+    /// <summary>Clicks an object through the main camera and its collider, as a player does.</summary>
+    protected static void ClickOn(GameObject go)
+    {
+        Collider c = go.GetComponent<Collider>();
+        Host.ClickAt((Vector2)Camera.main.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position));
+        Flush();
+    }
+
+    /// <summary>Registers a scene not built by the start: its camera and, given one, its music theme.</summary>
+    protected static void AddScene(string name, string theme = null)
+    {
+        Host.AddScene(name, () =>
+        {
+            Scenes.Camera();
+            if (theme != null) new GameObject("MusicTheme").AddComponent<MusicTheme>().theme = theme;
+        });
+    }
+
+    /// <summary>The logo folder with these (empty) files.</summary>
+    protected void Logos(params string[] names)
+    {
+        string logos = Directory.CreateDirectory(Path.Combine(Root, "Logos")).FullName;
+        foreach (string name in names) File.WriteAllBytes(Path.Combine(logos, name), new byte[0]);
+    }
+
+    /// <summary>Where the game keeps profiles.xml for this test.</summary>
+    protected string ProfilesFile
+    {
+        get { return Path.Combine(Root, "config", "DalvetraEntertainment", "GarsaTra Entertainment", "Dragon Crossroads", "profiles.xml"); }
+    }
+}
+
+/// <summary>Keeps the messages an object got.</summary>
+public class Recorder : MonoBehaviour
+{
+    public readonly List<string> Got = new List<string>();
+    private void OnInteract() { Got.Add("OnInteract"); }
+    private void OnActionDone() { Got.Add("OnActionDone"); }
+    private void OnPointerDown() { Got.Add("OnPointerDown"); }
+    private void OnGlowEnd() { Got.Add("OnGlowEnd"); }
+    private void OnFaded() { Got.Add("OnFaded"); }
+    private void OnTimer() { Got.Add("OnTimer"); }
+    private void Act() { Got.Add("Act"); }
 }

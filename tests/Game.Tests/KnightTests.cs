@@ -1,13 +1,12 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Hosting;
 using Xunit;
 using Res = ResourceManager.ResourceType;
 using Type = BuildingManager.ConstructionType;
 
 /// <summary>Knights: a click on an enemy queues a war task, the barrack sends knights that fight
 /// and kill it and come back.</summary>
-public class KnightTests : LevelPlayFixture
+public class KnightTests : LevelFixture
 {
     private GameObject _barrack;
 
@@ -33,8 +32,6 @@ public class KnightTests : LevelPlayFixture
             Store.AddResource(Res.SOLDIER, 1);
         }
     }
-
-    private static string Clip(GameObject go) { return go.GetComponent<tk2dAnimatedSprite>().clipName; }
 
     [Fact]
     public void AClickedEnemyIsFoughtAndKilledByAKnightWhoThenReturnsToTheBarrack()

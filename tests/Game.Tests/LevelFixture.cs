@@ -10,8 +10,9 @@ using Object = UnityEngine.Object;
 /// A level scene built in code, as the level tests need it (engine scenes are not written): the
 /// services the first scene leaves behind, a camera, a PathManager with linked WayPoint children,
 /// the main building with its ResourceManager on a waypoint, and helpers that put resources,
-/// buildings and other objects on waypoints. LoadLevel registers the scene under a level name
-/// ("level1" reads the config keys level.1.*), loads it and runs the first frame.
+/// buildings and other objects on waypoints, enemies (Enemy and Target assets, the EnemyManager),
+/// and waiting for what happens. LoadLevel registers the scene under a level name ("level1" reads
+/// the config keys level.1.*), loads it and runs the first frame.
 /// </summary>
 public abstract class LevelFixture : GameTest
 {
@@ -19,6 +20,8 @@ public abstract class LevelFixture : GameTest
     protected WayPoint[] Points;
     /// <summary>The main building's object (null when LoadLevel was told not to build one).</summary>
     protected GameObject Main;
+    protected EnemyManager Manager;
+    protected TaskDestroyObjects Goal;
     private bool _loaded;
     protected const string Constructions = "Constructions/ConstructionCollection";
 
@@ -53,42 +56,10 @@ public abstract class LevelFixture : GameTest
     /// </summary>
     private static void LevelFrame()
     {
-        if (Object.FindObjectOfType(typeof(TaskManager)) == null) OpenTask();
-        if (Object.FindObjectOfType(typeof(DialogManager)) == null)
-        {
-            new GameObject("Dialog");
-            new GameObject("DialogManager").AddComponent<DialogManager>();
-        }
-        if (Object.FindObjectOfType(typeof(ActionMenu)) == null) Hud();
-    }
-
-    private static void OpenTask()
-    {
-        GameObject tasks = new GameObject("TaskManager");
-        tasks.AddComponent<TaskManager>();
-        GameObject group = new GameObject("Group1");
-        group.transform.parent = tasks.transform;
-        group.AddComponent<TaskGroup>();
-        GameObject atom = new GameObject("Task1");
-        atom.transform.parent = group.transform;
-        atom.AddComponent<tk2dTextMesh>();
-        atom.AddComponent<TaskAtom>().Description = "level1.task.1";
-    }
-
-    private static void Hud()
-    {
-        GameObject hud = new GameObject("ActionMenu");
-        foreach (string bar in new[] { "Progress_gold", "Progress_silver", "Progress_bronze", "medal_mini_gold", "medal_mini_silver", "Button", "Button_s" })
-        {
-            GameObject part = new GameObject(bar);
-            part.transform.parent = hud.transform;
-            tk2dSprite sprite = part.AddComponent<tk2dSprite>();
-            sprite.collection = ((GameObject)Resources.Load("UI/Briefing/BriefingCollection")).GetComponent<tk2dSpriteCollectionData>();
-        }
-        GameObject levelName = new GameObject("LevelName");
-        levelName.transform.parent = hud.transform;
-        levelName.AddComponent<tk2dTextMesh>();
-        hud.AddComponent<ActionMenu>();
+        if (Object.FindObjectOfType(typeof(TaskManager)) == null)
+            LevelPlay.Tasks(LevelPlay.Group("Group1", LevelPlay.Atom<TaskAtom>("Task1", "level1.task.1")));
+        if (Object.FindObjectOfType(typeof(DialogManager)) == null) LevelPlay.Dialogs(false);
+        if (Object.FindObjectOfType(typeof(ActionMenu)) == null) LevelPlay.Hud();
     }
 
     private void BuildLevel(string links, Action build, int mainAt)
@@ -168,9 +139,7 @@ public abstract class LevelFixture : GameTest
     protected static GameObject Clickable(string name, string collection, string sprite, float size = 60)
     {
         GameObject go = new GameObject(name);
-        tk2dSprite s = go.AddComponent<tk2dSprite>();
-        s.collection = ((GameObject)Resources.Load(collection)).GetComponent<tk2dSpriteCollectionData>();
-        s.spriteId = s.GetSpriteIdByName(sprite);
+        LevelPlay.Sprite<tk2dSprite>(go, collection, sprite);
         go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
         return go;
     }
@@ -249,25 +218,29 @@ public abstract class LevelFixture : GameTest
         return AudioManager.GetInstance().transform.FindChild(sound) != null;
     }
 
-    /// <summary>Fails with the errors logged, if any.</summary>
-    protected static void NoErrors()
-    {
-        Xunit.Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
-    }
-
     /// <summary>The icons (IconButton children) of a building.</summary>
     protected static IconButton[] Icons(GameObject building)
     {
         return building.GetComponentsInChildren<IconButton>(false);
     }
 
-    /// <summary>Clicks an object through the main camera and its collider, as a player does.</summary>
-    protected static void ClickOn(GameObject go)
+    /// <summary>A building's icon showing that sprite.</summary>
+    protected static GameObject Icon(GameObject building, string sprite)
     {
-        Collider c = go.GetComponent<Collider>();
-        Host.ClickAt((Vector2)Camera.main.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position));
-        Flush();
+        return Icons(building).First(i => i.GetComponent<tk2dSprite>().spriteName == sprite).gameObject;
     }
+
+    /// <summary>An icon's price in one resource.</summary>
+    protected static int Price(GameObject icon, Res type)
+    {
+        return icon.GetComponent<ResourceRequire>().needResourceTypeAndAmount[type];
+    }
+
+    /// <summary>The clip an animated unit plays.</summary>
+    protected static string Clip(GameObject go) { return go.GetComponent<tk2dAnimatedSprite>().clipName; }
+
+    /// <summary>Clicks the speech bubble away.</summary>
+    protected static void SkipTalk() { ClickOn(GameObject.Find("text_background")); }
 
     /// <summary>The marker's sprite over an object ("check", "cross"), or null without one.</summary>
     protected static string MarkerOn(GameObject go)
@@ -276,5 +249,213 @@ public abstract class LevelFixture : GameTest
         if (m == null || !m.gameObject.active) return null;
         tk2dSprite s = m.GetComponent<tk2dSprite>();
         return s.collection.spriteDefinitions[s.spriteId].name;
+    }
+
+    /// <summary>An Enemy asset: it starts on waypoint start, raids the targets, ends on end.</summary>
+    protected Enemy Raider(EnemyManager.EnemyType type, int start, int end, params Target[] targets)
+    {
+        Enemy e = ScriptableObject.CreateInstance<Enemy>();
+        e.enemyType = type;
+        e.StartPosition = Points[start].gameObject;
+        e.EndPosition = Points[end].gameObject;
+        e.Targets = targets;
+        e.Delay = 1f;
+        return e;
+    }
+
+    protected Target Raid(int at, BuildingManager.ConstructionType type)
+    {
+        Target t = ScriptableObject.CreateInstance<Target>();
+        t.TargetPoint = Points[at];
+        t.TypeObjects = type;
+        return t;
+    }
+
+    /// <summary>The level's EnemyManager, with a destroy-them-all goal listing its enemies.</summary>
+    protected EnemyManager Enemies(EnemyManager.SendingType send, params Enemy[] enemies)
+    {
+        Manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+        Manager.SendType = send;
+        Manager.Enemies = enemies;
+        Goal = new GameObject("DestroyEnemies").AddComponent<TaskDestroyObjects>();
+        Manager.taskDestroyObjects = Goal;
+        return Manager;
+    }
+
+    protected static bool Near(GameObject go, Vector3 p, float within = 5f)
+    {
+        return Vector2.Distance(go.transform.position, p) < within;
+    }
+
+    /// <summary>Runs frames until the condition holds (true) or the seconds are up (false).</summary>
+    protected static bool Until(System.Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameTime)
+        {
+            if (condition()) return true;
+            Host.Step();
+        }
+        return condition();
+    }
+}
+
+/// <summary>What a level scene holds for goals, briefing, HUD, dialogs and tutorial, built in code
+/// inside LevelFixture.LoadLevel's build.</summary>
+internal static class LevelPlay
+{
+    public static T Load<T>(string path) where T : Component { return ((GameObject)Resources.Load(path)).GetComponent<T>(); }
+
+    public static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.parent = parent.transform;
+        return go;
+    }
+
+    public static T Sprite<T>(GameObject go, string collection, string sprite) where T : tk2dBaseSprite
+    {
+        T s = go.AddComponent<T>();
+        s.collection = Load<tk2dSpriteCollectionData>(collection);
+        s.spriteId = s.GetSpriteIdByName(sprite);
+        return s;
+    }
+
+    /// <summary>The TaskManager with its groups (named Group1, Group2 ...).</summary>
+    public static TaskManager Tasks(params GameObject[] groups)
+    {
+        GameObject go = Child(null, "TaskManager");
+        foreach (GameObject g in groups) g.transform.parent = go.transform;
+        return go.AddComponent<TaskManager>();
+    }
+
+    public static GameObject Group(string name, params TaskAtom[] atoms)
+    {
+        GameObject go = Child(null, name);
+        go.AddComponent<TaskGroup>();
+        foreach (TaskAtom a in atoms) a.transform.parent = go.transform;
+        return go;
+    }
+
+    /// <summary>A goal line: its text and, beside it, its open/done mark.</summary>
+    public static T Atom<T>(string name, string description) where T : TaskAtom
+    {
+        GameObject go = Child(null, name);
+        go.AddComponent<tk2dTextMesh>();
+        GameObject mark = Child(go, "state");
+        mark.transform.localPosition = new Vector3(-20, -10, 0);
+        Sprite<tk2dAnimatedSprite>(mark, "UI/Game/TaskCollection", "task_open").anim = Load<tk2dSpriteAnimation>("UI/Game/TaskAnimation");
+        T atom = go.AddComponent<T>();
+        atom.Description = description;
+        return atom;
+    }
+
+    /// <summary>The HUD and the speech bubbles' manager, speech on.</summary>
+    public static void Frame()
+    {
+        Hud();
+        Dialogs();
+    }
+
+    /// <summary>The HUD under an anchor at the top (ActionMenu puts itself 710 below it), with the
+    /// medals at the ids the final briefing shows.</summary>
+    public static void Hud()
+    {
+        GameObject menu = Child(Child(null, "Hud"), "ActionMenu");
+        foreach (string bar in new[] { "Progress_gold", "Progress_silver", "Progress_bronze" })
+            Sprite<tk2dSprite>(Child(menu, bar), "UI/Game/ProgressBarCollection", "progress_fill");
+        Sprite<tk2dSprite>(Child(menu, "medal_mini_gold"), "UI/Briefing/BriefingCollection", "gold_medal");
+        Sprite<tk2dSprite>(Child(menu, "medal_mini_silver"), "UI/Briefing/BriefingCollection", "silver_medal");
+        Child(menu, "LevelName").AddComponent<tk2dTextMesh>().transform.localPosition = new Vector3(-100, 60, -1);
+        foreach (string button in new[] { "Button:ShowMenu", "Button_s:SwitchTutorial" })
+        {
+            GameObject go = Child(menu, button.Split(':')[0]);
+            Sprite<tk2dSprite>(go, "UI/Briefing/BriefingCollection", "button");
+            go.AddComponent<BoxCollider>().size = new Vector3(200, 60, 1);
+            tk2dButton b = go.AddComponent<tk2dButton>();
+            b.targetObject = menu;
+            b.messageName = button.Split(':')[1];
+        }
+        Child(menu.transform.Find("Button_s").gameObject, "text").AddComponent<tk2dTextMesh>();
+        menu.transform.parent.position = new Vector3(0, 380, -50);
+        menu.AddComponent<ActionMenu>();
+    }
+
+    /// <summary>The speech bubbles' manager, speech on or off, and the scene's "Dialog" object.</summary>
+    public static void Dialogs(bool speech = true)
+    {
+        Child(null, "Dialog").AddComponent<Dialog>();
+        GameObject dialogs = Child(null, "DialogManager");
+        dialogs.active = false;
+        DialogManager dm = dialogs.AddComponent<DialogManager>();
+        dm.IsEnabled = speech;
+        dm.positionOfLeft = new Vector3(-300, 250, -70);
+        dm.positionOfRight = new Vector3(300, 250, -70);
+        dialogs.active = true;
+    }
+
+    public static TutorialManager Tutorial(params TutorialTask[] tasks)
+    {
+        TutorialManager tm = Child(null, "TutorialManager").AddComponent<TutorialManager>();
+        tm.Tasks = tasks;
+        return tm;
+    }
+
+    /// <summary>A tutorial task showing its hints in turn: "text key:object name ...".</summary>
+    public static TutorialTask Task(params string[] hints)
+    {
+        TutorialTask task = ScriptableObject.CreateInstance<TutorialTask>();
+        task.Shows = hints.Select(h =>
+        {
+            TutorialTagText show = ScriptableObject.CreateInstance<TutorialTagText>();
+            show.ShowObjectTags = new string[0];
+            show.ShowObjectNames = h.Split(':').Skip(1).ToArray();
+            show.ShowText = h.Split(':')[0];
+            return show;
+        }).ToArray();
+        task.CountShows = hints.Length;
+        task.conditions = ScriptableObject.CreateInstance<TutorialConditions>();
+        task.conditions.ObjectsInstances = new TutorialTagCount[0];
+        return task;
+    }
+
+    /// <summary>A quest character the hero is sent to, with the elder's portrait and its task.</summary>
+    public static T Npc<T>(string name, string[] npcTexts, params string[] heroTexts) where T : TaskNpc
+    {
+        GameObject go = Child(null, name);
+        Sprite<tk2dAnimatedSprite>(go, "Units/NpcCollection", "npc").anim = Load<tk2dSpriteAnimation>("Units/NpcAnimation");
+        go.AddComponent<BoxCollider>().size = new Vector3(60, 90, 1);
+        go.AddComponent<MasterObject>().IsQuest = true;
+        BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
+        bb.actions = new BaseAction[0];
+        bb.useDefaultAct = true;
+        BaseNpc npc = go.AddComponent<BaseNpc>();
+        npc.portretSprite = "_elder_1";
+        T task = go.AddComponent<T>();
+        task.npcTexts = npcTexts;
+        task.heroTexts = heroTexts;
+        task.isNpcTalkFirst = true;
+        npc.tasks.Add(task);
+        return task;
+    }
+
+    /// <summary>A goblin: time the clock starts with, given back when it is caught.</summary>
+    public static GameObject Goblin(int seconds)
+    {
+        GameObject go = Child(null, "Goblin");
+        Resource time = go.AddComponent<Resource>();
+        time.Type = Res.TIME;
+        time.Count = seconds;
+        time.actName = "resource.act.goblin";
+        go.AddComponent<Goblin>();
+        return go;
+    }
+
+    /// <summary>The bubble on screen: side, portrait and text; null without one.</summary>
+    public static string Said()
+    {
+        GameObject item = GameObject.Find("DialogItem(Clone)");
+        if (item == null) return null;
+        return (item.transform.localScale.x > 0 ? "left " : "right ") + item.transform.Find("character").GetComponent<tk2dSprite>().spriteName
+            + ": " + item.transform.Find("text_background/text").GetComponent<tk2dTextMesh>().text.Replace("\n", " ");
     }
 }

@@ -9,11 +9,6 @@ using Res = ResourceManager.ResourceType;
 /// file of the test's own folder, clicks on named objects.</summary>
 public abstract class MenuTest : GameTest
 {
-    protected string ProfilesFile
-    {
-        get { return Path.Combine(Root, "config", "DalvetraEntertainment", "GarsaTra Entertainment", "Dragon Crossroads", "profiles.xml"); }
-    }
-
     /// <summary>Writes profiles.xml as a former run left it: profiles given as XML attributes lines.</summary>
     protected void SaveProfiles(params string[] profiles)
     {
@@ -26,30 +21,11 @@ public abstract class MenuTest : GameTest
     /// shown the main menu.</summary>
     protected void BootToMenu()
     {
-        Directory.CreateDirectory(Path.Combine(Root, "Logos"));
+        Logos();
         File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(Root, "Name")).FullName, "gamename.png"), new byte[0]);
         Boot();
         Run(10f);
         Assert.Equal("MainScreen", Application.loadedLevelName);
-    }
-
-    /// <summary>Ends the run and starts the game again on the same data and profiles folders.</summary>
-    protected void Restart()
-    {
-        ResetStatics();
-        Host.Reset();
-        Host.DataPath = Path.Combine(Root, "Data");
-        BootToMenu();
-    }
-
-    /// <summary>Registers a scene not built by the start: its camera and, given one, its music theme.</summary>
-    protected static void AddScene(string name, string theme = null)
-    {
-        Host.AddScene(name, () =>
-        {
-            Scenes.Camera();
-            if (theme != null) new GameObject("MusicTheme").AddComponent<MusicTheme>().theme = theme;
-        });
     }
 
     /// <summary>Clicks the active object at that name or path and lets its button answer.</summary>
@@ -68,15 +44,7 @@ public abstract class MenuTest : GameTest
         Run(0.2f);
     }
 
-    protected static void Key(KeyCode key)
-    {
-        Host.PressKey(key);
-        Flush();
-    }
-
     protected static string Shown { get { return Host.Describe().Replace("\r", ""); } }
-
-    protected static void NoErrors() { Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors)); }
 
     protected static string Window(string name) { return "WindowManager(Clone)/" + name; }
 }
@@ -96,6 +64,7 @@ public class MenuTests : MenuTest
 
         SaveProfiles("name=\"Ann\" current=\"true\"");
         Restart();
+        BootToMenu();
         Assert.Contains("text \"Welcome, Ann\"", Shown);
         Assert.Contains("text \"Change player\"", Shown);
         Press("ButtonPlay");
@@ -325,24 +294,12 @@ public class CheatKeyTests : LevelFixture
         Key(KeyCode.S);
         Assert.Equal(1, Store.GetTotalKnightCount());
 
-        Host.AddScene("MainMap", () =>
-        {
-            Scenes.Camera();
-            foreach (string marker in new[] { "Marker1", "Marker2" })
-                new GameObject(marker).AddComponent<MapMarker>().SceneName = marker;
-            new GameObject("MapManager").AddComponent<MapManager>();
-        });
+        Host.AddScene("MainMap", Scenes.BuildMainMap);
         Host.LoadScene("MainMap");
         Host.Step();
         Assert.Null(GameObject.Find("Marker2"));
         Key(KeyCode.A);
         Assert.NotNull(GameObject.Find("Marker2"));
         Assert.Empty(Host.Errors);
-    }
-
-    private static void Key(KeyCode key)
-    {
-        Host.PressKey(key);
-        Flush();
     }
 }

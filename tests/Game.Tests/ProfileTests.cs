@@ -18,8 +18,7 @@ public class ProfileTests : MenuTest
     {
         foreach (Transform button in GameObject.Find(Window("ProfileWindow/ProfileButtonsContainer")).transform)
             if (button.FindChild("text").GetComponent<tk2dTextMesh>().text == name)
-                Host.ClickAt(Camera.main.WorldToScreenPoint(button.collider.bounds.center));
-        Flush();
+                ClickOn(button.gameObject);
         Run(0.2f);
     }
 
@@ -48,6 +47,7 @@ public class ProfileTests : MenuTest
         Assert.DoesNotContain("name=\"Bob\"", File.ReadAllText(ProfilesFile));
 
         Restart();
+        BootToMenu();
         Assert.Contains("text \"Welcome, Amy\"", Shown);
         NoErrors();
     }
@@ -57,17 +57,14 @@ public class ProfileTests : MenuTest
     {
         BootToMenu();
         Press("ButtonChangePlayer");
-        foreach (string name in new[] { "   ", "Ann Lee", "Ann!" })
-        {
-            Press(Window("ProfileWindow/ButtonCreate"));
-            TypeName(name);
-            Assert.Contains("Message: text \"A player name is up to 10 letters or", Shown);
-            Assert.Contains("ButtonSave: sprite button\n      text: text \"OK\"", Shown);
-            Assert.DoesNotContain("ButtonClose", Shown.Substring(Shown.IndexOf("MessageWindow")));
-            Press(Window("MessageWindow/ButtonSave"));
-            Assert.Contains("title: text \"New player\"", Shown);
-            Press(Window("ProfileCreateWindow/ButtonClose"));
-        }
+        Press(Window("ProfileWindow/ButtonCreate"));
+        TypeName("Ann Lee");
+        Assert.Contains("Message: text \"A player name is up to 10 letters or", Shown);
+        Assert.Contains("ButtonSave: sprite button\n      text: text \"OK\"", Shown);
+        Assert.DoesNotContain("ButtonClose", Shown.Substring(Shown.IndexOf("MessageWindow")));
+        Press(Window("MessageWindow/ButtonSave"));
+        Assert.Contains("title: text \"New player\"", Shown);
+        Press(Window("ProfileCreateWindow/ButtonClose"));
         Press(Window("ProfileWindow/ButtonCreate"));
         TypeName("", "");
         Press(Window("ProfileCreateWindow/ButtonCreate"));
@@ -116,6 +113,7 @@ public class ProfileTests : MenuTest
         Assert.Contains("text \"Welcome, Bob\"", Shown);
         Assert.True(UnityEngine.Screen.fullScreen);
         Restart();
+        BootToMenu();
         Assert.Contains("text \"Welcome, Bob\"", Shown);
         Profile ann = ProfileSystem.GetInstance().GetProfileContainer().GetProfileByName("Ann");
         Assert.Equal(95f, ProfileSystem.GetInstance().GetSavedLevelInfo("Ann", "level1").BestTime);

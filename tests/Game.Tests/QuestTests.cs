@@ -7,7 +7,7 @@ using Res = ResourceManager.ResourceType;
 using Kind = BuildingManager.ConstructionType;
 
 /// <summary>NPC quests: the hero reaching a quest character runs its active TaskNpc.</summary>
-public class QuestTests : LevelPlayFixture
+public class QuestTests : LevelFixture
 {
     [Fact]
     public void TheHeroTalksTheOgreOffTheRoadWhichCompletesTheGoalAndCallsTheTutorial()
@@ -29,7 +29,7 @@ public class QuestTests : LevelPlayFixture
             LevelPlay.Frame();
             LevelPlay.Tutorial(LevelPlay.Task("level1.tutorial.1:wood"));
         });
-        ClickOn(GameObject.Find("text_background"));
+        SkipTalk();
         Store.AddResource(Res.HERO, 1);
 
         ClickOn(ogr.gameObject);
@@ -41,19 +41,12 @@ public class QuestTests : LevelPlayFixture
         Assert.Contains("Atom1: text \"Gather wood\"", Host.Describe());
 
         // After the talk, the tutorial task the quest names points at the wood.
-        for (int i = 0; i < 3; i++) ClickOn(GameObject.Find("text_background"));
+        for (int i = 0; i < 3; i++) SkipTalk();
         Run(1f);
         Assert.NotNull(wood.transform.Find("TutorialArrow(Clone)"));
         Run(3f);
         Assert.True(ogr == null);
         Assert.Empty(Host.Errors);
-    }
-
-    /// <summary>Counts the Act messages a quest sends it.</summary>
-    private class Actor : MonoBehaviour
-    {
-        public int acts;
-        void Act() { acts++; }
     }
 
     /// <summary>A scene object by name, with a hidden child when asked, or a looping clip.</summary>
@@ -69,14 +62,14 @@ public class QuestTests : LevelPlayFixture
     public void OneVisitAfterAnotherTheElderCarriesOutEachOpenTaskOnTheObjectsItNames()
     {
         BaseNpc elder = null;
-        Actor mason = null;
+        Recorder mason = null;
         GameObject field = null, mine = null, powder = null, water = null, canal = null;
         LoadLevel("0-1", () =>
         {
             elder = LevelPlay.Npc<RemoveFog>("Elder", new string[0]).GetComponent<BaseNpc>();
             foreach (System.Type t in new[] { typeof(OpenField), typeof(FixMine), typeof(GivePowder), typeof(BuildDum) })
                 elder.tasks.Add((TaskNpc)elder.gameObject.AddComponent(t));
-            mason = new GameObject("Stonemanson").AddComponent<Actor>();
+            mason = new GameObject("Stonemanson").AddComponent<Recorder>();
             field = With("Field", "Marker");
             mine = With("Mine", "Marker");
             powder = With("PowderBags");
@@ -95,7 +88,7 @@ public class QuestTests : LevelPlayFixture
             Assert.Equal(visit, elder.tasks.Count(t => t.completed));
         }
         Assert.Null(elder.GetActiveTask());
-        Assert.Equal(1, mason.acts);
+        Assert.Equal(new[] { "Act" }, mason.Got);
         Assert.True(field.transform.Find("Marker").gameObject.active && mine.transform.Find("Marker").gameObject.active);
         Assert.Equal(new Vector3(100, 50, -30), powder.transform.position);
         GameObject dam = GameObject.Find("DumpFixStone(Clone)");

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Hosting;
 using Xunit;
 using Res = ResourceManager.ResourceType;
 using Kind = BuildingManager.ConstructionType;
 
-/// <summary>Job 2, the resource store, and job 10, resource emitters.</summary>
+/// <summary>Job 2, the resource store, job 10, resource emitters, and job 11, instant and special resources.</summary>
 public class ResourceTests : LevelFixture
 {
     [Fact]
@@ -53,7 +52,7 @@ public class ResourceTests : LevelFixture
             mill.transform.position += new Vector3(0, 100, 0);      // it stands behind its waypoint
             GameObject part = new GameObject("building_animation");
             part.transform.parent = mill.transform;
-            part.AddComponent<tk2dAnimatedSprite>().anim = ((GameObject)Resources.Load("Constructions/EmitterAnimation")).GetComponent<tk2dSpriteAnimation>();
+            part.AddComponent<tk2dAnimatedSprite>().anim = LevelPlay.Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
             emitter = mill.AddComponent<ResourceEmitter>();
             emitter.type = Res.FOOD;
             emitter.amount = 3;
@@ -74,6 +73,44 @@ public class ResourceTests : LevelFixture
         Assert.InRange(emitter.GetProgressBar().transform.Find("Fill").GetComponent<tk2dSprite>().ProgressValue, 0.01f, 0.5f);
         Run(10);
         Assert.NotNull(emitter.GetEmmitedResource());
+        NoErrors();
+    }
+
+    [Fact]
+    public void InstantResourcesCreditAtOnceTheGoblinTakesItsTimeOffAndTheTreeLeavesItsStumpAndDust()
+    {
+        GameObject coins = null, goblin = null, tree = null;
+        LoadLevel("0-1-2 0-3 0-4", () =>
+        {
+            coins = Resource(4, Res.MONEY, 7);
+            coins.GetComponent<Resource>().CollectImmediatly = true;
+            goblin = Resource(2, Res.TIME, 30);
+            goblin.GetComponent<Resource>().actName = "resource.act.goblin";
+            goblin.AddComponent<Goblin>();
+            tree = Resource(3, Res.WOOD, 5, miningTime: 1);
+            tree.AddComponent<Tree>();
+            tree.AddComponent<DustResource>();
+            LevelPlay.Sprite<tk2dSprite>(LevelPlay.Child(tree, "Dust"), "Effects/EffectsCollection", "dust");
+        });
+        tk2dSprite gold = ActionMenu.GetInstance().transform.Find("Progress_gold").GetComponent<tk2dSprite>();
+        System.Func<float> clock = () => (1 - gold.scale.x) * 360;
+        Assert.InRange(clock(), 30, 32);                         // the goblin's time is on the clock
+        ClickOn(coins);
+        Assert.Equal(37, Store.GetCount(Res.MONEY));
+        Assert.Equal(2, Store.GetCount(Res.WORKER));
+        Run(0.1f);
+        Assert.True(coins == null);
+
+        ClickOn(goblin);
+        ClickOn(tree);
+        Run(4);
+        Assert.True(tree.transform.Find("Dust").gameObject.active);
+        Assert.InRange(clock(), 5, 7);                           // the goblin is caught: its 30 s are off
+        Run(1.5f);
+        Assert.Equal(tree.transform.position.x, GameObject.Find("CuttedTree(Clone)").transform.position.x);
+        Run(3);
+        Assert.True(goblin == null && tree == null);
+        Assert.InRange(clock(), 9.5f, 11);
         NoErrors();
     }
 }

@@ -63,7 +63,7 @@ public class ScreenTests : MenuTest
     public void APortraitWindowBlocksTheStartWithWarning7UntilAKeyQuits()
     {
         Host.SetScreen(800, 1280, true, Screen.resolutions);
-        Directory.CreateDirectory(Path.Combine(Root, "Logos"));
+        Logos();
         Boot();
         Run(15f);
         Assert.Equal("Logo", Application.loadedLevelName);

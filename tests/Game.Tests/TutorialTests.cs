@@ -23,8 +23,6 @@ public class TutorialTests : LevelFixture
         SkipTalk();
     }
 
-    private static void SkipTalk() { ClickOn(GameObject.Find("text_background")); }
-
     private static bool Arrow(GameObject over) { return over.GetComponentsInChildren<Transform>().Any(t => t.name == "TutorialArrow(Clone)"); }
 
     [Fact]
@@ -39,7 +37,7 @@ public class TutorialTests : LevelFixture
         SkipTalk();
         Assert.True(Arrow(_wood));
         // A click elsewhere does nothing while the arrow waits for its target.
-        ClickOn(Icons(Main)[0].gameObject);
+        ClickOn(Icon(Main, "hire_worker"));
         Assert.True(Arrow(_wood));
         Assert.Equal(20, Store.GetCount(Res.FOOD));
 
@@ -50,7 +48,7 @@ public class TutorialTests : LevelFixture
         Assert.Equal("left gerald_1: More hands work faster: hire a worker at the castle.", LevelPlay.Said());
         SkipTalk();
         // The castle's hire icon gets the arrow.
-        Assert.True(Arrow(Icons(Main)[0].gameObject));
+        Assert.True(Arrow(Icon(Main, "hire_worker")));
         Assert.Empty(Host.Errors);
     }
 

@@ -4,19 +4,12 @@ using Xunit;
 /// <summary>Small widgets: the cyclic timer, the camera set-up and the camera shake.</summary>
 public class WidgetTests : GameTest
 {
-    /// <summary>Counts the messages a timer sends it.</summary>
-    private class Receiver : MonoBehaviour
-    {
-        public int ticks;
-        void OnTimer() { ticks++; }
-    }
-
     [Fact]
     public void MainTimerFillsItsSpriteThenSendsItsMessageOncePerCycle()
     {
         AnimationEffects effects = new GameObject("AnimationEffects").AddComponent<AnimationEffects>();
         effects.clips = new[] { new AnimationClip { name = "Highlight", length = 0.5f, wrapMode = WrapMode.Once } };
-        Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
+        Recorder receiver = new GameObject("Receiver").AddComponent<Recorder>();
         GameObject go = new GameObject("Timer");
         tk2dSprite sprite = go.AddComponent<tk2dSprite>();
         go.AddComponent<AudioSource>().clip = new AudioClip();
@@ -27,16 +20,16 @@ public class WidgetTests : GameTest
 
         Run(1f);
         Assert.InRange(sprite.ProgressValue, 0.45f, 0.55f);
-        Assert.Equal(0, receiver.ticks);
+        Assert.Empty(receiver.Got);
         Run(1.1f);
-        Assert.Equal(1, receiver.ticks);
+        Assert.Single(receiver.Got);
         Assert.Equal(1f, sprite.ProgressValue);
         Assert.True(go.audio.isPlaying);
         // The highlight holds the timer: the next cycle starts after it, so it ends after 4.5 s.
         Run(2.2f);
-        Assert.Equal(1, receiver.ticks);
+        Assert.Single(receiver.Got);
         Run(0.5f);
-        Assert.Equal(2, receiver.ticks);
+        Assert.Equal(2, receiver.Got.Count);
         Assert.Empty(UnityEngine.Hosting.Host.Errors);
     }
 

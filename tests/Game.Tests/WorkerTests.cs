@@ -4,12 +4,10 @@ using UnityEngine.Hosting;
 using Xunit;
 using Res = ResourceManager.ResourceType;
 
-/// <summary>Job 6, workers gather, and job 9, the hero's quest tasks.</summary>
+/// <summary>Job 6, workers gather, job 9, the hero's quest tasks, job 13, the revision of marked tasks, and job 14, the end of level celebration.</summary>
 public class WorkerTests : LevelFixture
 {
     private static GameObject[] Out(string tag) { return GameObject.FindGameObjectsWithTag(tag); }
-
-    private static string Clip(GameObject unit) { return unit.GetComponent<tk2dAnimatedSprite>().clipName; }
 
     [Fact]
     public void AWorkerWalksToTheResourceGathersItAndCarriesItHome()
@@ -92,12 +90,8 @@ public class WorkerTests : LevelFixture
         GameObject well = null;
         LoadLevel("0-1-2", () =>
         {
-            well = Put(Clickable("Well", Constructions, "spot"), 2);
-            MasterObject quest = well.AddComponent<MasterObject>();
-            quest.IsQuest = true;
-            quest.miningTime = 0.5f;
+            well = Quest(2);
             well.AddComponent<ResourceRequire>().FromDictionary(new System.Collections.Generic.Dictionary<Res, int> { { Res.WOOD, 3 } });
-            well.AddComponent<Recorder>();
         });
         Store.AddResource(Res.HERO, 1);
         ClickOn(well);
@@ -112,10 +106,8 @@ public class WorkerTests : LevelFixture
         Assert.Equal(7, Store.GetCount(Res.WOOD));
         NoErrors();
     }
-}
 
-public class HeroQueueTests : LevelFixture
-{
+    /// <summary>A quest object the hero is sent to, on waypoint at.</summary>
     private GameObject Quest(int at)
     {
         GameObject well = Put(Clickable("Well" + at, Constructions, "spot"), at);
@@ -139,16 +131,52 @@ public class HeroQueueTests : LevelFixture
         Run(15);
         Assert.All(new[] { first, second, third }, q => Assert.Contains("OnInteract", q.GetComponent<Recorder>().Got));
         Assert.Equal(1, Store.GetCount(Res.HERO));
-        Assert.Empty(GameObject.FindGameObjectsWithTag("Hero"));
+        Assert.Empty(Out("Hero"));
         NoErrors();
     }
-}
 
-/// <summary>Keeps the messages an object got.</summary>
-public class Recorder : MonoBehaviour
-{
-    public readonly System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
-    private void OnInteract() { Got.Add("OnInteract"); }
-    private void OnActionDone() { Got.Add("OnActionDone"); }
-    private void OnPointerDown() { Got.Add("OnPointerDown"); }
+    [Fact]
+    public void OnceAllWorkersAreHomeAMarkedTaskOutOfTheQueueIsTakenAgain()
+    {
+        GameObject stone = null, wood = null;
+        LoadLevel("0-1-2-3 1-4", () =>
+        {
+            stone = Resource(3, Res.STONE, 4, workers: 2, miningTime: 1);
+            wood = Resource(4, Res.WOOD, 5, miningTime: 0.5f);
+        });
+        ClickOn(stone);
+        Run(1);
+        ClickOn(wood);                                           // no worker is free for it
+        Selection.RemoveFromQueue(wood, false);                  // out of the queue, still marked
+        Assert.Equal("check", MarkerOn(wood));
+        Run(11);
+        Assert.Equal(4, Store.GetCount(Res.STONE));
+        Assert.Equal(1, Store.GetCount(Res.WORKER));             // one went out for it once both were home
+        Run(8);
+        Assert.Equal(15, Store.GetCount(Res.WOOD));
+        NoErrors();
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AtTheLevelsEndTheWorkersCheerOnFreeWaypointsOrAtTheEndPointWithTheHero(bool endPoint)
+    {
+        LoadLevel("0-1-2-3 1-4", () =>
+        {
+            ProfileSystem.GetInstance().AddProfile("Ann");
+            Resource(1, Res.WOOD, 5);
+            if (!endPoint) return;
+            Points[4].name = "WayPointEnd";
+            Main.GetComponent<MainBuilding>().returnToMain = false;
+        });
+        TaskManager.GetInstance().FinishLevel();
+        Run(7);
+        WayPoint[] to = endPoint ? new[] { Points[4] } : Points.Skip(2).ToArray();
+        Assert.Equal(2, Out("Worker").Length);
+        Assert.All(Out("Worker"), w => Assert.True(to.Any(p => Near(w, p.transform.position)) && Clip(w) == "happiness"));
+        Assert.Equal(endPoint, Out("Hero").Any(h => Near(h, Points[4].transform.position)));
+        Assert.True(Played("SoundSalut"));
+        NoErrors();
+    }
 }

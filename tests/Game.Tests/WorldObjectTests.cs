@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>World objects of a level: scenery, rockfall and Gendalf, bridges, the escaping NPC,
 /// the elder, Naira and the crystal spot.</summary>
-public class WorldObjectTests : LevelPlayFixture
+public class WorldObjectTests : LevelFixture
 {
     /// <summary>An animated sprite with the named clips (no frames).</summary>
     private static GameObject Animated(string name, params string[] clips)
@@ -29,8 +29,6 @@ public class WorldObjectTests : LevelPlayFixture
         go.AddComponent<T>().miningTime = 1;
         return Put(go, i);
     }
-
-    private static string Clip(GameObject go) { return go.GetComponent<tk2dAnimatedSprite>().clipName; }
 
     /// <summary>The level's goals: the completer goal of flag, telling recipient, and an open one after it.</summary>
     private static TaskCompleterObject GoalOf(GameObject flagOwner, GameObject recipient)
@@ -169,7 +167,7 @@ public class WorldObjectTests : LevelPlayFixture
             naira = Worked<MasterObject>("Naira", 5);
             naira.AddComponent<Naira>();
             GameObject prisoner = Put(Animated("Prisoner", "idle_down"), 3);
-            prisoner.GetComponent<tk2dAnimatedSprite>().anim = ((GameObject)Resources.Load("Units/NpcAnimation")).GetComponent<tk2dSpriteAnimation>();
+            prisoner.GetComponent<tk2dAnimatedSprite>().anim = LevelPlay.Load<tk2dSpriteAnimation>("Units/NpcAnimation");
             prisoner.AddComponent<BotBehaviour>();
             npc = prisoner.AddComponent<EscapeNPC>();
             npc.endPoint = Points[4];
@@ -218,7 +216,7 @@ public class WorldObjectTests : LevelPlayFixture
     public void FogPlanesCircleTheirCentreAtTheirRadiiAndWobbleInDepth()
     {
         FogPlanes fog = new GameObject("Fog").AddComponent<FogPlanes>();
-        Transform near = Child(fog.gameObject, "near"), far = Child(fog.gameObject, "far");
+        Transform near = LevelPlay.Child(fog.gameObject, "near").transform, far = LevelPlay.Child(fog.gameObject, "far").transform;
         fog.Planes = new[] { near, far };
         fog.Radiuses = new[] { 20f, 60f };
         fog.StartPosition = new Vector3(5, 5, 0);
@@ -239,8 +237,8 @@ public class WorldObjectTests : LevelPlayFixture
     public void MoveByPointsLeadsItsObjectToEachChildPointInTurnThenBackToTheFirst()
     {
         MoveByPoints path = new GameObject("Path").AddComponent<MoveByPoints>();
-        Child(path.gameObject, "p1").position = new Vector3(100, 0, 0);
-        Child(path.gameObject, "p2").position = new Vector3(100, 100, 0);
+        LevelPlay.Child(path.gameObject, "p1").transform.position = new Vector3(100, 0, 0);
+        LevelPlay.Child(path.gameObject, "p2").transform.position = new Vector3(100, 100, 0);
         path.MoveObject = new GameObject("Bird").transform;
         path.MoveObject.position = new Vector3(0, 0, -7);
         path.MoveSpeed = 3f;
@@ -289,12 +287,5 @@ public class WorldObjectTests : LevelPlayFixture
         Host.Step();
 
         Assert.Equal(15, smoke.particleEmitter.particleCount);
-    }
-
-    private static Transform Child(GameObject parent, string name)
-    {
-        Transform t = new GameObject(name).transform;
-        t.parent = parent.transform;
-        return t;
     }
 }
