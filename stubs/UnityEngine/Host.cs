@@ -148,7 +148,7 @@ namespace UnityEngine.Hosting
         {
             Vector2? click = Input.mouseDown[0] ? new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) : (Vector2?)null;
             GUI.BeginFrame(click, Input.inputString);
-            Runtime.DrawGui();
+            Runtime.CallStarted("OnGUI");
         }
 
         // ---- input ----
