@@ -159,14 +159,14 @@ namespace UnityEngine
 
         /// <summary>A file under the host's Resources folder, by path without extension:
         /// .prefab gives a GameObject template, text gives a TextAsset, an image a Texture2D,
-        /// a sound an AudioClip, .font a Font, .mat a Material.</summary>
+        /// a sound an AudioClip, .font a Font, .mat a Material. A path with no file is
+        /// remembered as null.</summary>
         public static Object Load(string path)
         {
             Object found;
-            if (Cache.TryGetValue(path, out found) && found != null) return found;
+            if (Cache.TryGetValue(path, out found) && (ReferenceEquals(found, null) || found != null)) return found;
             string file = FindFile(path);
-            if (file == null) return null;
-            found = LoadFile(file, Path.GetFileNameWithoutExtension(path));
+            found = file == null ? null : LoadFile(file, Path.GetFileNameWithoutExtension(path));
             Cache[path] = found;
             return found;
         }
