@@ -19,7 +19,6 @@ public class AudioManager : MonoBehaviour
 
     private string _currentClip = string.Empty;
 
-    private float _musicVolume = 1f;
     private float _soundVolume = 1f;
     private bool _mute;
 
@@ -138,18 +137,17 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void UpdateSettings(Profile profile)
     {
-        _musicVolume = profile.MusicVolume;
         _soundVolume = profile.SoundValue;
         _mute = profile.IsMuteSound;
 
-        _music.volume = _musicVolume;
+        _music.volume = profile.MusicVolume;
         _music.mute = _mute;
         foreach (var sound in _sounds.Values)
         {
             sound.volume = _soundVolume;
             sound.mute = _mute;
         }
-        Logger.Log("== Audio settings == music=" + _musicVolume + " sound=" + _soundVolume + " mute=" + _mute);
+        Logger.Log("== Audio settings == music=" + profile.MusicVolume + " sound=" + _soundVolume + " mute=" + _mute);
     }
 
     /// <summary>
