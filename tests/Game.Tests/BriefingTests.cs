@@ -15,10 +15,10 @@ public class BriefingTests : LevelFixture
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
             LevelPlay.Frame();
-            if (goblin > 0) LevelPlay.Goblin(goblin);
+            if (goblin > 0) Levels.Goblin(goblin);
             if (!goals) return;
-            TaskAtom wood = LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.1"), rock = LevelPlay.Atom<TaskAtom>("Atom2", "level1.goal.2");
-            LevelPlay.Tasks(LevelPlay.Group("Group1", wood, rock), LevelPlay.Group("Group2", LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.3")));
+            TaskAtom wood = Levels.Atom<TaskAtom>("Atom1", "level1.goal.1"), rock = Levels.Atom<TaskAtom>("Atom2", "level1.goal.2");
+            Levels.Tasks(Levels.Group("Group1", wood, rock), Levels.Group("Group2", Levels.Atom<TaskAtom>("Atom1", "level1.goal.3")));
         }, name: name, start: start);
         if (start) SkipTalk();
     }
@@ -137,7 +137,7 @@ public class BriefingTests : LevelFixture
     public void TheTutorialSwitchCyclesItsModesAndOffForThisLevelEndsWithTheLevel()
     {
         TutorialManager tutorial = null;
-        LoadLevel("0-1", () => { ProfileSystem.GetInstance().AddProfile("Ann"); LevelPlay.Frame(); tutorial = LevelPlay.Tutorial(); });
+        LoadLevel("0-1", () => { ProfileSystem.GetInstance().AddProfile("Ann"); LevelPlay.Frame(); tutorial = Levels.Tutorial(); });
         tk2dTextMesh text = GameObject.Find("Hud/ActionMenu/Button_s/text").GetComponent<tk2dTextMesh>();
         Assert.Equal("Tutorial: on", text.text);
         string[] seen = new string[3];

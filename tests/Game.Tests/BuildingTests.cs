@@ -12,7 +12,7 @@ public class BuildingTests : LevelFixture
     private GameObject BuildHovel(out GameObject spot)
     {
         GameObject s = null;
-        LoadLevel("0-1-2", () => s = Spawn("Constructions/SPOT_BUILDS", 2));
+        LoadLevel("0-1-2", () => s = Levels.Spawn("Constructions/SPOT_BUILDS", 2));
         spot = s;
         ClickOn(Icon(spot, "build"));
         Run(6);
@@ -23,7 +23,7 @@ public class BuildingTests : LevelFixture
     public void ABuildTurnsTheSpotIntoAHovel()
     {
         GameObject spot = null;
-        LoadLevel("0-1-2", () => spot = Spawn("Constructions/SPOT_BUILDS", 2));
+        LoadLevel("0-1-2", () => spot = Levels.Spawn("Constructions/SPOT_BUILDS", 2));
         ClickOn(Icon(spot, "build"));
         Assert.Equal(0, Store.GetCount(Res.WOOD));
         Run(3.5f);                                               // the worker is there and works
@@ -33,7 +33,7 @@ public class BuildingTests : LevelFixture
         GameObject hovel = GameObject.Find("HOVEL(Clone)");
         Assert.NotNull(hovel);
         Assert.False(spot.active);
-        Assert.Same(Points[2], PathManager.GetInstance().FindGameObjectWayPoint(hovel));
+        Assert.Same(Levels.Points[2], PathManager.GetInstance().FindGameObjectWayPoint(hovel));
         Assert.Equal(new[] { "improve", "destruct" }, Icons(hovel).Select(i => i.GetComponent<tk2dSprite>().spriteName));
         Assert.DoesNotContain("ProgressBar", Host.Describe());
         NoErrors();
@@ -66,7 +66,7 @@ public class BuildingTests : LevelFixture
         Assert.True(hovel == null);
         Assert.True(spot.active);
         Assert.Equal(3, Store.GetCount(Res.WOOD));               // 30 per cent of 10
-        Assert.Equal(new[] { spot }, Points[2].GetGameObjects().Where(g => g != null && g.GetComponent<IconButton>() == null));
+        Assert.Equal(new[] { spot }, Levels.Points[2].GetGameObjects().Where(g => g != null && g.GetComponent<IconButton>() == null));
         Assert.True(Icon(spot, "build").active);             // it can be built on again
         NoErrors();
     }
@@ -76,7 +76,7 @@ public class BuildingTests : LevelFixture
     {
         LoadLevel("0-1");
         Store.AddResource(Res.FOOD, 20);
-        GameObject hire = Icon(Main, "hire_worker");
+        GameObject hire = Icon(Levels.Main, "hire_worker");
         ClickOn(hire);
         Assert.Equal(35, Store.GetCount(Res.FOOD));
         Run(2);
@@ -84,21 +84,21 @@ public class BuildingTests : LevelFixture
         Run(2.5f);
         Assert.Equal(3, Store.GetCount(Res.WORKER));
         Assert.Equal(3, Store.GetCount(Res.TOTAL_WORKER));
-        Assert.Equal(10, Price(Icon(Main, "hire_worker"), Res.FOOD));
+        Assert.Equal(10, Price(Icon(Levels.Main, "hire_worker"), Res.FOOD));
 
-        ClickOn(Icon(Main, "hire_worker"));
+        ClickOn(Icon(Levels.Main, "hire_worker"));
         Run(4.5f);
-        ClickOn(Icon(Main, "hire_worker"));
+        ClickOn(Icon(Levels.Main, "hire_worker"));
         Run(4.5f);
         Assert.Equal(5, Store.GetCount(Res.WORKER));
         Assert.Equal(10, Store.GetCount(Res.FOOD));
-        Assert.Empty(Icons(Main));
+        Assert.Empty(Icons(Levels.Main));
         NoErrors();
     }
 
     private GameObject Barrack(int at)
     {
-        GameObject barrack = Construction(at, Kind.BARRACK, Action<SellBuyAction>("actions.hire", Kind.DEFAULT, "hire_soldier",
+        GameObject barrack = Levels.Construction(at, Kind.BARRACK, Levels.Action<SellBuyAction>("actions.hire", Kind.DEFAULT, "hire_soldier",
             new Dictionary<Res, int> { { Res.SOLDIER, 1 } }));
         barrack.AddComponent<Barrack>();
         return barrack;
@@ -111,7 +111,7 @@ public class BuildingTests : LevelFixture
         LoadLevel("0-1-2 1-3", () =>
         {
             barrack = Barrack(2);
-            bandit = Spawn("Enemies/Bandit", 3);
+            bandit = Levels.Spawn("Enemies/Bandit", 3);
         });
         Assert.Equal(10, Price(Icon(barrack, "hire_soldier"), Res.MONEY));
         ClickOn(Icon(barrack, "hire_soldier"));
@@ -134,7 +134,7 @@ public class BuildingTests : LevelFixture
         GameObject barrack = null;
         LoadLevel("0-1-2", () =>
         {
-            Put(Clickable("Rock", Constructions, "spot"), 1);
+            Levels.Put(Levels.Clickable("Rock", Levels.Constructions, "spot"), 1);
             barrack = Barrack(2);
         });
         GameObject hire = Icon(barrack, "hire_soldier");

@@ -15,8 +15,8 @@ public class ClickTests : LevelFixture
     {
         LoadLevel(links, () =>
         {
-            _wood = Resource(3, Res.WOOD, 5);
-            _spot = Construction(4, Kind.SPOT_BUILDS, Action<BuildConstructionAction>("actions.build", Kind.HOVEL, "build"));
+            _wood = Levels.Resource(3, Res.WOOD, 5);
+            _spot = Levels.Construction(4, Kind.SPOT_BUILDS, Levels.Action<BuildConstructionAction>("actions.build", Kind.HOVEL, "build"));
         });
     }
 
@@ -43,8 +43,8 @@ public class ClickTests : LevelFixture
     {
         LoadLevel("0-1-2-3", () =>
         {
-            _wood = Resource(3, Res.WOOD, 5);
-            LevelPlay.Dialogs();
+            _wood = Levels.Resource(3, Res.WOOD, 5);
+            Levels.Dialogs();
         });
         Assert.True(DialogManager.GetInstance().IsStillTalking());   // the level's start monolog
         DialogManager.GetInstance().Monolog("gerald_1", "level1.text.end");
@@ -61,9 +61,9 @@ public class ClickTests : LevelFixture
     public void ABuildingsActionsShowAsIconsWithTheirConfiguredPrices()
     {
         GameObject hovel = null;
-        LoadLevel("0-1", () => hovel = Construction(1, Kind.HOVEL,
-            Action<ImproveBuildingAction>("actions.upgrade", Kind.DEFAULT, "improve"),
-            Action<DestructBuildingAction>("actions.destruct", Kind.DEFAULT, "destruct")));
+        LoadLevel("0-1", () => hovel = Levels.Construction(1, Kind.HOVEL,
+            Levels.Action<ImproveBuildingAction>("actions.upgrade", Kind.DEFAULT, "improve"),
+            Levels.Action<DestructBuildingAction>("actions.destruct", Kind.DEFAULT, "destruct")));
 
         IconButton[] icons = Icons(hovel);
         Assert.Equal(new[] { "improve", "destruct" }, icons.Select(i => i.GetComponent<tk2dSprite>().spriteName));
@@ -74,7 +74,7 @@ public class ClickTests : LevelFixture
         Assert.Equal(new Vector2(114, 50), (Vector2)icons[1].transform.localPosition);
         Assert.Equal(4, Price(icons[0].gameObject, Res.WOOD));
         Assert.Equal(1, Price(icons[1].gameObject, Res.WORKER));
-        Assert.Equal(5, Price(Icon(Main, "hire_worker"), Res.FOOD));
+        Assert.Equal(5, Price(Icon(Levels.Main, "hire_worker"), Res.FOOD));
         NoErrors();
     }
 
@@ -84,9 +84,9 @@ public class ClickTests : LevelFixture
         GameObject hovel = null;
         LoadLevel("0-1", () =>
         {
-            hovel = Construction(1, Kind.HOVEL,
-                Action<ImproveBuildingAction>("actions.upgrade", Kind.DEFAULT, "improve"),
-                Action<DestructBuildingAction>("actions.destruct", Kind.DEFAULT, "destruct"));
+            hovel = Levels.Construction(1, Kind.HOVEL,
+                Levels.Action<ImproveBuildingAction>("actions.upgrade", Kind.DEFAULT, "improve"),
+                Levels.Action<DestructBuildingAction>("actions.destruct", Kind.DEFAULT, "destruct"));
             BaseBehaviour bb = hovel.GetComponent<BaseBehaviour>();
             bb.IconPosition = new Vector2(-80, 120);
             bb.IconVerticalOrientation = true;
@@ -151,8 +151,8 @@ public class ClickTests : LevelFixture
     {
         LoadLevel("0-1-2-3", () =>
         {
-            _wood = Resource(3, Res.WOOD, 5);
-            Put(Clickable("Rock", Constructions, "spot"), 2);
+            _wood = Levels.Resource(3, Res.WOOD, 5);
+            Levels.Put(Levels.Clickable("Rock", Levels.Constructions, "spot"), 2);
         });
         ClickOn(_wood);
         Assert.Equal("cross", MarkerOn(_wood));
@@ -175,8 +175,8 @@ public class ClickTests : LevelFixture
         GameObject hovel = null;
         LoadLevel("0-1-2-3 1-4", () =>
         {
-            _wood = Resource(3, Res.WOOD, 5, workers: 3);
-            hovel = Spawn("Constructions/HOVEL", 4);
+            _wood = Levels.Resource(3, Res.WOOD, 5, workers: 3);
+            hovel = Levels.Spawn("Constructions/HOVEL", 4);
         });
         Hover(_wood);
         Run(0.2f);

@@ -14,10 +14,10 @@ public class DialogTests : LevelFixture
         {
             LevelPlay.Frame();
             _monk = LevelPlay.Npc<TaskNpc>("Monk", npcTexts, "level1.hero.1");
-            Put(_monk.gameObject, 2);
+            Levels.Put(_monk.gameObject, 2);
         });
         SkipTalk();
-        _hero = (GameObject)Object.Instantiate(Init.HeroPrefab, Points[1].transform.position, Quaternion.identity);
+        _hero = (GameObject)Object.Instantiate(Init.HeroPrefab, Levels.Points[1].transform.position, Quaternion.identity);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class EffectsTests : GameTest
     {
         GameObject go = new GameObject(name);
         go.transform.position = at;
-        LevelPlay.Sprite<tk2dSprite>(go, "UI/Game/IconCollection", "icon");
+        Levels.Sprite<tk2dSprite>(go, "UI/Game/IconCollection", "icon");
         return go;
     }
 

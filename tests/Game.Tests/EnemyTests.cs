@@ -15,7 +15,7 @@ public class EnemyTests : LevelFixture
         // 4 (start) - 2 - 3 (the hovel), and 2 - 1 (the end).
         LoadLevel("0-1-2-3 2-4", () =>
         {
-            hovel = Construction(3, Type.HOVEL);
+            hovel = Levels.Construction(3, Type.HOVEL);
             Enemy bandit = Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Raid(3, Type.HOVEL));
             bandit.IsNeedToReturn = true;
             Enemies(EnemyManager.SendingType.ON_START, bandit);
@@ -29,14 +29,14 @@ public class EnemyTests : LevelFixture
         Assert.True(Until(() => hovel == null, 6));
         GameObject ruin = GameObject.Find("HOVEL_BROKEN(Clone)");
         Assert.NotNull(ruin);
-        Assert.True(Points[3].HasGameObject(ruin));
+        Assert.True(Levels.Points[3].HasGameObject(ruin));
         Assert.NotNull(ruin.transform.FindChild("Dust(Clone)"));
 
-        Assert.True(Until(() => Points[1].HasGameObject(enemy), 8));
-        Assert.True(Near(enemy, Points[1].transform.position - new Vector3(40, 0, 0)));
-        Assert.True(Until(() => Points[4].HasGameObject(enemy), 8));
-        Assert.True(Near(enemy, Points[4].transform.position));
-        Assert.False(Points[1].HasGameObject(enemy));
+        Assert.True(Until(() => Levels.Points[1].HasGameObject(enemy), 8));
+        Assert.True(Near(enemy, Levels.Points[1].transform.position - new Vector3(40, 0, 0)));
+        Assert.True(Until(() => Levels.Points[4].HasGameObject(enemy), 8));
+        Assert.True(Near(enemy, Levels.Points[4].transform.position));
+        Assert.False(Levels.Points[1].HasGameObject(enemy));
         NoErrors();
     }
 
@@ -46,7 +46,7 @@ public class EnemyTests : LevelFixture
         LoadLevel("0-1-2-3", () => Enemies(EnemyManager.SendingType.ON_START,
             Raider(EnemyManager.EnemyType.BEAR, 3, 0), Raider(EnemyManager.EnemyType.SKELETON, 3, 0)).DelayBetweenEnemies = 2f, mainAt: -1);
         GameObject bear = GameObject.Find("Bear(Clone)1"), skeleton = GameObject.Find("Skeleton(Clone)2");
-        Vector3 spawn = Points[3].transform.position - new Vector3(20, 10, 0);
+        Vector3 spawn = Levels.Points[3].transform.position - new Vector3(20, 10, 0);
 
         Run(1f);
         Assert.Equal(1, new[] { bear, skeleton }.Count(e => !Near(e, spawn)));
@@ -71,7 +71,7 @@ public class EnemyTests : LevelFixture
 
         GameObject second = Manager.GetEnemyInstances()[0];
         Assert.True(second != null && second != first);
-        Assert.True(Until(() => Points[0].HasGameObject(second), 8));
+        Assert.True(Until(() => Levels.Points[0].HasGameObject(second), 8));
         NoErrors();
     }
 
@@ -81,7 +81,7 @@ public class EnemyTests : LevelFixture
         GameObject sawmill = null;
         LoadLevel("0-1-2-3 2-4 2-5", () =>
         {
-            sawmill = Construction(4, Type.SAWMILL);
+            sawmill = Levels.Construction(4, Type.SAWMILL);
             Enemies(EnemyManager.SendingType.ON_START,
                 Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Raid(5, Type.HOVEL)),
                 Raider(EnemyManager.EnemyType.BEAR, 3, 0, Raid(4, Type.SAWMILL)));
@@ -91,13 +91,13 @@ public class EnemyTests : LevelFixture
 
         Assert.True(Until(() =>
         {
-            banditAtEmptySpot |= Near(bandit, Points[5].transform.position);
-            bearAtSawmill |= Near(bear, Points[4].transform.position);
-            return Points[0].HasGameObject(bandit) && Points[0].HasGameObject(bear);
+            banditAtEmptySpot |= Near(bandit, Levels.Points[5].transform.position);
+            bearAtSawmill |= Near(bear, Levels.Points[4].transform.position);
+            return Levels.Points[0].HasGameObject(bandit) && Levels.Points[0].HasGameObject(bear);
         }, 20));
         Assert.False(banditAtEmptySpot);
         Assert.True(bearAtSawmill);
-        Assert.True(sawmill != null && Points[4].HasGameObject(sawmill));
+        Assert.True(sawmill != null && Levels.Points[4].HasGameObject(sawmill));
         NoErrors();
     }
 }

@@ -17,16 +17,16 @@ public class GoalTests : LevelFixture
         GameObject rock = null;
         LoadLevel("0-1-2", () =>
         {
-            wood = LevelPlay.Atom<TaskCollect>("Atom1", "level1.goal.1");
+            wood = Levels.Atom<TaskCollect>("Atom1", "level1.goal.1");
             wood.resourceStore[Res.WOOD] = 15;
             wood.Serialize();
-            rockGone = LevelPlay.Atom<TaskDestroyObject>("Atom2", "level1.goal.2");
-            rockGone.go = rock = Put(Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
+            rockGone = Levels.Atom<TaskDestroyObject>("Atom2", "level1.goal.2");
+            rockGone.go = rock = Levels.Put(Levels.Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
             ElderMonolog elder = new GameObject("Elder").AddComponent<ElderMonolog>();
             elder.elderText = "level1.elder.rock";
             rockGone.Recipient = elder.gameObject;
-            TaskAtom hovel = LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.3");
-            LevelPlay.Tasks(LevelPlay.Group("Group2", hovel), LevelPlay.Group("Group1", wood, rockGone));
+            TaskAtom hovel = Levels.Atom<TaskAtom>("Atom1", "level1.goal.3");
+            Levels.Tasks(Levels.Group("Group2", hovel), Levels.Group("Group1", wood, rockGone));
             LevelPlay.Frame();
         });
         SkipTalk();
@@ -56,24 +56,24 @@ public class GoalTests : LevelFixture
     public void EachKindOfGoalWaitsForItsOwnCondition()
     {
         GameObject a = new GameObject("A"), b = new GameObject("B"), hovel = new GameObject("Hovel");
-        TaskDestroyObjects all = LevelPlay.Atom<TaskDestroyObjects>("All", "x"), any = LevelPlay.Atom<TaskDestroyObjects>("Any", "x");
+        TaskDestroyObjects all = Levels.Atom<TaskDestroyObjects>("All", "x"), any = Levels.Atom<TaskDestroyObjects>("Any", "x");
         all.gameObjects = any.gameObjects = new[] { a, b };
         any.OR = true;
         TaskCompleterObject flag = a.AddComponent<TaskCompleterObject>();
-        TaskCompleter single = LevelPlay.Atom<TaskCompleter>("Single", "x");
+        TaskCompleter single = Levels.Atom<TaskCompleter>("Single", "x");
         single.completer = flag;
-        TaskManyCompleter many = LevelPlay.Atom<TaskManyCompleter>("Many", "x");
+        TaskManyCompleter many = Levels.Atom<TaskManyCompleter>("Many", "x");
         many.completers = new[] { flag, null };
         BaseNpc npc = b.AddComponent<BaseNpc>();
         npc.tasks = new List<TaskNpc> { b.AddComponent<TaskNpc>(), b.AddComponent<TaskNpc>() };
-        TaskNpcCompleter second = LevelPlay.Atom<TaskNpcCompleter>("Second", "x");
+        TaskNpcCompleter second = Levels.Atom<TaskNpcCompleter>("Second", "x");
         second.npc = b.AddComponent<TaskCompleterObject>();
         second.taskIndex = 1;
-        TaskManyNPCCompleter both = LevelPlay.Atom<TaskManyNPCCompleter>("Both", "x");
+        TaskManyNPCCompleter both = Levels.Atom<TaskManyNPCCompleter>("Both", "x");
         both.tasks = npc.tasks.ToArray();
         WayPoint spot = new GameObject("Spot").AddComponent<WayPoint>();
         hovel.AddComponent<BaseBehaviour>().contructionType = BuildingManager.ConstructionType.HOVEL;
-        TaskBuildConstructions build = LevelPlay.Atom<TaskBuildConstructions>("Build", "x");
+        TaskBuildConstructions build = Levels.Atom<TaskBuildConstructions>("Build", "x");
         build.wayPoints = new[] { spot, null };
         build.constructions[BuildingManager.ConstructionType.HOVEL] = 1;
         Host.Step();
@@ -110,12 +110,12 @@ public class GoalTests : LevelFixture
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
             ProfileSystem.GetInstance().GetCurrentProfile().TutorialMode = "EndGame";
-            goblin = LevelPlay.Goblin(30);
-            TaskDestroyObject rockGone = LevelPlay.Atom<TaskDestroyObject>("Atom1", "level1.goal.2");
-            rockGone.go = rock = Put(Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
-            LevelPlay.Tasks(LevelPlay.Group("Group1", rockGone));
+            goblin = Levels.Goblin(30);
+            TaskDestroyObject rockGone = Levels.Atom<TaskDestroyObject>("Atom1", "level1.goal.2");
+            rockGone.go = rock = Levels.Put(Levels.Clickable("Rock", "Resources/ResourceCollection", "stone"), 2);
+            Levels.Tasks(Levels.Group("Group1", rockGone));
             LevelPlay.Frame();
-            LevelPlay.Tutorial();
+            Levels.Tutorial();
         });
         // The clock starts at the goblin's 30 s; the start monolog, a second later, holds it until
         // it is clicked away.

@@ -21,7 +21,7 @@ public class KnightTests : LevelFixture
     {
         LoadLevel(links, () =>
         {
-            _barrack = Construction(4, Type.BARRACK);
+            _barrack = Levels.Construction(4, Type.BARRACK);
             _barrack.AddComponent<Barrack>();
             Enemies(send, starts.Select(i => Raider(EnemyManager.EnemyType.BANDIT, i, 0)).ToArray());
         });
@@ -120,7 +120,7 @@ public class KnightTests : LevelFixture
 
         ClickOn(bandit);
         Vector3 stopped = bandit.transform.position;
-        Assert.True(stopped.x < Points[6].transform.position.x - 50 && stopped.x > Points[0].transform.position.x);
+        Assert.True(stopped.x < Levels.Points[6].transform.position.x - 50 && stopped.x > Levels.Points[0].transform.position.x);
         Assert.True(Until(() => bandit.GetComponent<tk2dAnimatedSprite>().clipName.StartsWith("death_"), 14));
         Assert.Equal(stopped, bandit.transform.position);
         NoErrors();

@@ -7,17 +7,17 @@ public class PathTests : LevelFixture
 {
     private int[] Route(PathCollection path)
     {
-        return Enumerable.Range(0, path.GetLength()).Select(i => System.Array.IndexOf(Points, path.GetWayPoint(i))).ToArray();
+        return Enumerable.Range(0, path.GetLength()).Select(i => System.Array.IndexOf(Levels.Points, path.GetWayPoint(i))).ToArray();
     }
 
-    private GameObject Rock(int at) { return Put(Clickable("Rock" + at, Constructions, "spot"), at); }
+    private GameObject Rock(int at) { return Levels.Put(Levels.Clickable("Rock" + at, Levels.Constructions, "spot"), at); }
 
     [Fact]
     public void FindPathTakesTheShortestRoute()
     {
         GameObject wood = null;
-        LoadLevel("0-1-2-3 0-4-3", () => wood = Resource(3, ResourceManager.ResourceType.WOOD, 5));
-        PathCollection path = PathManager.GetInstance().FindPath(Main, wood);
+        LoadLevel("0-1-2-3 0-4-3", () => wood = Levels.Resource(3, ResourceManager.ResourceType.WOOD, 5));
+        PathCollection path = PathManager.GetInstance().FindPath(Levels.Main, wood);
         Assert.Equal(new[] { 0, 4, 3 }, Route(path));
         Assert.False(path.HasBarrier());
         NoErrors();
@@ -27,27 +27,27 @@ public class PathTests : LevelFixture
     public void AnOccupiedWaypointIsGoneAroundOrReportedAsTheFirstBarrier()
     {
         GameObject wood = null;
-        LoadLevel("0-1-2-3 0-4-3", () => wood = Resource(3, ResourceManager.ResourceType.WOOD, 5));
+        LoadLevel("0-1-2-3 0-4-3", () => wood = Levels.Resource(3, ResourceManager.ResourceType.WOOD, 5));
         GameObject rock = Rock(4);
-        PathCollection path = PathManager.GetInstance().FindPath(Main, wood);
+        PathCollection path = PathManager.GetInstance().FindPath(Levels.Main, wood);
         Assert.Equal(new[] { 0, 1, 2, 3 }, Route(path));
         Assert.False(path.HasBarrier());
 
         Rock(1);
         Rock(2);
-        path = PathManager.GetInstance().FindPath(Main, wood);
+        path = PathManager.GetInstance().FindPath(Levels.Main, wood);
         Assert.True(path.HasBarrier());
         Assert.Same(rock, path.GetBarrier());
         Assert.Equal(new[] { 0, 4, 3 }, Route(path));
-        Assert.Equal(new[] { 0, 4, 3 }, Route(PathManager.GetInstance().FindPath(Main, wood, false)));
+        Assert.Equal(new[] { 0, 4, 3 }, Route(PathManager.GetInstance().FindPath(Levels.Main, wood, false)));
     }
 
     [Fact]
     public void AnUnreachableTargetGivesAnEmptyPath()
     {
         GameObject wood = null;
-        LoadLevel("0-1 2-3", () => wood = Resource(3, ResourceManager.ResourceType.WOOD, 5));
-        Assert.Equal(0, PathManager.GetInstance().FindPath(Main, wood).GetLength());
-        Assert.Null(PathManager.GetInstance().FindPath(Main, new GameObject("Nowhere")));
+        LoadLevel("0-1 2-3", () => wood = Levels.Resource(3, ResourceManager.ResourceType.WOOD, 5));
+        Assert.Equal(0, PathManager.GetInstance().FindPath(Levels.Main, wood).GetLength());
+        Assert.Null(PathManager.GetInstance().FindPath(Levels.Main, new GameObject("Nowhere")));
     }
 }

@@ -19,15 +19,15 @@ public class QuestTests : LevelFixture
         {
             ogr = LevelPlay.Npc<Ogr1>("Ogr", new[] { "level1.npc.ogr" }, "level1.hero.ogr");
             ogr.indexTutorialTask = 0;
-            Put(ogr.gameObject, 2);
+            Levels.Put(ogr.gameObject, 2);
             ogr.gameObject.AddComponent<BotBehaviour>().walkAnimPrefix = "walk_";
-            ogr.gameObject.AddComponent<EscapeNPC>().endPoint = Points[3];
-            goal = LevelPlay.Atom<TaskNpcCompleter>("Atom1", "level1.goal.4");
+            ogr.gameObject.AddComponent<EscapeNPC>().endPoint = Levels.Points[3];
+            goal = Levels.Atom<TaskNpcCompleter>("Atom1", "level1.goal.4");
             goal.npc = ogr.gameObject.AddComponent<TaskCompleterObject>();
-            LevelPlay.Tasks(LevelPlay.Group("Group1", goal), LevelPlay.Group("Group2", LevelPlay.Atom<TaskAtom>("Atom1", "level1.goal.1")));
-            wood = Resource(4, Res.WOOD, 5);
+            Levels.Tasks(Levels.Group("Group1", goal), Levels.Group("Group2", Levels.Atom<TaskAtom>("Atom1", "level1.goal.1")));
+            wood = Levels.Resource(4, Res.WOOD, 5);
             LevelPlay.Frame();
-            LevelPlay.Tutorial(LevelPlay.Task("level1.tutorial.1:wood"));
+            Levels.Tutorial(Levels.Task("level1.tutorial.1:wood"));
         });
         SkipTalk();
         Store.AddResource(Res.HERO, 1);
@@ -36,7 +36,7 @@ public class QuestTests : LevelFixture
         Run(4f);
         Assert.Equal("left _elder_1: Grr. This is my road. Go around.", LevelPlay.Said());
         Assert.True(ogr.completed);
-        Assert.False(Points[2].HasGameObject(ogr.gameObject));
+        Assert.False(Levels.Points[2].HasGameObject(ogr.gameObject));
         Assert.True(goal == null);
         Assert.Contains("Atom1: text \"Gather wood\"", Host.Describe());
 
@@ -120,7 +120,7 @@ public class QuestTests : LevelFixture
             trade = Trader<ExchangeResources>("Trader", new Dictionary<Res, int> { { Res.FOOD, 5 } });
             trade.gameObject.AddComponent<ResourceGiver>().FromDictionary(new Dictionary<Res, int> { { Res.CRYSTAL, 1 } });
             monk = Trader<MonkTakeCristal>("MonkQuest", new Dictionary<Res, int> { { Res.CRYSTAL, 1 }, { Res.MONEY, 20 } });
-            monkBody = Put(new GameObject("Monk"), 2);
+            monkBody = Levels.Put(new GameObject("Monk"), 2);
             seamaid = Trader<SeamaidGetArtefact>("Seamaid", new Dictionary<Res, int> { { Res.FOOD, 10 } });
             ball = new GameObject("Magic_ball");
         });
@@ -137,7 +137,7 @@ public class QuestTests : LevelFixture
         Assert.True(monk.completed);
         Assert.Equal(0, Store.GetCount(Res.CRYSTAL));
         Assert.Equal(10, Store.GetCount(Res.MONEY));
-        Assert.False(Points[2].HasGameObject(monkBody));
+        Assert.False(Levels.Points[2].HasGameObject(monkBody));
         // The sea maid only looks at the food: none is taken.
         Assert.True(seamaid.completed);
         Assert.Equal(15, Store.GetCount(Res.FOOD));
@@ -155,12 +155,12 @@ public class QuestTests : LevelFixture
         BanditRingleader boss = null;
         LoadLevel("0-1-2-3 2-4", () =>
         {
-            Construction(3, Kind.HOVEL);
+            Levels.Construction(3, Kind.HOVEL);
             Enemies(EnemyManager.SendingType.ON_START, Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Raid(3, Kind.HOVEL)));
             boss = LevelPlay.Npc<BanditRingleader>("BanditRingleader", new string[0]);
         });
         GameObject bandit = GameObject.Find("Bandit(Clone)1");
-        Vector3 home = Points[4].transform.position;
+        Vector3 home = Levels.Points[4].transform.position;
         Assert.True(Until(() => !Near(bandit, home, 30), 5f));
 
         boss.Do();

@@ -48,11 +48,11 @@ public class ResourceTests : LevelFixture
         ResourceEmitter emitter = null;
         LoadLevel("0-1-2", () =>
         {
-            GameObject mill = Construction(2, Kind.WINDMILL);
+            GameObject mill = Levels.Construction(2, Kind.WINDMILL);
             mill.transform.position += new Vector3(0, 100, 0);      // it stands behind its waypoint
             GameObject part = new GameObject("building_animation");
             part.transform.parent = mill.transform;
-            part.AddComponent<tk2dAnimatedSprite>().anim = LevelPlay.Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
+            part.AddComponent<tk2dAnimatedSprite>().anim = Levels.Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
             emitter = mill.AddComponent<ResourceEmitter>();
             emitter.type = Res.FOOD;
             emitter.amount = 3;
@@ -60,8 +60,8 @@ public class ResourceTests : LevelFixture
         Run(1);
         GameObject food = emitter.GetEmmitedResource();
         Assert.Equal(3, food.GetComponent<Resource>().Count);
-        Assert.Same(Points[2], PathManager.GetInstance().FindGameObjectWayPoint(food));
-        Assert.Equal(Points[2].transform.position.x, food.transform.position.x, 1);
+        Assert.Same(Levels.Points[2], PathManager.GetInstance().FindGameObjectWayPoint(food));
+        Assert.Equal(Levels.Points[2].transform.position.x, food.transform.position.x, 1);
         Assert.Equal("idle_building", emitter.transform.Find("building_animation").GetComponent<tk2dAnimatedSprite>().clipName);
 
         ClickOn(food);
@@ -82,15 +82,15 @@ public class ResourceTests : LevelFixture
         GameObject coins = null, goblin = null, tree = null;
         LoadLevel("0-1-2 0-3 0-4", () =>
         {
-            coins = Resource(4, Res.MONEY, 7);
+            coins = Levels.Resource(4, Res.MONEY, 7);
             coins.GetComponent<Resource>().CollectImmediatly = true;
-            goblin = Resource(2, Res.TIME, 30);
+            goblin = Levels.Resource(2, Res.TIME, 30);
             goblin.GetComponent<Resource>().actName = "resource.act.goblin";
             goblin.AddComponent<Goblin>();
-            tree = Resource(3, Res.WOOD, 5, miningTime: 1);
+            tree = Levels.Resource(3, Res.WOOD, 5, miningTime: 1);
             tree.AddComponent<Tree>();
             tree.AddComponent<DustResource>();
-            LevelPlay.Sprite<tk2dSprite>(LevelPlay.Child(tree, "Dust"), "Effects/EffectsCollection", "dust");
+            Levels.Sprite<tk2dSprite>(Levels.Child(tree, "Dust"), "Effects/EffectsCollection", "dust");
         });
         tk2dSprite gold = ActionMenu.GetInstance().transform.Find("Progress_gold").GetComponent<tk2dSprite>();
         System.Func<float> clock = () => (1 - gold.scale.x) * 360;

@@ -16,9 +16,9 @@ public class TutorialTests : LevelFixture
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
             ProfileSystem.GetInstance().GetCurrentProfile().TutorialMode = mode;
-            _wood = Resource(2, Res.WOOD, 5);
+            _wood = Levels.Resource(2, Res.WOOD, 5);
             LevelPlay.Frame();
-            _tutorial = LevelPlay.Tutorial(tasks);
+            _tutorial = Levels.Tutorial(tasks);
         });
         SkipTalk();
     }
@@ -28,7 +28,7 @@ public class TutorialTests : LevelFixture
     [Fact]
     public void AHintTalksThenPointsAndClickingItsTargetLeadsToTheNextHint()
     {
-        TutorialTask start = LevelPlay.Task("level1.tutorial.1:wood", "level1.tutorial.3:MainBuilding");
+        TutorialTask start = Levels.Task("level1.tutorial.1:wood", "level1.tutorial.3:MainBuilding");
         // Met from the start: the level's first resource update shows it.
         start.isSuccess = true;
         Level("none", start);
@@ -37,7 +37,7 @@ public class TutorialTests : LevelFixture
         SkipTalk();
         Assert.True(Arrow(_wood));
         // A click elsewhere does nothing while the arrow waits for its target.
-        ClickOn(Icon(Main, "hire_worker"));
+        ClickOn(Icon(Levels.Main, "hire_worker"));
         Assert.True(Arrow(_wood));
         Assert.Equal(20, Store.GetCount(Res.FOOD));
 
@@ -48,14 +48,14 @@ public class TutorialTests : LevelFixture
         Assert.Equal("left gerald_1: More hands work faster: hire a worker at the castle.", LevelPlay.Said());
         SkipTalk();
         // The castle's hire icon gets the arrow.
-        Assert.True(Arrow(Icon(Main, "hire_worker")));
+        Assert.True(Arrow(Icon(Levels.Main, "hire_worker")));
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void AHintWaitsForItsObjectsAndItsResourcesAndShowsOnce()
     {
-        TutorialTask build = LevelPlay.Task("level1.tutorial.2:Spot");
+        TutorialTask build = Levels.Task("level1.tutorial.2:Spot");
         TutorialTagCount hovel = ScriptableObject.CreateInstance<TutorialTagCount>();
         hovel.ObjectName = "Hovel";
         hovel.CountObjectsInScene = 1;
@@ -90,7 +90,7 @@ public class TutorialTests : LevelFixture
     [Fact]
     public void WithTheTutorialOffHintsAreMarkedShownWithoutShowing()
     {
-        TutorialTask start = LevelPlay.Task("level1.tutorial.1:wood");
+        TutorialTask start = Levels.Task("level1.tutorial.1:wood");
         start.isSuccess = true;
         Level("EndGame", start);
         Assert.Null(LevelPlay.Said());

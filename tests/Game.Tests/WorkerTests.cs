@@ -13,7 +13,7 @@ public class WorkerTests : LevelFixture
     public void AWorkerWalksToTheResourceGathersItAndCarriesItHome()
     {
         GameObject wood = null;
-        LoadLevel("0-1-2-3", () => wood = Resource(3, Res.WOOD, 5, miningTime: 1));
+        LoadLevel("0-1-2-3", () => wood = Levels.Resource(3, Res.WOOD, 5, miningTime: 1));
         ClickOn(wood);
         Run(0.5f);
         GameObject worker = Out("Worker").Single();
@@ -23,7 +23,7 @@ public class WorkerTests : LevelFixture
         Assert.Equal(wood.transform.position.x, worker.transform.position.x, 1);
         Assert.Equal("interact_right", Clip(worker));
         Run(1.2f);
-        Assert.Empty(Points[3].GetGameObjects());               // taken off its waypoint
+        Assert.Empty(Levels.Points[3].GetGameObjects());               // taken off its waypoint
         Assert.Equal("walk_left", Clip(worker));
         Assert.Equal(10, Store.GetCount(Res.WOOD));              // carried, not yet home
         Run(4);
@@ -38,7 +38,7 @@ public class WorkerTests : LevelFixture
     public void AResourceForTwoWorkersIsWorkedOnlyOnceBothAreThere()
     {
         GameObject stone = null;
-        LoadLevel("0-1-2-3", () => stone = Resource(3, Res.STONE, 4, workers: 2, miningTime: 1));
+        LoadLevel("0-1-2-3", () => stone = Levels.Resource(3, Res.STONE, 4, workers: 2, miningTime: 1));
         ClickOn(stone);
         Run(3.8f);                                               // the first is there, the second not yet
         Assert.Equal(0, Store.GetCount(Res.WORKER));
@@ -57,7 +57,7 @@ public class WorkerTests : LevelFixture
         GameObject money = null;
         LoadLevel("0-1-2", () =>
         {
-            money = Resource(2, Res.MONEY, 7, miningTime: 0.5f);
+            money = Levels.Resource(2, Res.MONEY, 7, miningTime: 0.5f);
             money.GetComponent<Resource>().NotCarryToHome = true;
         });
         ClickOn(money);
@@ -73,7 +73,7 @@ public class WorkerTests : LevelFixture
         GameObject[] piles = new GameObject[3];
         LoadLevel("0-1-2 1-3 1-4", () =>
         {
-            for (int i = 0; i < 3; i++) piles[i] = Resource(2 + i, Res.WOOD, 1, miningTime: 0.5f);
+            for (int i = 0; i < 3; i++) piles[i] = Levels.Resource(2 + i, Res.WOOD, 1, miningTime: 0.5f);
         });
         foreach (GameObject pile in piles) ClickOn(pile);
         Assert.Equal("check", MarkerOn(piles[2]));
@@ -110,7 +110,7 @@ public class WorkerTests : LevelFixture
     /// <summary>A quest object the hero is sent to, on waypoint at.</summary>
     private GameObject Quest(int at)
     {
-        GameObject well = Put(Clickable("Well" + at, Constructions, "spot"), at);
+        GameObject well = Levels.Put(Levels.Clickable("Well" + at, Levels.Constructions, "spot"), at);
         MasterObject quest = well.AddComponent<MasterObject>();
         quest.IsQuest = true;
         quest.miningTime = 0.5f;
@@ -141,8 +141,8 @@ public class WorkerTests : LevelFixture
         GameObject stone = null, wood = null;
         LoadLevel("0-1-2-3 1-4", () =>
         {
-            stone = Resource(3, Res.STONE, 4, workers: 2, miningTime: 1);
-            wood = Resource(4, Res.WOOD, 5, miningTime: 0.5f);
+            stone = Levels.Resource(3, Res.STONE, 4, workers: 2, miningTime: 1);
+            wood = Levels.Resource(4, Res.WOOD, 5, miningTime: 0.5f);
         });
         ClickOn(stone);
         Run(1);
@@ -165,17 +165,17 @@ public class WorkerTests : LevelFixture
         LoadLevel("0-1-2-3 1-4", () =>
         {
             ProfileSystem.GetInstance().AddProfile("Ann");
-            Resource(1, Res.WOOD, 5);
+            Levels.Resource(1, Res.WOOD, 5);
             if (!endPoint) return;
-            Points[4].name = "WayPointEnd";
-            Main.GetComponent<MainBuilding>().returnToMain = false;
+            Levels.Points[4].name = "WayPointEnd";
+            Levels.Main.GetComponent<MainBuilding>().returnToMain = false;
         });
         TaskManager.GetInstance().FinishLevel();
         Run(7);
-        WayPoint[] to = endPoint ? new[] { Points[4] } : Points.Skip(2).ToArray();
+        WayPoint[] to = endPoint ? new[] { Levels.Points[4] } : Levels.Points.Skip(2).ToArray();
         Assert.Equal(2, Out("Worker").Length);
         Assert.All(Out("Worker"), w => Assert.True(to.Any(p => Near(w, p.transform.position)) && Clip(w) == "happiness"));
-        Assert.Equal(endPoint, Out("Hero").Any(h => Near(h, Points[4].transform.position)));
+        Assert.Equal(endPoint, Out("Hero").Any(h => Near(h, Levels.Points[4].transform.position)));
         Assert.True(Played("SoundSalut"));
         NoErrors();
     }

@@ -27,16 +27,16 @@ public class WorldObjectTests : LevelFixture
         bb.useDefaultAct = true;
         bb.actions = new BaseAction[0];
         go.AddComponent<T>().miningTime = 1;
-        return Put(go, i);
+        return Levels.Put(go, i);
     }
 
     /// <summary>The level's goals: the completer goal of flag, telling recipient, and an open one after it.</summary>
     private static TaskCompleterObject GoalOf(GameObject flagOwner, GameObject recipient)
     {
-        TaskCompleter goal = LevelPlay.Atom<TaskCompleter>("Goal", "level1.goal.2");
+        TaskCompleter goal = Levels.Atom<TaskCompleter>("Goal", "level1.goal.2");
         goal.completer = flagOwner.AddComponent<TaskCompleterObject>();
         goal.Recipient = recipient;
-        LevelPlay.Tasks(LevelPlay.Group("Group1", goal), LevelPlay.Group("Group2", LevelPlay.Atom<TaskAtom>("Open", "level1.goal.3")));
+        Levels.Tasks(Levels.Group("Group1", goal), Levels.Group("Group2", Levels.Atom<TaskAtom>("Open", "level1.goal.3")));
         return goal.completer;
     }
 
@@ -76,7 +76,7 @@ public class WorldObjectTests : LevelFixture
         GameObject gendalf = null, lever = null;
         LoadLevel("0-1-2", () =>
         {
-            LevelPlay.Dialogs();
+            Levels.Dialogs();
             gendalf = Animated("Gendalf", "stop");
             gendalf.transform.position = new Vector3(0, 50, -5);
             Gendalf g = gendalf.AddComponent<Gendalf>();
@@ -112,7 +112,7 @@ public class WorldObjectTests : LevelFixture
             bridge = Worked<MasterResource>("Bridge", 2, "fix");
             bridge.AddComponent<Bridge>();
             bridge.AddComponent<TaskCompleterObject>();
-            dust = Clickable("Dust", "Effects/EffectsCollection", "dust");
+            dust = Levels.Clickable("Dust", "Effects/EffectsCollection", "dust");
             dust.transform.parent = bridge.transform;
         });
         Assert.False(dust.active);
@@ -137,7 +137,7 @@ public class WorldObjectTests : LevelFixture
         LoadLevel("0-1-2", () =>
         {
             bridge = Worked<MasterObject>("RotatingBridge", 2, "rotation_ToUp", "rotation_ToRight");
-            switcher = Clickable("Switcher", Constructions, "spot").AddComponent<RotationBridgeSwitcher>();
+            switcher = Levels.Clickable("Switcher", Levels.Constructions, "spot").AddComponent<RotationBridgeSwitcher>();
             switcher.transform.position = new Vector3(200, 100, 0);
             switcher.enabled = false;
             switcher.architect = bridge;
@@ -166,11 +166,11 @@ public class WorldObjectTests : LevelFixture
         {
             naira = Worked<MasterObject>("Naira", 5);
             naira.AddComponent<Naira>();
-            GameObject prisoner = Put(Animated("Prisoner", "idle_down"), 3);
-            prisoner.GetComponent<tk2dAnimatedSprite>().anim = LevelPlay.Load<tk2dSpriteAnimation>("Units/NpcAnimation");
+            GameObject prisoner = Levels.Put(Animated("Prisoner", "idle_down"), 3);
+            prisoner.GetComponent<tk2dAnimatedSprite>().anim = Levels.Load<tk2dSpriteAnimation>("Units/NpcAnimation");
             prisoner.AddComponent<BotBehaviour>();
             npc = prisoner.AddComponent<EscapeNPC>();
-            npc.endPoint = Points[4];
+            npc.endPoint = Levels.Points[4];
             GoalOf(naira, prisoner);
         });
         Vector3 start = npc.transform.position;
@@ -182,7 +182,7 @@ public class WorldObjectTests : LevelFixture
         bool atEnd = false;
         Assert.True(Until(() =>
         {
-            if (npc != null) atEnd |= Near(npc.gameObject, Points[4].transform.position, 1);
+            if (npc != null) atEnd |= Near(npc.gameObject, Levels.Points[4].transform.position, 1);
             return npc == null;
         }, 8));
         Assert.True(atEnd);
@@ -195,7 +195,7 @@ public class WorldObjectTests : LevelFixture
         GameObject spot = null;
         LoadLevel("0-1-2", () =>
         {
-            LevelPlay.Dialogs();
+            Levels.Dialogs();
             spot = Worked<MasterObject>("CrystalSpot", 2);
             spot.AddComponent<CrystalSpot>();
             GameObject elder = new GameObject("Elder");
@@ -216,7 +216,7 @@ public class WorldObjectTests : LevelFixture
     public void FogPlanesCircleTheirCentreAtTheirRadiiAndWobbleInDepth()
     {
         FogPlanes fog = new GameObject("Fog").AddComponent<FogPlanes>();
-        Transform near = LevelPlay.Child(fog.gameObject, "near").transform, far = LevelPlay.Child(fog.gameObject, "far").transform;
+        Transform near = Levels.Child(fog.gameObject, "near").transform, far = Levels.Child(fog.gameObject, "far").transform;
         fog.Planes = new[] { near, far };
         fog.Radiuses = new[] { 20f, 60f };
         fog.StartPosition = new Vector3(5, 5, 0);
@@ -237,8 +237,8 @@ public class WorldObjectTests : LevelFixture
     public void MoveByPointsLeadsItsObjectToEachChildPointInTurnThenBackToTheFirst()
     {
         MoveByPoints path = new GameObject("Path").AddComponent<MoveByPoints>();
-        LevelPlay.Child(path.gameObject, "p1").transform.position = new Vector3(100, 0, 0);
-        LevelPlay.Child(path.gameObject, "p2").transform.position = new Vector3(100, 100, 0);
+        Levels.Child(path.gameObject, "p1").transform.position = new Vector3(100, 0, 0);
+        Levels.Child(path.gameObject, "p2").transform.position = new Vector3(100, 100, 0);
         path.MoveObject = new GameObject("Bird").transform;
         path.MoveObject.position = new Vector3(0, 0, -7);
         path.MoveSpeed = 3f;
