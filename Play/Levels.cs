@@ -23,6 +23,69 @@ public static class Levels
     private static bool _loaded;
     public const string Constructions = "Constructions/ConstructionCollection";
 
+    /// <summary>The levels the map's markers load, after the comics in build order.</summary>
+    public static void Register()
+    {
+        Host.AddScene("level1", () => BuildLevel("0-1-2-3-4-5-6-13 1-7 2-8 3-9 4-10 5-11 6-12", Level1));
+    }
+
+    /// <summary>
+    /// The first level: the castle at the left end of a road, gathering off its branches (wood, a
+    /// stone for two workers, instant coins, a tree, a goblin), a spot to build a hovel on and a
+    /// windmill emitting food; the goals gather wood, then build the hovel; the HUD, speech and two
+    /// tutorial hints.
+    /// </summary>
+    private static void Level1()
+    {
+        // The road (0-6, 13) along the bottom, a branch up from each of 1-6 (7-12).
+        for (int i = 0; i <= 6; i++) At(i, -600 + 160 * i, -300);
+        for (int i = 7; i <= 12; i++) At(i, -600 + 160 * (i - 6), -150);
+        At(13, 520, -300);
+        Resource(7, Res.WOOD, 5, miningTime: 2);
+        Resource(8, Res.STONE, 4, workers: 2, miningTime: 2);
+        Resource(9, Res.MONEY, 7).GetComponent<Resource>().CollectImmediatly = true;
+        GameObject tree = Resource(10, Res.WOOD, 5, miningTime: 2);
+        tree.name = "Tree";
+        Show(tree, "tree");
+        tree.AddComponent<Tree>();
+        tree.AddComponent<DustResource>();
+        Sprite<tk2dSprite>(Child(tree, "Dust"), "Effects/EffectsCollection", "dust");
+        GameObject goblin = Resource(11, Res.TIME, 30);
+        goblin.name = "Goblin";
+        Show(goblin, "goblin");
+        goblin.GetComponent<Resource>().actName = "resource.act.goblin";
+        goblin.AddComponent<Goblin>();
+        Spawn("Constructions/SPOT_BUILDS", 12);
+        GameObject mill = Construction(13, BuildingManager.ConstructionType.WINDMILL);
+        mill.transform.position += new Vector3(0, 100, 0);
+        Child(mill, "building_animation").AddComponent<tk2dAnimatedSprite>().anim = Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
+        ResourceEmitter emitter = mill.AddComponent<ResourceEmitter>();
+        emitter.type = Res.FOOD;
+        emitter.amount = 3;
+
+        TaskCollect wood = Atom<TaskCollect>("Atom1", "level1.goal.1");
+        wood.resourceStore[Res.WOOD] = 20;
+        wood.Serialize();
+        TaskBuildConstructions hovel = Atom<TaskBuildConstructions>("Atom1", "level1.goal.3");
+        hovel.wayPoints = new[] { Points[12] };
+        hovel.constructions[BuildingManager.ConstructionType.HOVEL] = 1;
+        Tasks(Group("Group1", wood), Group("Group2", hovel));
+        Hud();
+        Dialogs();
+
+        // Both hints are met from the start (as their assets are saved): the first shows at the
+        // level's first resource update, the second once the wood of the first goal is in.
+        TutorialTask start = Task("level1.tutorial.1:wood", "level1.tutorial.3:MainBuilding");
+        start.isSuccess = true;
+        TutorialTask build = Task("level1.tutorial.2:SPOT_BUILDS(Clone)");
+        build.isSuccess = true;
+        build.conditions.UseResourceRequire = true;
+        build.conditions.resourceRequire = ScriptableObject.CreateInstance<TutorialResourceRequire>();
+        build.conditions.resourceRequire.needResourceKeys = (Res[])ResourceManager.GetAsArray();
+        build.conditions.resourceRequire.needResourceAmount[(int)Res.WOOD] = 20;
+        Tutorial(start, build);
+    }
+
     /// <summary>
     /// Builds a level. links are chains of waypoint indexes, e.g. "0-1-2-3 1-4": each pair in a
     /// chain is linked. Waypoint i stands at (-500 + 120 i, -200) unless build moves it (with At).
@@ -33,7 +96,8 @@ public static class Levels
     {
         _loaded = false;
         Scenes.Camera();
-        Scenes.Services();
+        // A level loaded on its own (as the tests do) has no first scene to leave the services.
+        if (ConfigManager.GetInstance() == null) Scenes.Services();
         Managers.Init();
 
         int[][] chains = links.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
@@ -190,6 +254,13 @@ public static class Levels
         mb.useDefaultAct = true;
         mb.contructionType = BuildingManager.ConstructionType.DEFAULT;
         return Put(go, i);
+    }
+
+    /// <summary>Shows another sprite of the object's collection.</summary>
+    private static void Show(GameObject go, string sprite)
+    {
+        tk2dSprite s = go.GetComponent<tk2dSprite>();
+        s.spriteId = s.GetSpriteIdByName(sprite);
     }
 
     public static T Load<T>(string path) where T : Component { return ((GameObject)Resources.Load(path)).GetComponent<T>(); }

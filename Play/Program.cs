@@ -48,6 +48,11 @@ public static class Program
                 if (!point) return false;
                 Host.ClickGui(new Vector2(x, y));
                 break;
+            case "hover":
+                Vector2? over = point ? new Vector2(x, y) : Host.PointOf(arg);
+                if (over == null) { Console.WriteLine("Nothing named " + arg + " to hover."); return true; }
+                Host.MoveMouse(over.Value);
+                break;
             case "click":
                 if (point) Host.ClickAt(new Vector2(x, y));
                 else if (!Host.Click(arg)) { Console.WriteLine("Nothing named " + arg + " to click."); return true; }

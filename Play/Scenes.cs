@@ -14,6 +14,7 @@ public static class Scenes
         Host.AddScene("Comics2", () => Comics(2, 4, false));
         Host.AddScene("Comics3", () => Comics(3, 4, false));
         Host.AddScene("Comics4", () => Comics(4, 3, true));
+        Levels.Register();
     }
 
     public static GameObject Camera()
@@ -106,7 +107,8 @@ public static class Scenes
         new GameObject("MapManager").AddComponent<MapManager>();
     }
 
-    /// <summary>A map marker: a hoverable sprite with its hint, naming its scene.</summary>
+    /// <summary>A map marker: a hoverable sprite with its hint, naming its scene; a click loads the
+    /// marker's level.</summary>
     public static GameObject Marker(string name, float x, float y)
     {
         GameObject go = new GameObject(name);
@@ -119,6 +121,10 @@ public static class Scenes
         go.AddComponent<MapMarker>().SceneName = name;
         go.AddComponent<MarkerHint>();
         go.AddComponent<ResourceHint>();
+        tk2dButton button = go.AddComponent<tk2dButton>();
+        button.targetObject = go;
+        button.messageName = "OnButtonClick";
+        go.AddComponent<SceneLoadButton>().SceneName = ConfigManager.Markers[name].Name;
         return go;
     }
 

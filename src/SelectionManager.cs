@@ -67,6 +67,15 @@ public class SelectionManager : MonoBehaviour
             Application.runInBackground = false;
         Util.CheckMonitorSettingsOnStart();
     }
+    /// <summary>
+    /// The manager outlives the scene it starts in, so each level's dialog manager is taken as the
+    /// level loads.
+    /// </summary>
+    private void OnLevelWasLoaded(int level)
+    {
+        _dm = DialogManager.GetInstance();
+    }
+
     private void Update()
     {
         if (_pauseControl)

@@ -278,7 +278,7 @@ namespace UnityEngine
 
     /// <summary>Named clips with lengths; Play starts one, time runs it on, a clip that does not
     /// loop stops at its end.</summary>
-    public class Animation : Behaviour
+    public class Animation : Behaviour, Hosting.IShown
     {
         private readonly List<AnimationState> _states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
@@ -338,6 +338,8 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { Advance(); return _states.Any(s => s.enabled); } }
+
+        string Hosting.IShown.Shown { get { return isPlaying ? "playing " + _states.First(s => s.enabled).name : null; } }
         public bool IsPlaying(string name) { Advance(); AnimationState s = this[name]; return s != null && s.enabled; }
     }
 

@@ -195,12 +195,20 @@ namespace UnityEngine.Hosting
         /// main camera is missing.</summary>
         public static bool Click(string objectName)
         {
+            Vector2? p = PointOf(objectName);
+            if (p != null) ClickAt(p.Value);
+            return p != null;
+        }
+
+        /// <summary>The screen point over the centre of a named active object's collider (or its
+        /// position); null when it or the main camera is missing.</summary>
+        public static Vector2? PointOf(string objectName)
+        {
             GameObject go = GameObject.Find(objectName);
             Camera cam = Camera.main;
-            if (go == null || cam == null) return false;
+            if (go == null || cam == null) return null;
             Collider c = go.GetComponent<Collider>();
-            ClickAt(cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position));
-            return true;
+            return cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
         }
 
         /// <summary>Tells every script the window gained or lost focus.</summary>

@@ -186,18 +186,9 @@ public class MenuTests : MenuTest
     {
         SaveProfiles("name=\"Ann\" current=\"true\"");
         BootToMenu();
-        int starts = 0;
-        Host.AddScene("level1", () =>
-        {
-            starts++;
-            Scenes.Camera();
-            new GameObject("ActionMenu").AddComponent<ActionMenu>().enabled = false;
-            // As a level's start leaves it: the main building turns pause on, the closed briefing enables it.
-            PauseManager.GetInstance().MakePauseManagerActive(true);
-            PauseManager.GetInstance().enabled = true;
-        });
         Preloader.GetInstance().LoadLevel("level1");
         Run(6.5f);
+        StartLevel();
 
         Key(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
@@ -215,8 +206,10 @@ public class MenuTests : MenuTest
 
         Key(KeyCode.Escape);
         Confirm("PauseWindow/ButtonRestart", "Restart the level?");
-        Assert.Equal(2, starts);
         Assert.Equal(1f, Time.timeScale);
+        Run(1f);
+        Assert.Contains("task_text", Shown);                    // the level starts again
+        StartLevel();
         Key(KeyCode.Escape);
         Confirm("PauseWindow/ButtonMap", "Leave the level for the map?");
         Run(6.5f);
@@ -224,12 +217,21 @@ public class MenuTests : MenuTest
 
         Preloader.GetInstance().LoadLevel("level1");
         Run(6.5f);
+        StartLevel();
         Key(KeyCode.Escape);
         Confirm("PauseWindow/ButtonMainMenu", "Leave the level for the main menu?");
         Run(6.5f);
         Assert.Equal("MainScreen", Application.loadedLevelName);
         Assert.Equal(1f, Time.timeScale);
         NoErrors();
+    }
+
+    /// <summary>Closes the start briefing (which turns pause on) and the start monolog.</summary>
+    private static void StartLevel()
+    {
+        Press("Managers(Clone)/BriefingManager/Briefing/Button");
+        Run(1.5f);
+        Press("text_background");
     }
 
     /// <summary>Presses a button that asks, checks the question, and says yes.</summary>
