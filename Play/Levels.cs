@@ -58,7 +58,7 @@ public static class Levels
         Spawn("Constructions/SPOT_BUILDS", 12);
         GameObject mill = Construction(13, BuildingManager.ConstructionType.WINDMILL);
         mill.transform.position += new Vector3(0, 100, 0);
-        Child(mill, "building_animation").AddComponent<tk2dAnimatedSprite>().anim = Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
+        Sprite<tk2dAnimatedSprite>(Child(mill, "building_animation"), Constructions, "windmill").anim = Load<tk2dSpriteAnimation>("Constructions/EmitterAnimation");
         ResourceEmitter emitter = mill.AddComponent<ResourceEmitter>();
         emitter.type = Res.FOOD;
         emitter.amount = 3;

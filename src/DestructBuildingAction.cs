@@ -95,9 +95,9 @@ public class DestructBuildingAction : BaseAction {
             return false;
         }
 
-        // Starts the spot display before the old object is destroyed; the coroutine runs on this
-        // action, not on the destroyed object.
-        StartCoroutine(ShowSpot(replaceObject));
+        // Starts the spot display before the old object is destroyed; the coroutine runs on the
+        // building manager, since this action goes with the destroyed object.
+        BuildingManager.GetInstance().StartCoroutine(ShowSpot(replaceObject));
 
         Dictionary<ResourceManager.ResourceType, int> prices = GetPartOfPriceToReturn(deleteObject.GetComponent<BaseBehaviour>().GetPrice()); 
         

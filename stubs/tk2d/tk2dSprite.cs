@@ -87,7 +87,8 @@ public class tk2dBaseSprite : MonoBehaviour, IShown
         m.colors = new[] { _color, _color, _color, _color };
     }
 
-    /// <summary>"sprite name", with the alpha below 1 and the fill below 1; nothing when hidden.</summary>
+    /// <summary>"sprite name", with the alpha below 1, the fill below 1 and a width scale other than
+    /// 1 (a timer's bar); nothing when hidden.</summary>
     protected virtual string Shown
     {
         get
@@ -98,6 +99,7 @@ public class tk2dBaseSprite : MonoBehaviour, IShown
             string s = "sprite " + def.name;
             if (_color.a < 1f) s += " alpha " + _color.a.ToString("F2");
             if (_progress < 1f) s += " fill " + _progress.ToString("F2");
+            if (_scale.x != 1f) s += " scale " + _scale.x.ToString("F2");
             return s;
         }
     }

@@ -133,7 +133,8 @@ public class tk2dTextMesh : MonoBehaviour, IShown
         return string.Join("\n", lines);
     }
 
-    /// <summary>"text "…"" with the alpha below 1; nothing when hidden or empty.</summary>
+    /// <summary>"text "…"" with the alpha below 1 and "red" for red text (a price that is short);
+    /// nothing when hidden or empty.</summary>
     string IShown.Shown
     {
         get
@@ -141,6 +142,7 @@ public class tk2dTextMesh : MonoBehaviour, IShown
             Renderer r = GetComponent<Renderer>();
             if (_shown.Length == 0 || r == null || !r.enabled || _color.a <= 0.01f) return null;
             string s = "text \"" + _shown.Replace("\n", "\\n") + "\"";
+            if (_color.r == 1f && _color.g == 0f && _color.b == 0f) s += " red";
             return _color.a < 1f ? s + " alpha " + _color.a.ToString("F2") : s;
         }
     }

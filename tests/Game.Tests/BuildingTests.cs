@@ -68,6 +68,7 @@ public class BuildingTests : LevelFixture
         Assert.Equal(3, Store.GetCount(Res.WOOD));               // 30 per cent of 10
         Assert.Equal(new[] { spot }, Levels.Points[2].GetGameObjects().Where(g => g != null && g.GetComponent<IconButton>() == null));
         Assert.True(Icon(spot, "build").active);             // it can be built on again
+        Assert.False(spot.transform.Find("Build").gameObject.active);
         NoErrors();
     }
 

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Res = ResourceManager.ResourceType;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// A level scene built by the start's Levels.BuildLevel, as the level tests need it: enemies

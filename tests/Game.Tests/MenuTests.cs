@@ -226,6 +226,27 @@ public class MenuTests : MenuTest
         NoErrors();
     }
 
+    [Fact]
+    public void AMapMarkerLoadsItsLevelWhoseClicksTheFirstScenesServicesRoute()
+    {
+        SaveProfiles("name=\"Ann\" current=\"true\" comicsWatched=\"true\"");
+        BootToMenu();
+        Press("ButtonPlay");
+        Run(7f);
+        Press("Marker1");
+        Run(7f);
+        Assert.Equal("level1", Application.loadedLevelName);
+        Assert.Contains("task_text: text \"1. Gather wood\\n2. Build a hovel", Shown);
+        StartLevel();
+        Assert.Contains("Click the wood", Shown);               // the tutorial's first hint
+        Press("text_background");
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(SelectionManager)));
+        Press("wood");
+        Run(1f);
+        Assert.Single(GameObject.FindGameObjectsWithTag("Worker"));
+        NoErrors();
+    }
+
     /// <summary>Closes the start briefing (which turns pause on) and the start monolog.</summary>
     private static void StartLevel()
     {
