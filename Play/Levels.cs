@@ -382,4 +382,54 @@ public static class Levels
         go.AddComponent<Goblin>();
         return go;
     }
+
+    /// <summary>A quest character the hero is sent to, with the elder's portrait and its task.</summary>
+    public static T Npc<T>(string name, string[] npcTexts, params string[] heroTexts) where T : TaskNpc
+    {
+        GameObject go = Child(null, name);
+        Sprite<tk2dAnimatedSprite>(go, "Units/NpcCollection", "npc").anim = Load<tk2dSpriteAnimation>("Units/NpcAnimation");
+        go.AddComponent<BoxCollider>().size = new Vector3(60, 90, 1);
+        go.AddComponent<MasterObject>().IsQuest = true;
+        BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
+        bb.actions = new BaseAction[0];
+        bb.useDefaultAct = true;
+        BaseNpc npc = go.AddComponent<BaseNpc>();
+        npc.portretSprite = "_elder_1";
+        T task = go.AddComponent<T>();
+        task.npcTexts = npcTexts;
+        task.heroTexts = heroTexts;
+        task.isNpcTalkFirst = true;
+        npc.tasks.Add(task);
+        return task;
+    }
+
+    /// <summary>An Enemy asset: it starts on waypoint start, raids the targets, ends on end.</summary>
+    public static Enemy Raider(EnemyManager.EnemyType type, int start, int end, params Target[] targets)
+    {
+        Enemy e = ScriptableObject.CreateInstance<Enemy>();
+        e.enemyType = type;
+        e.StartPosition = Points[start].gameObject;
+        e.EndPosition = Points[end].gameObject;
+        e.Targets = targets;
+        e.Delay = 1f;
+        return e;
+    }
+
+    public static Target Raid(int at, BuildingManager.ConstructionType type)
+    {
+        Target t = ScriptableObject.CreateInstance<Target>();
+        t.TargetPoint = Points[at];
+        t.TypeObjects = type;
+        return t;
+    }
+
+    /// <summary>The level's EnemyManager, with a destroy-them-all goal listing its enemies.</summary>
+    public static EnemyManager Enemies(EnemyManager.SendingType send, params Enemy[] enemies)
+    {
+        EnemyManager manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
+        manager.SendType = send;
+        manager.Enemies = enemies;
+        manager.taskDestroyObjects = new GameObject("DestroyEnemies").AddComponent<TaskDestroyObjects>();
+        return manager;
+    }
 }

@@ -13,7 +13,7 @@ public class DialogTests : LevelFixture
         LoadLevel("0-1-2", () =>
         {
             LevelPlay.Frame();
-            _monk = LevelPlay.Npc<TaskNpc>("Monk", npcTexts, "level1.hero.1");
+            _monk = Levels.Npc<TaskNpc>("Monk", npcTexts, "level1.hero.1");
             Levels.Put(_monk.gameObject, 2);
         });
         SkipTalk();

@@ -16,12 +16,12 @@ public class EnemyTests : LevelFixture
         LoadLevel("0-1-2-3 2-4", () =>
         {
             hovel = Levels.Construction(3, Type.HOVEL);
-            Enemy bandit = Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Raid(3, Type.HOVEL));
+            Enemy bandit = Levels.Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Levels.Raid(3, Type.HOVEL));
             bandit.IsNeedToReturn = true;
-            Enemies(EnemyManager.SendingType.ON_START, bandit);
+            Levels.Enemies(EnemyManager.SendingType.ON_START, bandit);
         }, mainAt: -1);
         GameObject enemy = GameObject.Find("Bandit(Clone)1");
-        Assert.Equal(new[] { enemy }, Goal.gameObjects);
+        Assert.Equal(new[] { enemy }, Manager.taskDestroyObjects.gameObjects);
 
         Assert.True(Until(() => GameObject.Find("Bomb(Clone)") != null, 3));
         GameObject bomb = GameObject.Find("Bomb(Clone)");
@@ -43,8 +43,8 @@ public class EnemyTests : LevelFixture
     [Fact]
     public void OnStartEnemiesLeaveInTurnDelayBetweenEnemiesApartAndAreNotRespawned()
     {
-        LoadLevel("0-1-2-3", () => Enemies(EnemyManager.SendingType.ON_START,
-            Raider(EnemyManager.EnemyType.BEAR, 3, 0), Raider(EnemyManager.EnemyType.SKELETON, 3, 0)).DelayBetweenEnemies = 2f, mainAt: -1);
+        LoadLevel("0-1-2-3", () => Levels.Enemies(EnemyManager.SendingType.ON_START,
+            Levels.Raider(EnemyManager.EnemyType.BEAR, 3, 0), Levels.Raider(EnemyManager.EnemyType.SKELETON, 3, 0)).DelayBetweenEnemies = 2f, mainAt: -1);
         GameObject bear = GameObject.Find("Bear(Clone)1"), skeleton = GameObject.Find("Skeleton(Clone)2");
         Vector3 spawn = Levels.Points[3].transform.position - new Vector3(20, 10, 0);
 
@@ -63,7 +63,7 @@ public class EnemyTests : LevelFixture
     [Fact]
     public void AlwaysSendingRespawnsADestroyedEnemyInItsPlaceAndSendsIt()
     {
-        LoadLevel("0-1-2-3", () => Enemies(EnemyManager.SendingType.ALWAYS, Raider(EnemyManager.EnemyType.GARGOYLE, 3, 0)), mainAt: -1);
+        LoadLevel("0-1-2-3", () => Levels.Enemies(EnemyManager.SendingType.ALWAYS, Levels.Raider(EnemyManager.EnemyType.GARGOYLE, 3, 0)), mainAt: -1);
         GameObject first = Manager.GetEnemyInstances()[0];
         Object.Destroy(first);
         Host.Step();
@@ -82,9 +82,9 @@ public class EnemyTests : LevelFixture
         LoadLevel("0-1-2-3 2-4 2-5", () =>
         {
             sawmill = Levels.Construction(4, Type.SAWMILL);
-            Enemies(EnemyManager.SendingType.ON_START,
-                Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Raid(5, Type.HOVEL)),
-                Raider(EnemyManager.EnemyType.BEAR, 3, 0, Raid(4, Type.SAWMILL)));
+            Levels.Enemies(EnemyManager.SendingType.ON_START,
+                Levels.Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Levels.Raid(5, Type.HOVEL)),
+                Levels.Raider(EnemyManager.EnemyType.BEAR, 3, 0, Levels.Raid(4, Type.SAWMILL)));
         }, mainAt: -1);
         GameObject bandit = GameObject.Find("Bandit(Clone)1"), bear = GameObject.Find("Bear(Clone)2");
         bool banditAtEmptySpot = false, bearAtSawmill = false;

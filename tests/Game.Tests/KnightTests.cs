@@ -23,7 +23,7 @@ public class KnightTests : LevelFixture
         {
             _barrack = Levels.Construction(4, Type.BARRACK);
             _barrack.AddComponent<Barrack>();
-            Enemies(send, starts.Select(i => Raider(EnemyManager.EnemyType.BANDIT, i, 0)).ToArray());
+            Levels.Enemies(send, starts.Select(i => Levels.Raider(EnemyManager.EnemyType.BANDIT, i, 0)).ToArray());
         });
         // As the barrack's hire action gives them.
         for (int i = 0; i < soldiers; i++)

@@ -5,18 +5,17 @@ using UnityEngine.Hosting;
 using Res = ResourceManager.ResourceType;
 
 /// <summary>
-/// A level scene built by the start's Levels.BuildLevel, as the level tests need it: enemies
-/// (Enemy and Target assets, the EnemyManager), and waiting for what happens. LoadLevel registers
+/// A level scene built by the start's Levels.BuildLevel, as the level tests need it, and waiting
+/// for what happens. LoadLevel registers
 /// the scene under a level name ("level1" reads the config keys level.1.*), loads it and runs the
 /// first frame.
 /// </summary>
 public abstract class LevelFixture : GameTest
 {
-    protected EnemyManager Manager;
-    protected TaskDestroyObjects Goal;
     protected static MainBuilding Building { get { return MainBuilding.GetInstance(); } }
     protected static ResourceManager Store { get { return ResourceManager.GetInstance(); } }
     protected static SelectionManager Selection { get { return SelectionManager.GetInstance(); } }
+    protected static EnemyManager Manager { get { return EnemyManager.GetInstance(); } }
 
     /// <summary>Builds (see Levels.BuildLevel) and loads a level.</summary>
     protected void LoadLevel(string links, Action build = null, int mainAt = 0, string name = "level1", bool start = true)
@@ -72,37 +71,6 @@ public abstract class LevelFixture : GameTest
         return s.collection.spriteDefinitions[s.spriteId].name;
     }
 
-    /// <summary>An Enemy asset: it starts on waypoint start, raids the targets, ends on end.</summary>
-    protected Enemy Raider(EnemyManager.EnemyType type, int start, int end, params Target[] targets)
-    {
-        Enemy e = ScriptableObject.CreateInstance<Enemy>();
-        e.enemyType = type;
-        e.StartPosition = Levels.Points[start].gameObject;
-        e.EndPosition = Levels.Points[end].gameObject;
-        e.Targets = targets;
-        e.Delay = 1f;
-        return e;
-    }
-
-    protected Target Raid(int at, BuildingManager.ConstructionType type)
-    {
-        Target t = ScriptableObject.CreateInstance<Target>();
-        t.TargetPoint = Levels.Points[at];
-        t.TypeObjects = type;
-        return t;
-    }
-
-    /// <summary>The level's EnemyManager, with a destroy-them-all goal listing its enemies.</summary>
-    protected EnemyManager Enemies(EnemyManager.SendingType send, params Enemy[] enemies)
-    {
-        Manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
-        Manager.SendType = send;
-        Manager.Enemies = enemies;
-        Goal = new GameObject("DestroyEnemies").AddComponent<TaskDestroyObjects>();
-        Manager.taskDestroyObjects = Goal;
-        return Manager;
-    }
-
     protected static bool Near(GameObject go, Vector3 p, float within = 5f)
     {
         return Vector2.Distance(go.transform.position, p) < within;
@@ -129,26 +97,6 @@ internal static class LevelPlay
     {
         Levels.Hud();
         Levels.Dialogs();
-    }
-
-    /// <summary>A quest character the hero is sent to, with the elder's portrait and its task.</summary>
-    public static T Npc<T>(string name, string[] npcTexts, params string[] heroTexts) where T : TaskNpc
-    {
-        GameObject go = Levels.Child(null, name);
-        Levels.Sprite<tk2dAnimatedSprite>(go, "Units/NpcCollection", "npc").anim = Levels.Load<tk2dSpriteAnimation>("Units/NpcAnimation");
-        go.AddComponent<BoxCollider>().size = new Vector3(60, 90, 1);
-        go.AddComponent<MasterObject>().IsQuest = true;
-        BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
-        bb.actions = new BaseAction[0];
-        bb.useDefaultAct = true;
-        BaseNpc npc = go.AddComponent<BaseNpc>();
-        npc.portretSprite = "_elder_1";
-        T task = go.AddComponent<T>();
-        task.npcTexts = npcTexts;
-        task.heroTexts = heroTexts;
-        task.isNpcTalkFirst = true;
-        npc.tasks.Add(task);
-        return task;
     }
 
     /// <summary>The bubble on screen: side, portrait and text; null without one.</summary>

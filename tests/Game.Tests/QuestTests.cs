@@ -17,7 +17,7 @@ public class QuestTests : LevelFixture
         GameObject wood = null;
         LoadLevel("0-1-2-3 1-4", () =>
         {
-            ogr = LevelPlay.Npc<Ogr1>("Ogr", new[] { "level1.npc.ogr" }, "level1.hero.ogr");
+            ogr = Levels.Npc<Ogr1>("Ogr", new[] { "level1.npc.ogr" }, "level1.hero.ogr");
             ogr.indexTutorialTask = 0;
             Levels.Put(ogr.gameObject, 2);
             ogr.gameObject.AddComponent<BotBehaviour>().walkAnimPrefix = "walk_";
@@ -66,7 +66,7 @@ public class QuestTests : LevelFixture
         GameObject field = null, mine = null, powder = null, water = null, canal = null;
         LoadLevel("0-1", () =>
         {
-            elder = LevelPlay.Npc<RemoveFog>("Elder", new string[0]).GetComponent<BaseNpc>();
+            elder = Levels.Npc<RemoveFog>("Elder", new string[0]).GetComponent<BaseNpc>();
             foreach (System.Type t in new[] { typeof(OpenField), typeof(FixMine), typeof(GivePowder), typeof(BuildDum) })
                 elder.tasks.Add((TaskNpc)elder.gameObject.AddComponent(t));
             mason = new GameObject("Stonemanson").AddComponent<Recorder>();
@@ -103,7 +103,7 @@ public class QuestTests : LevelFixture
 
     private static T Trader<T>(string name, Dictionary<Res, int> wants) where T : TaskNpc
     {
-        T task = LevelPlay.Npc<T>(name, new string[0]);
+        T task = Levels.Npc<T>(name, new string[0]);
         task.gameObject.AddComponent<ResourceRequire>().FromDictionary(wants);
         return task;
     }
@@ -156,8 +156,8 @@ public class QuestTests : LevelFixture
         LoadLevel("0-1-2-3 2-4", () =>
         {
             Levels.Construction(3, Kind.HOVEL);
-            Enemies(EnemyManager.SendingType.ON_START, Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Raid(3, Kind.HOVEL)));
-            boss = LevelPlay.Npc<BanditRingleader>("BanditRingleader", new string[0]);
+            Levels.Enemies(EnemyManager.SendingType.ON_START, Levels.Raider(EnemyManager.EnemyType.BANDIT, 4, 1, Levels.Raid(3, Kind.HOVEL)));
+            boss = Levels.Npc<BanditRingleader>("BanditRingleader", new string[0]);
         });
         GameObject bandit = GameObject.Find("Bandit(Clone)1");
         Vector3 home = Levels.Points[4].transform.position;
