@@ -27,6 +27,8 @@ public static class Levels
     public static void Register()
     {
         Host.AddScene("level1", () => BuildLevel("0-1-2-3-4-5-6-13 1-7 2-8 3-9 4-10 5-11 6-12", Level1));
+        Host.AddScene("level2", () => BuildLevel("0-1-2-3-4-5-6-7-8 1-9 2-10 3-11 4-12 5-13 6-14 7-15-17 8-16-18 19-20", Level2));
+        Host.AddScene("level3", () => BuildLevel("0-1-2-3-4-5-6-7-8 1-9 2-10 3-11 4-12", Level3));
     }
 
     /// <summary>
@@ -46,13 +48,13 @@ public static class Levels
         Resource(9, Res.MONEY, 7).GetComponent<Resource>().CollectImmediatly = true;
         GameObject tree = Resource(10, Res.WOOD, 5, miningTime: 2);
         tree.name = "Tree";
-        Show(tree, "tree");
+        Show(tree, "Resources/ResourceCollection", "tree");
         tree.AddComponent<Tree>();
         tree.AddComponent<DustResource>();
         Sprite<tk2dSprite>(Child(tree, "Dust"), "Effects/EffectsCollection", "dust");
         GameObject goblin = Resource(11, Res.TIME, 30);
         goblin.name = "Goblin";
-        Show(goblin, "goblin");
+        Show(goblin, "Resources/ResourceCollection", "goblin");
         goblin.GetComponent<Resource>().actName = "resource.act.goblin";
         goblin.AddComponent<Goblin>();
         Spawn("Constructions/SPOT_BUILDS", 12);
@@ -84,6 +86,177 @@ public static class Levels
         build.conditions.resourceRequire.needResourceKeys = (Res[])ResourceManager.GetAsArray();
         build.conditions.resourceRequire.needResourceAmount[(int)Res.WOOD] = 20;
         Tutorial(start, build);
+    }
+
+    /// <summary>
+    /// The second level, the quests: the road along the bottom with a branch up from each waypoint
+    /// (9-16) and two behind those (17, 18). The elder's tasks, each done by one visit of the hero,
+    /// act on the objects they name: the ogre on the road, the bandits' ringleader, the stonemason,
+    /// the field, the mine, the powder, the dam, the trader's crystal, the monk in the way and the
+    /// sea maid's ball. Workers repair the bridge, turn the rotating bridge, pull the lever that
+    /// drops the rock (and brings Gendalf), help Naira, which frees the prisoner, and reach the
+    /// crystal spot, which the elder praises. Scenery: fog, a bird, a splash, smoke and a timer.
+    /// </summary>
+    private static void Level2()
+    {
+        for (int i = 0; i <= 8; i++) At(i, -620 + 140 * i, -300);
+        for (int i = 9; i <= 16; i++) At(i, -620 + 140 * (i - 8), -160);
+        At(17, 360, -20);
+        At(18, 500, -20);
+        At(19, 640, 100);
+        At(20, 320, 100);
+
+        BaseNpc elder = Show(Npc<Ogr1>("Elder", new[] { "level2.elder.ogre" }, "level2.hero.ogre").gameObject, "Units/NpcCollection", "elder").GetComponent<BaseNpc>();
+        foreach (Type t in new[] { typeof(BanditRingleader), typeof(RemoveFog), typeof(OpenField), typeof(FixMine), typeof(GivePowder),
+            typeof(BuildDum), typeof(ExchangeResources), typeof(MonkTakeCristal), typeof(SeamaidGetArtefact) })
+            elder.tasks.Add((TaskNpc)elder.gameObject.AddComponent(t));
+        foreach (TaskNpc task in elder.tasks)
+        {
+            task.npcTexts = task.npcTexts ?? new string[0];
+            task.heroTexts = task.heroTexts ?? new string[0];
+        }
+        // The trader's and the monk's price, and what the trader gives for it.
+        elder.gameObject.AddComponent<ResourceRequire>().FromDictionary(new Dictionary<Res, int> { { Res.MONEY, 10 } });
+        elder.gameObject.AddComponent<ResourceGiver>().FromDictionary(new Dictionary<Res, int> { { Res.CRYSTAL, 1 } });
+        elder.gameObject.AddComponent<ElderMonolog>().elderText = "level2.elder.crystal";
+        Put(elder.gameObject, 9);
+        GameObject ogre = Put(Walker("Ogr", "ogre"), 16);
+        ogre.AddComponent<EscapeNPC>().endPoint = Points[8];
+        Put(Walker("Stonemanson", "stonemason"), 18).AddComponent<EscapeNPC>().endPoint = Points[8];
+        Put(Walker("Monk", "monk"), 15);
+        Show(Child(null, "BanditRingleader").AddComponent<tk2dSprite>().gameObject, "Units/NpcCollection", "ringleader").transform.position = new Vector3(660, 180, 0);
+        Enemy bandit = Raider(EnemyManager.EnemyType.BANDIT, 19, 20);
+        bandit.IsNeedToReturn = true;
+        Enemies(EnemyManager.SendingType.ON_START, bandit);
+        foreach (GameObject place in new[] { Scenery("Field", -560, 60), Scenery("Mine", -420, 60) })
+        {
+            GameObject marker = Scenery("Marker", place.transform.position.x, 100, "flag");
+            marker.transform.parent = place.transform;
+            marker.active = false;
+        }
+        Scenery("PowderBags", -280, 60, "powder_bags").transform.position += new Vector3(0, 0, 10);
+        GameObject canal = Scenery("CanalGround", -140, 60, "canal");
+        GameObject canalWater = Scenery("canal_water_sprite", -140, 60, "water");
+        canalWater.transform.parent = canal.transform;
+        canalWater.active = false;
+        foreach (string flowing in new[] { "WaterParticlesLevel9:water", "WaterfallLevel9:waterfall", "LakeSprite:lake" })
+        {
+            GameObject go = Scenery(flowing.Split(':')[0], flowing.StartsWith("Lake") ? 100 : 0, 60, flowing.Split(':')[1]);
+            go.AddComponent<Animation>().AddClip(new AnimationClip { name = "flow", wrapMode = WrapMode.Loop }, "flow");
+        }
+        GameObject.Find("WaterParticlesLevel9").AddComponent<ParticleEmitter>().emit = false;
+        Scenery("Magic_ball", 220, 60, "magic_ball").transform.position += new Vector3(0, 0, 10);
+
+        GameObject bridge = Show(Worked<MasterResource>("Bridge", 10, "fix"), "Constructions/WorldCollection", "bridge");
+        bridge.AddComponent<Bridge>();
+        TaskCompleterObject bridgeFixed = bridge.AddComponent<TaskCompleterObject>();
+        Clickable("Dust", "Effects/EffectsCollection", "dust").transform.parent = bridge.transform;
+        bridge.transform.Find("Dust").gameObject.active = false;
+        GameObject rotating = Show(Worked<MasterObject>("RotatingBridge", 11, "rotation_ToUp", "rotation_ToRight"), "Constructions/WorldCollection", "rotating_bridge");
+        RotationBridgeSwitcher switcher = Clickable("Switcher", "Constructions/WorldCollection", "switcher", 40).AddComponent<RotationBridgeSwitcher>();
+        switcher.transform.position = new Vector3(-200, -70, 0);
+        switcher.enabled = false;
+        switcher.architect = rotating;
+        rotating.AddComponent<BridgeRotation>().switcher = switcher.gameObject;
+        GameObject lever = Show(Worked<MasterObject>("Lever", 12), "Constructions/WorldCollection", "lever");
+        GameObject rock = Scenery("Rock", -150, -20, "rock");
+        rock.AddComponent<Rockfall>();
+        GameObject gendalf = Show(Animated("Gendalf", "stop"), "Units/NpcCollection", "gendalf");
+        gendalf.transform.position = new Vector3(0, -20, -5);
+        Gendalf g = gendalf.AddComponent<Gendalf>();
+        g.spriteId = "gendalf";
+        g.monolog = "level1.gendalf";
+        lever.AddComponent<StartRockFall>().rock = rock;
+        lever.AddComponent<StartRockFall>().rock = gendalf;
+        GameObject naira = Show(Worked<MasterObject>("Naira", 13), "Units/NpcCollection", "naira");
+        naira.AddComponent<Naira>();
+        GameObject prisoner = Put(Walker("Prisoner", "prisoner"), 14);
+        prisoner.AddComponent<EscapeNPC>().endPoint = Points[8];
+        GameObject crystal = Show(Worked<MasterObject>("CrystalSpot", 17), "Constructions/WorldCollection", "crystal_spot");
+        crystal.AddComponent<CrystalSpot>();
+
+        TaskNpcCompleter ogreGone = Atom<TaskNpcCompleter>("Atom1", "level2.goal.1");
+        ogreGone.npc = elder.gameObject.AddComponent<TaskCompleterObject>();
+        TaskCompleter repaired = Atom<TaskCompleter>("Atom2", "level2.goal.2");
+        repaired.completer = bridgeFixed;
+        repaired.Recipient = Camera.main.gameObject;
+        TaskCompleter freed = Atom<TaskCompleter>("Atom1", "level2.goal.3");
+        freed.completer = naira.AddComponent<TaskCompleterObject>();
+        freed.Recipient = prisoner;
+        TaskCompleter reached = Atom<TaskCompleter>("Atom2", "level2.goal.4");
+        reached.completer = crystal.AddComponent<TaskCompleterObject>();
+        reached.Recipient = elder.gameObject;
+        TaskManyNPCCompleter all = Atom<TaskManyNPCCompleter>("Atom1", "level2.goal.5");
+        all.tasks = elder.tasks.ToArray();
+        Tasks(Group("Group1", ogreGone, repaired), Group("Group2", freed, reached), Group("Group3", all));
+        Hud();
+        Dialogs();
+        Camera.main.gameObject.AddComponent<CrazyCamera>();
+
+        FogPlanes fog = Child(null, "Fog").AddComponent<FogPlanes>();
+        fog.Planes = new[] { Scenery("near", 0, 0, "fog").transform, Scenery("far", 0, 0, "fog").transform };
+        foreach (Transform plane in fog.Planes) plane.parent = fog.transform;
+        fog.Radiuses = new[] { 20f, 60f };
+        fog.StartPosition = new Vector3(-450, 250, 0);
+        MoveByPoints flight = Child(null, "BirdPath").AddComponent<MoveByPoints>();
+        // From beyond one side of the screen to beyond the other: the bird crosses it each way.
+        Child(flight.gameObject, "p1").transform.position = new Vector3(-900, 320, 0);
+        Child(flight.gameObject, "p2").transform.position = new Vector3(900, 320, 0);
+        flight.MoveObject = Scenery("Bird", -900, 320, "bird").transform;
+        Scenery("Splash", -480, -60, "splash").AddComponent<AnimDestructor>().TimeLive = 15;
+        GameObject smoke = Child(null, "Smoke");
+        smoke.transform.position = new Vector3(-620, -200, 0);
+        smoke.AddComponent<ParticleEmitter>().maxEmission = 5;
+        smoke.AddComponent<InitParticles>().initialTime = 3;
+        GameObject timer = Scenery("Timer", 560, 300, "timer");
+        timer.AddComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sounds/SoundClick");
+        MainTimer cycle = timer.AddComponent<MainTimer>();
+        cycle.TimeLength = 10;
+        cycle.MessageReceiver = timer;
+        cycle.Message = "OnTimer";
+    }
+
+    /// <summary>
+    /// The third level, the war: the barrack (its icon hires soldiers) and three hovels off the
+    /// road by the castle; a bandit, a bear and a skeleton come in turn from its right end to bomb
+    /// the hovels and go back, and the level's goal is to drive them off.
+    /// </summary>
+    private static void Level3()
+    {
+        for (int i = 0; i <= 8; i++) At(i, -620 + 160 * i, -300);
+        for (int i = 9; i <= 12; i++) At(i, -460 + 160 * (i - 9), -160);
+        GameObject barrack = Construction(9, BuildingManager.ConstructionType.BARRACK, Action<SellBuyAction>("actions.hire",
+            BuildingManager.ConstructionType.DEFAULT, "hire_soldier", new Dictionary<Res, int> { { Res.SOLDIER, 1 } }));
+        barrack.AddComponent<Barrack>();
+        for (int i = 10; i <= 12; i++) Spawn("Constructions/HOVEL", i);
+        EnemyManager enemies = Enemies(EnemyManager.SendingType.ON_START,
+            Raider(EnemyManager.EnemyType.BANDIT, 8, 5, Raid(12, BuildingManager.ConstructionType.HOVEL)),
+            Raider(EnemyManager.EnemyType.BEAR, 8, 6, Raid(11, BuildingManager.ConstructionType.HOVEL)),
+            Raider(EnemyManager.EnemyType.SKELETON, 8, 7, Raid(10, BuildingManager.ConstructionType.HOVEL)));
+        enemies.DelayBetweenEnemies = 3f;
+        foreach (Enemy e in enemies.Enemies) e.IsNeedToReturn = true;
+        enemies.taskDestroyObjects = Atom<TaskDestroyObjects>("Atom1", "level3.goal.1");
+        Tasks(Group("Group1", enemies.taskDestroyObjects));
+        Hud();
+        Dialogs();
+    }
+
+    /// <summary>A character that walks (a BotBehaviour) and shows its sprite.</summary>
+    private static GameObject Walker(string name, string sprite)
+    {
+        GameObject go = Child(null, name);
+        Sprite<tk2dAnimatedSprite>(go, "Units/NpcCollection", sprite).anim = Load<tk2dSpriteAnimation>("Units/NpcAnimation");
+        go.AddComponent<BotBehaviour>().walkAnimPrefix = "walk_";
+        return go;
+    }
+
+    /// <summary>A sprite of the world collection (named as the object when sprite is null) at (x, y).</summary>
+    private static GameObject Scenery(string name, float x, float y, string sprite = null)
+    {
+        GameObject go = Child(null, name);
+        go.transform.position = new Vector3(x, y, 0);
+        Sprite<tk2dSprite>(go, "Constructions/WorldCollection", sprite ?? name.ToLower());
+        return go;
     }
 
     /// <summary>
@@ -238,6 +411,29 @@ public static class Levels
         return Put(go, i);
     }
 
+    /// <summary>An animated sprite with the named clips (no frames).</summary>
+    public static GameObject Animated(string name, params string[] clips)
+    {
+        GameObject go = new GameObject(name);
+        tk2dAnimatedSprite s = go.AddComponent<tk2dAnimatedSprite>();
+        s.anim = new GameObject(name + "Animation").AddComponent<tk2dSpriteAnimation>();
+        s.anim.clips = clips.Select(c => new tk2dSpriteAnimationClip { name = c }).ToArray();
+        return go;
+    }
+
+    /// <summary>An object the workers are sent to work at, on waypoint i: an animated sprite,
+    /// a collider, its BaseBehaviour and a master T (one unit, a second's work).</summary>
+    public static GameObject Worked<T>(string name, int i, params string[] clips) where T : MasterObject
+    {
+        GameObject go = Animated(name, clips);
+        go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+        BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
+        bb.useDefaultAct = true;
+        bb.actions = new BaseAction[0];
+        go.AddComponent<T>().miningTime = 1;
+        return Put(go, i);
+    }
+
     /// <summary>
     /// The main building: MainBuilding with its ResourceManager, whose default action is the hire
     /// worker icon (SellBuyAction giving a WORKER; its price is the config's hire tier).
@@ -256,11 +452,13 @@ public static class Levels
         return Put(go, i);
     }
 
-    /// <summary>Shows another sprite of the object's collection.</summary>
-    private static void Show(GameObject go, string sprite)
+    /// <summary>Shows a sprite of a collection (a Resources path) on the object's sprite.</summary>
+    private static GameObject Show(GameObject go, string collection, string sprite)
     {
         tk2dSprite s = go.GetComponent<tk2dSprite>();
+        s.collection = Load<tk2dSpriteCollectionData>(collection);
         s.spriteId = s.GetSpriteIdByName(sprite);
+        return go;
     }
 
     public static T Load<T>(string path) where T : Component { return ((GameObject)Resources.Load(path)).GetComponent<T>(); }

@@ -23,4 +23,11 @@ public class BaseNpc : MonoBehaviour {
         }
         return null;
     }
+
+    /// <summary>
+    /// Sent when the hero's visit is over: the character takes the next click, for its next task.
+    /// </summary>
+    private void OnActionDone() {
+        BaseBehaviour.UnlockObject(gameObject);
+    }
 }

@@ -352,7 +352,7 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps whether it emits and its particles (where scripts put them).</summary>
-    public class ParticleEmitter : Component
+    public class ParticleEmitter : Component, Hosting.IShown
     {
         private Particle[] _particles = new Particle[0];
         public Particle[] particles { get { return (Particle[])_particles.Clone(); } set { _particles = value ?? new Particle[0]; particleCount = _particles.Length; } }
@@ -361,6 +361,8 @@ namespace UnityEngine
         public int particleCount { get; private set; }
         public void Emit(int count) { Array.Resize(ref _particles, _particles.Length + count); particleCount = _particles.Length; }
         public void Simulate(float deltaTime) { if (emit) particleCount += Math.Max(1, (int)(maxEmission * deltaTime)); }
+
+        string Hosting.IShown.Shown { get { return emit || particleCount > 0 ? "particles " + particleCount + (emit ? " emitting" : "") : null; } }
     }
 
     public enum TextAnchor { UpperLeft, UpperRight = 2 }

@@ -220,11 +220,15 @@ namespace UnityEngine.Hosting
         // ---- what is on screen ----
 
         /// <summary>The active objects that show something (sprites, texts, images, clickable boxes)
-        /// in their hierarchy, and the GUI controls of the last frame.</summary>
+        /// in their hierarchy, and the GUI controls of the last frame; the header tells when the
+        /// main camera has moved (a shake).</summary>
         public static string Describe()
         {
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine("== scene " + Application.loadedLevel + " \"" + Application.loadedLevelName + "\", " + Time.time.ToString("F1") + " s ==");
+            Camera cam = Camera.main;
+            Vector3 view = cam != null ? cam.transform.position : Vector3.zero;
+            sb.AppendLine("== scene " + Application.loadedLevel + " \"" + Application.loadedLevelName + "\", " + Time.time.ToString("F1") + " s"
+                + (view.x != 0 || view.y != 0 ? ", camera moved to " + view.x + " " + view.y : "") + " ==");
             foreach (GameObject root in Runtime.LiveGameObjects().Where(g => g.transform.parent == null))
                 Describe(root, 0, sb);
             foreach (string control in GUI.drawn) sb.AppendLine("GUI " + control);

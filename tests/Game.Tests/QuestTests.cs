@@ -49,6 +49,32 @@ public class QuestTests : LevelFixture
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void InLevel2EachVisitOfTheHeroCarriesOutTheEldersNextTask()
+    {
+        Levels.Register();
+        Host.LoadScene("level2");
+        Host.Step();
+        Run(0.6f);
+        Assert.True(Host.Click("Managers(Clone)/BriefingManager/Briefing/Button"));
+        Flush();
+        Run(1.5f);
+        SkipTalk();
+        BaseNpc elder = GameObject.Find("Elder").GetComponent<BaseNpc>();
+
+        ClickOn(elder.gameObject);
+        Run(3f);
+        Assert.Equal("left _elder_1: An ogre sits on the east road. Will you talk him away?", LevelPlay.Said());
+        SkipTalk();
+        SkipTalk();
+        Run(4f);
+        ClickOn(elder.gameObject);
+        Run(5f);
+        Assert.Equal(2, elder.tasks.Count(t => t.completed));
+        Assert.Null(GameObject.Find("BanditRingleader"));
+        NoErrors();
+    }
+
     /// <summary>A scene object by name, with a hidden child when asked, or a looping clip.</summary>
     private static GameObject With(string name, string child = null, bool flows = false)
     {

@@ -7,29 +7,6 @@ using Xunit;
 /// the elder, Naira and the crystal spot.</summary>
 public class WorldObjectTests : LevelFixture
 {
-    /// <summary>An animated sprite with the named clips (no frames).</summary>
-    private static GameObject Animated(string name, params string[] clips)
-    {
-        GameObject go = new GameObject(name);
-        tk2dAnimatedSprite s = go.AddComponent<tk2dAnimatedSprite>();
-        s.anim = new GameObject(name + "Animation").AddComponent<tk2dSpriteAnimation>();
-        s.anim.clips = clips.Select(c => new tk2dSpriteAnimationClip { name = c }).ToArray();
-        return go;
-    }
-
-    /// <summary>An object the workers are sent to work at, on waypoint i: an animated sprite,
-    /// a collider, its BaseBehaviour and a master T (one unit, a second's work).</summary>
-    private GameObject Worked<T>(string name, int i, params string[] clips) where T : MasterObject
-    {
-        GameObject go = Animated(name, clips);
-        go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
-        BaseBehaviour bb = go.AddComponent<BaseBehaviour>();
-        bb.useDefaultAct = true;
-        bb.actions = new BaseAction[0];
-        go.AddComponent<T>().miningTime = 1;
-        return Levels.Put(go, i);
-    }
-
     /// <summary>The level's goals: the completer goal of flag, telling recipient, and an open one after it.</summary>
     private static TaskCompleterObject GoalOf(GameObject flagOwner, GameObject recipient)
     {
@@ -51,7 +28,7 @@ public class WorldObjectTests : LevelFixture
             rock = new GameObject("Rock");
             rock.transform.position = new Vector3(0, 100, -5);
             rock.AddComponent<Rockfall>();
-            lever = Worked<MasterObject>("Lever", 2);
+            lever = Levels.Worked<MasterObject>("Lever", 2);
             lever.AddComponent<StartRockFall>().rock = rock;
         });
         Assert.Equal(500f, rock.transform.position.y);
@@ -77,12 +54,12 @@ public class WorldObjectTests : LevelFixture
         LoadLevel("0-1-2", () =>
         {
             Levels.Dialogs();
-            gendalf = Animated("Gendalf", "stop");
+            gendalf = Levels.Animated("Gendalf", "stop");
             gendalf.transform.position = new Vector3(0, 50, -5);
             Gendalf g = gendalf.AddComponent<Gendalf>();
             g.spriteId = "gendalf";
             g.monolog = "level1.gendalf";
-            lever = Worked<MasterObject>("Lever", 2);
+            lever = Levels.Worked<MasterObject>("Lever", 2);
             lever.AddComponent<StartRockFall>().rock = gendalf;
         });
         Assert.Equal(420f, gendalf.transform.position.y);
@@ -109,7 +86,7 @@ public class WorldObjectTests : LevelFixture
         GameObject bridge = null, dust = null;
         LoadLevel("0-1-2", () =>
         {
-            bridge = Worked<MasterResource>("Bridge", 2, "fix");
+            bridge = Levels.Worked<MasterResource>("Bridge", 2, "fix");
             bridge.AddComponent<Bridge>();
             bridge.AddComponent<TaskCompleterObject>();
             dust = Levels.Clickable("Dust", "Effects/EffectsCollection", "dust");
@@ -136,7 +113,7 @@ public class WorldObjectTests : LevelFixture
         RotationBridgeSwitcher switcher = null;
         LoadLevel("0-1-2", () =>
         {
-            bridge = Worked<MasterObject>("RotatingBridge", 2, "rotation_ToUp", "rotation_ToRight");
+            bridge = Levels.Worked<MasterObject>("RotatingBridge", 2, "rotation_ToUp", "rotation_ToRight");
             switcher = Levels.Clickable("Switcher", Levels.Constructions, "spot").AddComponent<RotationBridgeSwitcher>();
             switcher.transform.position = new Vector3(200, 100, 0);
             switcher.enabled = false;
@@ -164,9 +141,9 @@ public class WorldObjectTests : LevelFixture
         EscapeNPC npc = null;
         LoadLevel("0-1-2-3 1-4 2-5", () =>
         {
-            naira = Worked<MasterObject>("Naira", 5);
+            naira = Levels.Worked<MasterObject>("Naira", 5);
             naira.AddComponent<Naira>();
-            GameObject prisoner = Levels.Put(Animated("Prisoner", "idle_down"), 3);
+            GameObject prisoner = Levels.Put(Levels.Animated("Prisoner", "idle_down"), 3);
             prisoner.GetComponent<tk2dAnimatedSprite>().anim = Levels.Load<tk2dSpriteAnimation>("Units/NpcAnimation");
             prisoner.AddComponent<BotBehaviour>();
             npc = prisoner.AddComponent<EscapeNPC>();
@@ -196,7 +173,7 @@ public class WorldObjectTests : LevelFixture
         LoadLevel("0-1-2", () =>
         {
             Levels.Dialogs();
-            spot = Worked<MasterObject>("CrystalSpot", 2);
+            spot = Levels.Worked<MasterObject>("CrystalSpot", 2);
             spot.AddComponent<CrystalSpot>();
             GameObject elder = new GameObject("Elder");
             elder.AddComponent<ElderMonolog>().elderText = "level1.elder.rock";
