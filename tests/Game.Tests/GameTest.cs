@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string Root = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
     protected readonly List<string> Log = new List<string>();
+    /// <summary>Where the game keeps profiles.xml for this test.</summary>
+    protected readonly string ProfilesFile;
 
     /// <summary>The game's writable static fields (singletons, flags, counters) as a fresh process
     /// has them; put back before each test, since each test is a run of its own.</summary>
@@ -42,12 +44,15 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        // Created, since the application-data folder is taken as missing (an empty path) otherwise.
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Root, "config")).FullName);
+        // ProfileSystem makes the profiles' folders as it wakes, and keeps the path of the file.
+        new GameObject("ProfileSystem").AddComponent<ProfileSystem>();
+        ProfilesFile = (string)typeof(ProfileSystem).GetField("_profilePath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         Restart();
         // The same draws in every run, so what depends on chance is repeatable.
         UnityEngine.Random.seed = 1;
         Host.Log = (kind, text) => Log.Add(kind + text);
-        // Created, since the application-data folder is taken as missing (an empty path) otherwise.
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Root, "config")).FullName);
     }
 
     public virtual void Dispose()
@@ -107,12 +112,6 @@ public abstract class GameTest : IDisposable
     {
         string logos = Directory.CreateDirectory(Path.Combine(Root, "Logos")).FullName;
         foreach (string name in names) File.WriteAllBytes(Path.Combine(logos, name), new byte[0]);
-    }
-
-    /// <summary>Where the game keeps profiles.xml for this test.</summary>
-    protected string ProfilesFile
-    {
-        get { return Path.Combine(Root, "config", "DalvetraEntertainment", "GarsaTra Entertainment", "Dragon Crossroads", "profiles.xml"); }
     }
 }
 
