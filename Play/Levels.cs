@@ -115,7 +115,7 @@ public static class Levels
             task.npcTexts = task.npcTexts ?? new string[0];
             task.heroTexts = task.heroTexts ?? new string[0];
         }
-        // The trader's and the monk's price, and what the trader gives for it.
+        // What the trader, the monk and the sea maid ask, and what the trader gives for it.
         elder.gameObject.AddComponent<ResourceRequire>().FromDictionary(new Dictionary<Res, int> { { Res.MONEY, 10 } });
         elder.gameObject.AddComponent<ResourceGiver>().FromDictionary(new Dictionary<Res, int> { { Res.CRYSTAL, 1 } });
         elder.gameObject.AddComponent<ElderMonolog>().elderText = "level2.elder.crystal";
@@ -124,7 +124,7 @@ public static class Levels
         ogre.AddComponent<EscapeNPC>().endPoint = Points[8];
         Put(Walker("Stonemanson", "stonemason"), 18).AddComponent<EscapeNPC>().endPoint = Points[8];
         Put(Walker("Monk", "monk"), 15);
-        Show(Child(null, "BanditRingleader").AddComponent<tk2dSprite>().gameObject, "Units/NpcCollection", "ringleader").transform.position = new Vector3(660, 180, 0);
+        Sprite<tk2dSprite>(Child(null, "BanditRingleader"), "Units/NpcCollection", "ringleader").transform.position = new Vector3(660, 180, 0);
         Enemy bandit = Raider(EnemyManager.EnemyType.BANDIT, 19, 20);
         bandit.IsNeedToReturn = true;
         Enemies(EnemyManager.SendingType.ON_START, bandit);
