@@ -455,10 +455,7 @@ public static class Levels
     /// <summary>Shows a sprite of a collection (a Resources path) on the object's sprite.</summary>
     private static GameObject Show(GameObject go, string collection, string sprite)
     {
-        tk2dSprite s = go.GetComponent<tk2dSprite>();
-        s.collection = Load<tk2dSpriteCollectionData>(collection);
-        s.spriteId = s.GetSpriteIdByName(sprite);
-        return go;
+        return Sprite<tk2dSprite>(go, collection, sprite).gameObject;
     }
 
     public static T Load<T>(string path) where T : Component { return ((GameObject)Resources.Load(path)).GetComponent<T>(); }
@@ -470,9 +467,10 @@ public static class Levels
         return go;
     }
 
+    /// <summary>A sprite of a collection on the object: its own sprite, or a new one.</summary>
     public static T Sprite<T>(GameObject go, string collection, string sprite) where T : tk2dBaseSprite
     {
-        T s = go.AddComponent<T>();
+        T s = go.GetComponent<T>() ?? go.AddComponent<T>();
         s.collection = Load<tk2dSpriteCollectionData>(collection);
         s.spriteId = s.GetSpriteIdByName(sprite);
         return s;
