@@ -25,7 +25,12 @@ public abstract class LevelFixture : GameTest
         Host.Step();
         // start false leaves the start briefing open.
         if (Levels.Main == null || !start) return;
-        // The start briefing covers the level until the player closes it.
+        CloseBriefing();
+    }
+
+    /// <summary>The start briefing covers the level until the player closes it.</summary>
+    protected static void CloseBriefing()
+    {
         Run(0.6f);
         Xunit.Assert.True(Host.Click("Managers(Clone)/BriefingManager/Briefing/Button"), "no briefing to start the level");
         Flush();

@@ -55,10 +55,7 @@ public class QuestTests : LevelFixture
         Levels.Register();
         Host.LoadScene("level2");
         Host.Step();
-        Run(0.6f);
-        Assert.True(Host.Click("Managers(Clone)/BriefingManager/Briefing/Button"));
-        Flush();
-        Run(1.5f);
+        CloseBriefing();
         SkipTalk();
         BaseNpc elder = GameObject.Find("Elder").GetComponent<BaseNpc>();
 
