@@ -48,6 +48,18 @@ public static class Program
                 if (!point) return false;
                 Host.ClickGui(new Vector2(x, y));
                 break;
+            case "focus":
+                if (arg != "on" && arg != "off") return false;
+                Host.Focus(arg == "on");
+                break;
+            case "window":
+                if (nums.Length != 3 || nums[2] != "full" && nums[2] != "windowed") return false;
+                Host.SetScreen(int.Parse(nums[0]), int.Parse(nums[1]), nums[2] == "full", Screen.resolutions);
+                break;
+            case "monitor":
+                if (nums.Length != 3) return false;
+                Host.Monitor(int.Parse(nums[0]), int.Parse(nums[1]), int.Parse(nums[2]));
+                return true;
             case "hover":
                 Vector2? over = point ? new Vector2(x, y) : Host.PointOf(arg);
                 if (over == null) { Console.WriteLine("Nothing named " + arg + " to hover."); return true; }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace UnityEngine.Hosting
@@ -213,6 +214,17 @@ namespace UnityEngine.Hosting
 
         /// <summary>Tells every script the window gained or lost focus.</summary>
         public static void Focus(bool focus) { Runtime.Broadcast("OnApplicationFocus", focus); }
+
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        /// <summary>Plugs in another monitor: the native Monitor plug-in reads these at each call.</summary>
+        public static void Monitor(int width, int height, int desktopHeight)
+        {
+            setenv("MONITOR_WIDTH", width.ToString(), 1);
+            setenv("MONITOR_HEIGHT", height.ToString(), 1);
+            setenv("DESKTOP_HEIGHT", desktopHeight.ToString(), 1);
+        }
 
         /// <summary>Input still waiting for its frame.</summary>
         public static int PendingInput { get { return Inputs.Count; } }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
@@ -12,25 +11,10 @@ using Screen = UnityEngine.Screen;
 /// start run as a process of its own).</summary>
 public class ScreenTests : MenuTest
 {
-    private static readonly string[] MonitorVariables = { "MONITOR_WIDTH", "MONITOR_HEIGHT", "DESKTOP_WIDTH", "DESKTOP_HEIGHT" };
-
-    [DllImport("libc")]
-    private static extern int setenv(string name, string value, int overwrite);
-
-    [DllImport("libc")]
-    private static extern int unsetenv(string name);
-
-    /// <summary>Plugs in another monitor: the native Monitor library reads these at each call.</summary>
-    private static void Monitor(int width, int height, int desktopHeight)
-    {
-        setenv("MONITOR_WIDTH", width.ToString(), 1);
-        setenv("MONITOR_HEIGHT", height.ToString(), 1);
-        setenv("DESKTOP_HEIGHT", desktopHeight.ToString(), 1);
-    }
-
+    /// <summary>Puts back the stand-in's default monitor.</summary>
     public override void Dispose()
     {
-        foreach (string name in MonitorVariables) unsetenv(name);
+        Host.Monitor(1920, 1080, 1040);
         base.Dispose();
     }
 
@@ -43,13 +27,13 @@ public class ScreenTests : MenuTest
         Assert.Equal(1366, Screen.width);
         Assert.Equal(768, Screen.height);
 
-        Monitor(1280, 1024, 900);
+        Host.Monitor(1280, 1024, 900);
         Press("ButtonOptions");
         Press(Window("OptionsWindow/ButtonSave"));
         Assert.Equal(1280, Screen.width);
         Assert.Equal(800, Screen.height);
 
-        Monitor(1024, 768, 700);
+        Host.Monitor(1024, 768, 700);
         Press("ButtonOptions");
         Press(Window("OptionsWindow/ButtonSave"));
         Assert.True(Screen.fullScreen);
@@ -83,20 +67,20 @@ public class ScreenTests : MenuTest
     public void ReturningFocusAfterAMonitorChangeRefitsTheScreenAndSaysWhy()
     {
         BootToMenu();
-        Monitor(1280, 1024, 984);
+        Host.Monitor(1280, 1024, 984);
         Host.Focus(true);
         Run(0.2f);
         Assert.Contains("Message: text \"The screen settings have changed", Shown);
         Press(Window("MessageWindow/ButtonSave"));
 
-        Monitor(1024, 1280, 1240);
+        Host.Monitor(1024, 1280, 1240);
         Host.Focus(true);
         Run(0.2f);
         Assert.Contains("Full screen needs a wider", Shown);
         Assert.False(Screen.fullScreen);
         Press(Window("MessageWindow/ButtonSave"));
 
-        Monitor(640, 480, 440);
+        Host.Monitor(640, 480, 440);
         Host.Focus(true);
         Run(0.2f);
         Assert.Contains("Message: text \"No screen resolution fits this monitor", Shown);
