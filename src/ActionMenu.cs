@@ -157,6 +157,10 @@ public class ActionMenu : MonoBehaviour
 	}
 	
 	public void OnDestroyLevel() {
+		// Without a tutorial manager the profile's mode was never read, so it is left as it is.
+		if(_tInstance == null) {
+			return;
+		}
 		Profile profile = ProfileSystem.GetInstance().GetCurrentProfile();
 		ProfileSystem.GetInstance().SaveTutorialMode(profile, _regDisabled);
 	}

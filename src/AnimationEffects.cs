@@ -86,7 +86,7 @@ public class AnimationEffects : MonoBehaviour {
         while(animation != null && animation.IsPlaying(name)) {
             yield return new WaitForEndOfFrame();
         }
-        if(message != null) receiver.SendMessage(message);
+        if(message != null && receiver != null) receiver.SendMessage(message);
     }
 
     public AnimationClip GetClipByName(string name) {
@@ -708,7 +708,8 @@ public class AnimationEffects : MonoBehaviour {
 				}
 			}
 		}
-		if(newTg == null) return;
+		// Without a match there is nothing to bomb.
+		if(newTg == null || tempB == null || tempB.contructionType != target.TypeObjects) return;
 		GameObject bomb = (GameObject) Instantiate(Init.bomb);
 		ThrowUpResource(bomb, target.Sender.transform.position, newTg.transform.position, null);
 	}

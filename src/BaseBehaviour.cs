@@ -106,14 +106,11 @@ public class BaseBehaviour : SerializedBehaviour {
         foreach (IconButton btn in _iconButtons) {
             Destroy(btn.gameObject);
         }
+        _iconButtons.Clear();
 
         if (actions == null || !ShowIcons) {
             return;
         }
-
-        // This runs only after the early return, so with no actions or ShowIcons off the list
-        // keeps references to destroyed buttons.
-        _iconButtons.Clear();
 
 		var waypoint = PathManager.GetInstance().FindGameObjectWayPoint(gameObject);
 

@@ -30,10 +30,7 @@ public class BriefingManager : MonoBehaviour
 	private tk2dSprite _bgText;
 	private tk2dSprite _bgWin;
 
-	/// <summary>
-	/// Static, so a completed InitBriefing is shared by every instance.
-	/// </summary>
-	private static bool _initialized;
+	private bool _initialized;
 	
 	private string _titleKey;
 	private bool _closed = false;

@@ -74,8 +74,7 @@ public class ComicsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// After the last page NextScene is started; resetting _timer delays the next call by
-    /// ComicsPageDelay, but the call repeats every delay until the scene changes.
+    /// After the last page NextScene is started, once: it stops the page timer.
     /// </summary>
     public void Next() {
         if ( _pageIdx >= _spriteNames.Count ) {
@@ -91,6 +90,7 @@ public class ComicsManager : MonoBehaviour {
         _timer = 0;
     }
     private void NextScene() {
+        enabled = false;
         StartCoroutine( _NextScene() );
     }
     private IEnumerator _NextScene() {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 using UnityEngine;
@@ -272,11 +273,11 @@ public class ConfigManager : MonoBehaviour
         {
             if (splited[3].Equals(TimeGoldKey))
             {
-                config.GoldTime = float.Parse(value);
+                config.GoldTime = float.Parse(value, CultureInfo.InvariantCulture);
             }
             if (splited[3].Equals(TimeSilverKey))
             {
-                config.SilverTime = float.Parse(value);
+                config.SilverTime = float.Parse(value, CultureInfo.InvariantCulture);
             }
             return;
         }
@@ -296,7 +297,7 @@ public class ConfigManager : MonoBehaviour
             {
                 // This key is not trimmed, unlike the string keys below, so a lookup must match
                 // its spacing exactly.
-                _game.Parameters.Add(key, new Vector3(float.Parse(splited[0]), float.Parse(splited[1]), float.Parse(splited[2])));
+                _game.Parameters.Add(key, new Vector3(float.Parse(splited[0], CultureInfo.InvariantCulture), float.Parse(splited[1], CultureInfo.InvariantCulture), float.Parse(splited[2], CultureInfo.InvariantCulture)));
             }
             return;
         }
@@ -366,12 +367,12 @@ public class ConfigManager : MonoBehaviour
     public float GetFloatGameParam(string key)
     {
         var val = GetGameParam(key);
-        return val != null ? float.Parse((string) val) : -1;
+        return val != null ? float.Parse((string) val, CultureInfo.InvariantCulture) : -1;
     }
     public float GetFloatGameParam(string key, float def)
     {
         var val = GetGameParam(key);
-        return val != null ? float.Parse((string) val) : def;
+        return val != null ? float.Parse((string) val, CultureInfo.InvariantCulture) : def;
     }
     /// <summary>
     /// Returns Vector3.one when absent. A value stored as a string makes the cast throw.

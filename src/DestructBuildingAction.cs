@@ -65,7 +65,7 @@ public class DestructBuildingAction : BaseAction {
         }
 
         // Only a lone spot with no pairing: create its paired type and delete the old one.
-        if (replaceObject != null && !isFullfiled) {
+        if (replaceObject != null && deleteObject == null) {
 
             buildingInstance = (GameObject)Instantiate(GetBuildingPrefab(replaceObject), GetBuildingPosition(replaceObject), GetBuildingRotation(replaceObject));
             wayPoint.GetComponent<WayPoint>().AttachGameObject(buildingInstance);

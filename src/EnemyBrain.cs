@@ -75,12 +75,14 @@ public class EnemyBrain : MonoBehaviour
             {
                 int i = 0;
                 // Scans objects at the point until one has a BaseBehaviour of the wanted type; if
-                // the list runs out, farm holds the last object checked even when its type does
-                // not match.
+                // the list runs out, there is no farm and the target is skipped.
                 do
                 {
                     if (i >= gameObjectsAtPoint.Count)
+                    {
+                        farm = null;
                         break;
+                    }
                     farm = gameObjectsAtPoint[i++];
                     if (farm == null)
                         continue;

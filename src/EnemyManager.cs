@@ -101,9 +101,8 @@ public class EnemyManager : MonoBehaviour
                 // Relies on slot i matching Enemies[i], which CreateEnemies guarantees by adding
                 // in array order.
                 _enemyInstances[i] = CreateEnemy(Enemies[i]);
-                // Suffix is the zero-based index, while CreateEnemies uses the one-based count, so
-                // a respawned enemy in slot 0 gets suffix 0 where the original had 1.
-                _enemyInstances[i].name += i.ToString();
+                // The one-based suffix, as CreateEnemies gave the original in this slot.
+                _enemyInstances[i].name += (i + 1).ToString();
                 tempEnemyInstances.Add(_enemyInstances[i]);
             }
         }
@@ -172,8 +171,8 @@ public class EnemyManager : MonoBehaviour
 
     public void SendEnemiesToEnd()
     {
-        // Iterates a copy of the list; a destroyed slot would make GetComponent fail here.
-        foreach (GameObject obj in _enemyInstances.ToArray())
+        // Iterates a copy of the list without the destroyed slots.
+        foreach (GameObject obj in CreateEnemyTemproraryList(_enemyInstances))
         {
             EnemyBrain enemyBrain = obj.GetComponent<EnemyBrain>();
             enemyBrain.GoToEnd();
@@ -182,7 +181,7 @@ public class EnemyManager : MonoBehaviour
 
     public void SendEnemiesToStart()
     {
-        foreach (GameObject obj in _enemyInstances.ToArray())
+        foreach (GameObject obj in CreateEnemyTemproraryList(_enemyInstances))
         {
             EnemyBrain enemyBrain = obj.GetComponent<EnemyBrain>();
             enemyBrain.GoToStart();

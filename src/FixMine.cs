@@ -23,7 +23,8 @@ public class FixMine : TaskNpc
     }
 
     /// <summary>
-    /// Cached after the first lookup. Throws if "Mine" or its "Marker" child is missing.
+    /// Cached after the first lookup; the mine is found while still inactive. Throws if "Mine" or
+    /// its "Marker" child is missing.
     /// </summary>
     private GameObject GetMine()
     {
@@ -31,7 +32,7 @@ public class FixMine : TaskNpc
         {
             return mine;
         }
-        mine = GameObject.Find("Mine");
+        mine = System.Array.Find((GameObject[])FindSceneObjectsOfType(typeof(GameObject)), go => go.name == "Mine");
         marker = mine.transform.FindChild("Marker").gameObject;
         
         return mine;

@@ -71,11 +71,11 @@ public class Goal_FollowPath :GoalComposite {
 	
 	public override void Activate () {
 		// A null or empty path makes the goal complete at once without moving.
-		SetAnim ();
 		if (initPoints())
 			Status = GoalStatus.completed;
 		else
 			Status = GoalStatus.active;		
+		SetAnim ();
 	}
 
 	public override GoalStatus Process () {
@@ -129,7 +129,7 @@ public class Goal_FollowPath :GoalComposite {
 		}
 		_points = new Vector2[_path.GetLength()];
 		_pointVisible = new bool[_path.GetLength()];
-		 _index = _toBack ? _path.GetLength() - 1 : 0;
+		 _index = _toBack ? _path.GetLength() : 0;
 		int i = 0; 
 		while (pashNextPoint()) {
 			_pointVisible[i] = _visible;

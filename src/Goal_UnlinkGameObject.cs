@@ -5,6 +5,10 @@ public class Goal_UnlinkGameObject : GoalComposite {
 	GameObject deattachObject;
 	WayPoint wayPoint;
 	
+	/// <summary>
+	/// The owner is detached from the waypoint that holds deattachObject, looked up when the goal
+	/// starts.
+	/// </summary>
 	public Goal_UnlinkGameObject (GameObject owner, GameObject deattachObject) : base(owner) {
 		this.deattachObject = deattachObject;
 	}
@@ -19,13 +23,13 @@ public class Goal_UnlinkGameObject : GoalComposite {
 	
 	public override void Activate () {
 		Status = GoalStatus.active;		
-		// Detaches only when both the waypoint and the object are known.
-		if (wayPoint != null && deattachObject != null) {
-			wayPoint.DetachGameObject (deattachObject);					
-		}
 		if (deattachObject != null && wayPoint == null) {
 			wayPoint = PathManager.GetInstance().FindGameObjectWayPoint(deattachObject);
 		} 
+		// Detaches only when both the waypoint and the object are known.
+		if (wayPoint != null && deattachObject != null) {
+			wayPoint.DetachGameObject (Owner);					
+		}
 	}
 
 	public override GoalStatus Process () {

@@ -59,9 +59,9 @@ public class Knight : Person {
                 goals.Add(new Goal_Notify(gameObject, gameObject, "GoToNextTask"));
             } else {
                 goals.Add(new Goal_WaitForSeconds(gameObject, Random.Range(0.1f, 0.9f)));
-                // Reuses the last path and walks back from its second to last waypoint; _path must
-                // be set by an earlier fight.
-                goals.Add(new Goal_FollowTo(gameObject, Barrack.GetInstance().gameObject, true, _path.GetWayPoint(_path.GetLength() - 2)));
+                // Reuses the last path and walks back from its second to last waypoint; a knight
+                // that has not fought yet starts from the waypoint nearest him.
+                goals.Add(new Goal_FollowTo(gameObject, Barrack.GetInstance().gameObject, true, _path != null ? _path.GetWayPoint(_path.GetLength() - 2) : null));
                 goals.Add(new Goal_ReturnUnit(gameObject, Barrack.GetInstance().gameObject));
                 goals.Add(new Goal_Destroy(gameObject));
             }

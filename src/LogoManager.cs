@@ -58,8 +58,8 @@ public class LogoManager : MonoBehaviour
 
         Skippable = ConfigManager.GetInstance().GetBool("game.logo.skippable");
 
-        // True even when the folder holds no matching files; then the first timeout goes straight
-        // to the next scene.
+        // True even when the folder holds no matching files or cannot be read; then the first
+        // timeout goes straight to the next scene.
         _isLogoLoaded = LoadLogos();
         _isLogoNextFinish = true;
     }
@@ -75,8 +75,8 @@ public class LogoManager : MonoBehaviour
         }
         _timer += Time.deltaTime;
 
-        // Any key skips the logo here whatever the Skippable flag holds.
-        if (_timer > Delay || Input.anyKeyDown)
+        // Any key skips the logo when the logos are skippable.
+        if (_timer > Delay || (Skippable && Input.anyKeyDown))
         {
             _isLogoNextFinish = false;
             StartCoroutine(NextLogo());
@@ -147,7 +147,9 @@ public class LogoManager : MonoBehaviour
                 // stretched to it.
                 go.renderer.material.mainTexture = new Texture2D(1280, 800, TextureFormat.DXT1, false);
                 var wwww = new WWW("file://" + filePath);
+                while (!wwww.isDone) { }
                 wwww.LoadImageIntoTexture((Texture2D)go.renderer.material.mainTexture);
+                wwww.Dispose();
                 go.gameObject.SetActiveRecursively(false);
 
                 var boxColider = go.AddComponent<BoxCollider>();
@@ -163,8 +165,6 @@ public class LogoManager : MonoBehaviour
                 _currentLogo.SetActiveRecursively(true);
             }
 
-            // Any exception while reading the folder or config leaves the logos unloaded, and
-            // Update then never advances.
             return true;
         }
         catch (System.Exception e)
@@ -172,7 +172,9 @@ public class LogoManager : MonoBehaviour
             Logger.Log(e.StackTrace);
         }
 
-        return false;
+        // A folder or config that cannot be read leaves no logos, so, as with an empty folder, the
+        // first timeout goes straight to the next scene.
+        return true;
     }
 
     /// <summary>
@@ -216,9 +218,15 @@ public class LogoManager : MonoBehaviour
 
                     if (maskInd > 0)
                     {
-                        if (mask[maskInd + 1] != testName[i])
+                        // The wildcard takes the character unless it is the literal before the
+                        // wildcard, which then ends it.
+                        if (mask[maskInd - 1] != testName[i])
                         {
                             ++maskInd;
+                        }
+                        else
+                        {
+                            --maskInd;
                         }
                     }
                     else

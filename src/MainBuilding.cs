@@ -546,9 +546,9 @@ public class MainBuilding : BaseBehaviour {
             }
 
             if( endWp == null || wp == null ) {
-                // Random.Range with ints excludes the upper bound, so the last free waypoint is
-                // never picked; an empty list throws here.
-                wp = waypoints[Random.Range( 0, waypoints.Count - 1 )];
+                // Random.Range with ints excludes the upper bound, so any free waypoint may be
+                // picked; an empty list throws here.
+                wp = waypoints[Random.Range( 0, waypoints.Count )];
             }
 
             var goals = new Goal[2];

@@ -296,7 +296,9 @@ public class MainScreen : MonoBehaviour
         gameNameTextureObject.renderer.material.mainTexture = new Texture2D(500, 400, TextureFormat.RGBA32, false);
         Logger.Log("ganeNamePath=" + gameNamePath);
         WWW www = new WWW("file://" + gameNamePath);
+        while (!www.isDone) { }
         www.LoadImageIntoTexture((Texture2D)gameNameTextureObject.renderer.material.mainTexture);
+        www.Dispose();
         return gameNameTextureObject;
     }
 }

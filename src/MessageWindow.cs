@@ -83,8 +83,9 @@ public class MessageWindow : UIWindow
             }
         }
         // Cleared so that the next caller starts from a plain Yes/Close dialog with no leftover
-        // target.
+        // target or data.
         targetObject = null;
+        dataMessage = null;
         isMessage = false;
         noButton = false;
         base.Close();
@@ -93,6 +94,7 @@ public class MessageWindow : UIWindow
     public override void Close()
     {
         targetObject = null;
+        dataMessage = null;
         isMessage = false;
         noButton = false;
         base.Close();

@@ -20,16 +20,15 @@ public class MonkTakeCristal : TaskNpc
             Logger.Log("Not enough resouces");
             return;
         }
-        MainBuilding.GetInstance().GetResources(requires.needResourceTypeAndAmount);
         monk = GameObject.Find("Monk");
 
-        // If no Monk object exists, the resources have already been taken and the task stays
-        // incomplete.
+        // If no Monk object exists, nothing is taken and the task stays incomplete.
         if (monk == null)
         {
             Logger.Log("Monk is not found");
             return;
         }
+        MainBuilding.GetInstance().GetResources(requires.needResourceTypeAndAmount);
         WayPoint waypoint = PathManager.GetInstance().FindGameObjectWayPoint(monk);
         // Completion does not require the Monk to be on a waypoint.
         if (waypoint != null)

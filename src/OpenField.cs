@@ -6,8 +6,8 @@ public class OpenField : TaskNpc
     private GameObject marker;
 
     /// <summary>
-    /// Activates "Field" and its Marker child and completes the task. The lookup is cached after
-    /// first use.
+    /// Activates "Field" and its Marker child and completes the task. The lookup, which finds the
+    /// field while still inactive, is cached after first use.
     /// </summary>
     public override void Do()
     {
@@ -25,7 +25,7 @@ public class OpenField : TaskNpc
         {
             return mine;
         }
-        mine = GameObject.Find("Field");
+        mine = System.Array.Find((GameObject[])FindSceneObjectsOfType(typeof(GameObject)), go => go.name == "Field");
         marker = mine.transform.FindChild("Marker").gameObject;
         return mine;
     }

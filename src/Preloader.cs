@@ -206,6 +206,7 @@ public class Preloader : MonoBehaviour
     {
         if (StopLoadNextScene)
         {
+            _inProgress = false;
             return;
         }
 
@@ -216,6 +217,7 @@ public class Preloader : MonoBehaviour
     {
         if (StopLoadNextScene)
         {
+            _inProgress = false;
             return;
         }
 

@@ -57,7 +57,7 @@ public class ResourceGiver : SerializedBehaviour
 		
 		// The bound check keeps defaultActIdx within the array; a null slot drops through to the
 		// search below.
-		if(behaviourComponent.useDefaultAct && behaviourComponent.actions.Length > behaviourComponent.defaultActIdx){
+		if(behaviourComponent.useDefaultAct && behaviourComponent.actions != null && behaviourComponent.actions.Length > behaviourComponent.defaultActIdx){
 			BaseAction b = behaviourComponent.actions[behaviourComponent.defaultActIdx];
 			if(b!= null){
 				// When the default action exists, its result is returned even if it is null, and
@@ -70,8 +70,6 @@ public class ResourceGiver : SerializedBehaviour
 
 		
 		List<BaseAction> actions = new List<BaseAction>();
-		// Checked only here; the default action check above already reads actions.Length when
-		// useDefaultAct is set.
 		if (behaviourComponent.actions == null)
 			return null;
 		foreach (BaseAction a in behaviourComponent.actions)

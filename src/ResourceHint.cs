@@ -118,8 +118,10 @@ public class ResourceHint : MonoBehaviour
 		tk2dTextMesh mesh = null;
 		if(_resDic.TryGetValue(type, out mesh)) {
 			// Only the type that changed is checked again; the others keep the colour they already
-			// have.
-			mesh.color = IsAvailable(type, _valDic[type]) ? colorAvailable : colorUnavailable;
+			// have. Workers and soldiers are checked against their totals, as when the hint was made.
+			ResourceManager.ResourceType total = type == ResourceManager.ResourceType.WORKER ? ResourceManager.ResourceType.TOTAL_WORKER
+				: type == ResourceManager.ResourceType.SOLDIER ? ResourceManager.ResourceType.TOTAL_SOLDIER : type;
+			mesh.color = IsAvailable(total, _valDic[type]) ? colorAvailable : colorUnavailable;
 			bool flag = false;
 			// The caption turns red as soon as any listed amount is red and goes back to black
 			// only when none are left.

@@ -66,7 +66,7 @@ using UnityEngine;
         	// Barracks always take the default action's cost, even when useDefaultAct is false.
         	if (build.useDefaultAct || build.contructionType == BuildingManager.ConstructionType.BARRACK)
         	{
-        		if (build.actions.Length > build.defaultActIdx)
+        		if (build.actions != null && build.actions.Length > build.defaultActIdx)
         		{
         			var action = build.actions[build.defaultActIdx];
         			if (action != null)

@@ -354,7 +354,7 @@ public class SelectionManager : MonoBehaviour
         }
         if (master != null && master.IsQuest)
             ShowActionMarker(go);
-        if ((master != null && (master.IsQuest || master.IsWarTarget)) || (sba != null && (sba.IsHireWorkerAction() || sba.IsHireKnightAction())))
+        if ((master != null && (master.IsQuest || master.IsWarTarget && _knightTaskQueue.Contains(go))) || (sba != null && (sba.IsHireWorkerAction() || sba.IsHireKnightAction())))
             BaseAction.GetDepends(go);
         // Sent last so idle or hidden players pick up the task just added.
         SendPlayer();

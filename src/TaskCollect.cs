@@ -32,9 +32,10 @@ public class TaskCollect : TaskAtom
 
         if (ShowStatus)
         {
+            string status = null;
             foreach (KeyValuePair<ResourceManager.ResourceType, int> entry in resourceStore)
             {
-                // The store holds every type; those not asked for would overwrite the status.
+                // The store holds every type; those not asked for are left out of the status.
                 if (entry.Value <= 0) continue;
                 int mainBuildingValue = MainBuilding.GetInstance().GetResourceCount(entry.Key);
                 // The displayed count is capped at the target, so holding 80 of 50 shows "50/50".
@@ -42,7 +43,11 @@ public class TaskCollect : TaskAtom
                 {
                     mainBuildingValue = entry.Value;
                 }
-                UpdateStatus(mainBuildingValue + "/" + entry.Value);
+                status = (status == null ? "" : status + ", ") + mainBuildingValue + "/" + entry.Value;
+            }
+            if (status != null)
+            {
+                UpdateStatus(status);
             }
         }
 

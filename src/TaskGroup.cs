@@ -57,6 +57,7 @@ public class TaskGroup : TaskAtom
 				
 				if (t.IsCompleted() && !t.markAsCompleted) {
                     TaskAtoms.Remove(t);
+                    i--;
 					t.OnTaskComplete();
 				}
 			}

@@ -52,8 +52,8 @@ using UnityEngine;
 					textMesh.renderer.material = Init.GetPrefabButtonTextMesh().renderer.material;
 				}
             }
-            // The caption width follows the collider; with no collider it is 120.
-            _textWidth = transform.collider != null ? transform.collider.bounds.size.x : 120f;
+            // The caption width follows the collider; with no collider it is DefaultTextWidthIfError.
+            _textWidth = transform.collider != null ? transform.collider.bounds.size.x : DefaultTextWidthIfError;
             UpdateButtonText();
         }
 
@@ -63,8 +63,8 @@ using UnityEngine;
             if (textChild == null) return;
             tk2dTextMesh textMesh = textChild.GetComponent<tk2dTextMesh>();
             textMesh.text = LocalizationManager.GetInstance().Get(Key);
-            // A collider of zero width also falls back to 120.
-            if (_textWidth == 0) _textWidth = 120f;
+            // A collider of zero width also falls back to DefaultTextWidthIfError.
+            if (_textWidth == 0) _textWidth = DefaultTextWidthIfError;
             textMesh.SetWith(_textWidth);
         }
     }

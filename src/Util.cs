@@ -355,8 +355,11 @@ public static class Util
 	{
 		_supportWinScreen = false;
 		// Recursion ends because the call with fullScreen true bypasses the windowed correction,
-		// provided some full-screen resolution exists.
-		SetScreenResolution(_supportFullScreen);
+		// provided some full-screen resolution exists. Without full-screen support nothing is
+		// left to try, and the screen stays as it is.
+		if (_supportFullScreen) {
+			SetScreenResolution(_supportFullScreen);
+		}
 	}
 	
 	/// <summary>
@@ -438,7 +441,7 @@ public static class Util
 				}
 			} catch(Exception) {
 			}
-			
+			p.Dispose();
 		}
 		if (n > 1) {
 			Logger.Log("== game " + procName + " is already exist ");

@@ -422,6 +422,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The file is read as the request is made, so it is done at once.</summary>
+        public bool isDone { get { return true; } }
+
+        public void Dispose() { bytes = null; }
+
         public void LoadImageIntoTexture(Texture2D tex)
         {
             if (bytes == null) return;
