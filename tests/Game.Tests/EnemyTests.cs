@@ -57,6 +57,9 @@ public class EnemyTests : LevelFixture
         Host.Step();
         Manager.OnEmemyDestroy();
         Assert.True(Manager.GetEnemyInstances()[0] == null);
+        // The ringleader's call home passes over the destroyed one.
+        Manager.SendEnemiesToStart();
+        Assert.True(Until(() => Levels.Points[3].HasGameObject(skeleton), 8));
         NoErrors();
     }
 
@@ -76,14 +79,15 @@ public class EnemyTests : LevelFixture
     }
 
     [Fact]
-    public void ARaidOnAnEmptySpotIsSkippedAndABuildingWithoutARuinStandsItsRaid()
+    public void ARaidOnASpotWithoutItsBuildingIsSkippedAndABuildingWithoutARuinStandsItsRaid()
     {
         GameObject sawmill = null;
-        LoadLevel("0-1-2-3 2-4 2-5", () =>
+        LoadLevel("0-1-2-3 2-4 2-5 2-6", () =>
         {
             sawmill = Levels.Construction(4, Type.SAWMILL);
+            Levels.Construction(6, Type.WINDMILL);
             Levels.Enemies(EnemyManager.SendingType.ON_START,
-                Levels.Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Levels.Raid(5, Type.HOVEL)),
+                Levels.Raider(EnemyManager.EnemyType.BANDIT, 3, 0, Levels.Raid(5, Type.HOVEL), Levels.Raid(6, Type.HOVEL)),
                 Levels.Raider(EnemyManager.EnemyType.BEAR, 3, 0, Levels.Raid(4, Type.SAWMILL)));
         }, mainAt: -1);
         GameObject bandit = GameObject.Find("Bandit(Clone)1"), bear = GameObject.Find("Bear(Clone)2");
@@ -91,13 +95,15 @@ public class EnemyTests : LevelFixture
 
         Assert.True(Until(() =>
         {
-            banditAtEmptySpot |= Near(bandit, Levels.Points[5].transform.position);
+            banditAtEmptySpot |= Near(bandit, Levels.Points[5].transform.position) || Near(bandit, Levels.Points[6].transform.position);
             bearAtSawmill |= Near(bear, Levels.Points[4].transform.position);
             return Levels.Points[0].HasGameObject(bandit) && Levels.Points[0].HasGameObject(bear);
         }, 20));
         Assert.False(banditAtEmptySpot);
         Assert.True(bearAtSawmill);
         Assert.True(sawmill != null && Levels.Points[4].HasGameObject(sawmill));
+        // The bear left the sawmill's waypoint as it went on.
+        Assert.False(Levels.Points[4].HasGameObject(bear));
         NoErrors();
     }
 }

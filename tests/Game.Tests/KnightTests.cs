@@ -95,6 +95,28 @@ public class KnightTests : LevelFixture
     }
 
     [Fact]
+    public void AnEnemyBehindABarrierIsNotQueuedAndCostsNothingAndAKnightWithNoTaskGoesBack()
+    {
+        LevelWithBarrack(1);
+        GameObject enemy = GameObject.Find("Bandit(Clone)1");
+        enemy.AddComponent<ResourceRequire>().FromDictionary(new System.Collections.Generic.Dictionary<Res, int> { { Res.MONEY, 5 } });
+        Levels.Put(Levels.Clickable("Rock", Levels.Constructions, "spot"), 2);
+        int money = Store.GetCount(Res.MONEY);
+
+        ClickOn(enemy);
+        Assert.True(Played("SoundWrong"));
+        Assert.Null(Selection.GetNextTaskForKnight());
+        Assert.Equal(money, Store.GetCount(Res.MONEY));
+
+        // As the barrack spawns him, when his task has left the queue.
+        GameObject knight = (GameObject)Object.Instantiate(Init.KnightPrefab);
+        knight.transform.position = _barrack.transform.position;
+        knight.GetComponent<Knight>().GoToNextTask();
+        Assert.True(Until(() => knight == null, 8));
+        NoErrors();
+    }
+
+    [Fact]
     public void OneKnightFightsTheClickedEnemiesInTurnThenComesBack()
     {
         LevelWithBarrack(1, "0-1-2-3 1-4 2-5", EnemyManager.SendingType.NONE, 3, 5);
