@@ -179,7 +179,8 @@ public class LogoManager : MonoBehaviour
 
     /// <summary>
     /// Matches only the file name part against a mask with '*' and '?', walking both from the end;
-    /// a name reaching a path separator before the mask fails counts as a match.
+    /// a name matches when it reaches its path separator with the mask used up, or with only a
+    /// leading '*' left.
     /// </summary>
     private string[] FilterFiles(string[] names, string mask)
     {
@@ -203,7 +204,7 @@ public class LogoManager : MonoBehaviour
 
                 if (testName[i] == '\\' || testName[i] == '/')
                 {
-                    lastMaskSymbFlag = true;
+                    lastMaskSymbFlag = maskInd < 0 || (maskInd == 0 && mask[0] == '*');
                     break;
                 }
                 else if (maskInd < 0)

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
@@ -58,29 +60,40 @@ public class BootTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact]
-    public void TheLogoMaskMatchesTheNameFromItsEnd()
+    [Theory]
+    [InlineData("*logo?.png", "logo1.png xlogo2.png")]
+    [InlineData("logo*.png", "logo1.png logo12.png")]
+    [InlineData("logo*", "logo1.png logo12.png logo3.jpg")]
+    public void TheLogoMaskMatchesTheNameFromItsEnd(string mask, string matched)
     {
-        Logos("logo1.png", "logo12.png", "xlogo2.png", "logo3.jpg", "LOGO5.png");
-        File.WriteAllText(Path.Combine(Root, "config.txt"), "game.logo.folder=Logos\ngame.logo.file.mask=*logo?.png\ngame.logo.delay=3\n");
+        Logos("logo1.png", "logo12.png", "xlogo2.png", "logo3.jpg", "LOGO5.png", "a.png");
+        File.WriteAllText(Path.Combine(Root, "config.txt"), "game.logo.folder=Logos\ngame.logo.file.mask=" + mask + "\ngame.logo.delay=3\n");
         Boot();
         Host.Step();
-        Assert.Equal(2, Log.FindAll(l => l.StartsWith("logo file=")).Count);
-        Assert.True(Logged("/logo1.png"));
-        Assert.True(Logged("/xlogo2.png"));
+        Assert.Equal(matched.Split(' '), Log.Where(l => l.StartsWith("logo file=")).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+    }
+
+    [Fact]
+    public void WithoutTheLogoFolderTheMenuStillLoads()
+    {
+        Boot();
+        Run(16f);
+        Assert.Equal("MainScreen", Application.loadedLevelName);
     }
 
     [Fact]
     public void ConfigBesideTheDataFolderWinsOverTheBuiltInOneAndBadLinesAreSkipped()
     {
+        // Numbers are read the same under a locale whose decimal separator is a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         File.WriteAllText(Path.Combine(Root, "config.txt"), string.Join("\n",
-            "# a comment=1", "", "game.logo.delay=7", "game.logo.folder=Logos", "game.logo.file.mask=*.png", "no separator", "game.bad=a=b",
-            "game.scale.unit=1,2,1.5", "level.3.main.wood=40", "level.3.main.WORKER=2", "level.3.time.gold=120",
+            "# a comment=1", "", "game.logo.delay=7.5", "game.logo.folder=Logos", "game.logo.file.mask=*.png", "no separator", "game.bad=a=b",
+            "game.scale.unit=1,2,1.5", "level.3.main.wood=40", "level.3.main.WORKER=2", "level.3.time.gold=120.5",
             "level.3.time.silver=200", "actions.hire.worker=money:5, food:2"));
         Logos();
         Boot();
         Host.Step();
-        Assert.Equal(7f, LogoManager.GetInstance().Delay);
+        Assert.Equal(7.5f, LogoManager.GetInstance().Delay);
         ConfigManager config = ConfigManager.GetInstance();
         Assert.Null(config.GetGameParam("game.bad"));
         Assert.Null(config.GetString("game.sound.theme.credits"));
@@ -88,7 +101,7 @@ public class BootTests : GameTest
         LevelConfig level = config.GetLevel("level3");
         Assert.Equal(40, level.MainBuildingResources[ResourceManager.ResourceType.WOOD]);
         Assert.Equal(2, level.MainBuildingResources[ResourceManager.ResourceType.WORKER]);
-        Assert.Equal(120f, level.GoldTime);
+        Assert.Equal(120.5f, level.GoldTime);
         Assert.Equal(200f, level.SilverTime);
         Assert.Equal(5, config.GetActionConfig("actions.hire.worker")[ResourceManager.ResourceType.MONEY]);
         Assert.Equal(2, config.GetActionConfig("actions.hire.worker")[ResourceManager.ResourceType.FOOD]);

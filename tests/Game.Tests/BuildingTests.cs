@@ -55,12 +55,19 @@ public class BuildingTests : LevelFixture
         NoErrors();
     }
 
-    [Fact]
-    public void ADestructBringsTheSpotBackAndRefundsAPartOfThePrice()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ADestructBringsTheSpotBackAndRefundsAPartOfThePrice(bool hovelListedFirst)
     {
         GameObject spot;
         GameObject hovel = BuildHovel(out spot);
         Run(4);
+        if (hovelListedFirst)
+        {
+            Levels.Points[2].DetachGameObject(spot);
+            Levels.Points[2].AttachGameObject(spot);
+        }
         ClickOn(Icon(hovel, "destruct"));
         Run(8);
         Assert.True(hovel == null);
@@ -94,6 +101,7 @@ public class BuildingTests : LevelFixture
         Assert.Equal(5, Store.GetCount(Res.WORKER));
         Assert.Equal(10, Store.GetCount(Res.FOOD));
         Assert.Empty(Icons(Levels.Main));
+        Assert.Empty(BaseBehaviour.GetBaseBehaviour(Levels.Main).GetIconButtons());
         NoErrors();
     }
 

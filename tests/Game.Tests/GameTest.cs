@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -18,6 +19,8 @@ public abstract class GameTest : IDisposable
     protected readonly List<string> Log = new List<string>();
     /// <summary>Where the game keeps profiles.xml for this test.</summary>
     protected readonly string ProfilesFile;
+    /// <summary>The locale, put back after a test that changes it.</summary>
+    private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
 
     /// <summary>The game's writable static fields (singletons, flags, counters) as a fresh process
     /// has them; put back before each test, since each test is a run of its own.</summary>
@@ -57,6 +60,7 @@ public abstract class GameTest : IDisposable
 
     public virtual void Dispose()
     {
+        CultureInfo.CurrentCulture = _culture;
         Host.Reset();
         try { Directory.Delete(Root, true); } catch (IOException) { }
     }
