@@ -132,7 +132,7 @@ public static class Levels
         {
             GameObject marker = Scenery("Marker", place.transform.position.x, 100, "flag");
             marker.transform.parent = place.transform;
-            marker.active = false;
+            place.SetActiveRecursively(false);
         }
         Scenery("PowderBags", -280, 60, "powder_bags").transform.position += new Vector3(0, 0, 10);
         GameObject canal = Scenery("CanalGround", -140, 60, "canal");

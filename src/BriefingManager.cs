@@ -30,7 +30,10 @@ public class BriefingManager : MonoBehaviour
 	private tk2dSprite _bgText;
 	private tk2dSprite _bgWin;
 
-	private bool _initialized;
+	/// <summary>
+	/// Static, so a completed InitBriefing is shared by every instance.
+	/// </summary>
+	private static bool _initialized;
 	
 	private string _titleKey;
 	private bool _closed = false;

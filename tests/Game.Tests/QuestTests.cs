@@ -95,6 +95,7 @@ public class QuestTests : LevelFixture
             mason = new GameObject("Stonemanson").AddComponent<Recorder>();
             field = With("Field", "Marker");
             mine = With("Mine", "Marker");
+            field.active = mine.active = false;
             powder = With("PowderBags");
             powder.transform.position = new Vector3(100, 50, 0);
             water = With("WaterParticlesLevel9", null, true);
@@ -112,7 +113,7 @@ public class QuestTests : LevelFixture
         }
         Assert.Null(elder.GetActiveTask());
         Assert.Equal(new[] { "Act" }, mason.Got);
-        Assert.True(field.transform.Find("Marker").gameObject.active && mine.transform.Find("Marker").gameObject.active);
+        Assert.True(field.active && field.transform.Find("Marker").gameObject.active && mine.active && mine.transform.Find("Marker").gameObject.active);
         Assert.Equal(new Vector3(100, 50, -30), powder.transform.position);
         GameObject dam = GameObject.Find("DumpFixStone(Clone)");
         Assert.Equal(new Vector3(450, -76, -20), dam.transform.position);
