@@ -43,6 +43,19 @@ public class PathTests : LevelFixture
     }
 
     [Fact]
+    public void APathWalkedBackwardsEndsOnItsFirstWaypoint()
+    {
+        LoadLevel("0-1-2-3", mainAt: -1);
+        GameObject walker = (GameObject)Object.Instantiate(Init.WorkerPrefab);
+        walker.transform.position = Levels.Points[3].transform.position;
+        PathCollection path = PathManager.GetInstance().FindPath(Levels.Points[0], Levels.Points[3], false);
+        walker.GetComponent<BotBehaviour>().AddSubGoal(new Goal_FollowPath(walker, path, false, true));
+        Assert.True(Until(() => walker.GetComponent<BotBehaviour>().IsIdle(), 10));
+        Assert.True(Near(walker, Levels.Points[0].transform.position, 1));
+        NoErrors();
+    }
+
+    [Fact]
     public void AnUnreachableTargetGivesAnEmptyPath()
     {
         GameObject wood = null;

@@ -91,6 +91,18 @@ public class ScreenTests : MenuTest
     }
 
     [Fact]
+    public void APortraitMonitorThatNoWindowFitsKeepsTheWindowWithWarning10()
+    {
+        BootToMenu();
+        Host.Monitor(900, 1600, 1560);
+        Host.Focus(true);
+        Run(0.2f);
+        Assert.Contains("Full screen needs a wider", Shown);
+        Assert.False(Screen.fullScreen);
+        NoErrors();
+    }
+
+    [Fact]
     public void AltEnterOutsideTheGameBringsBackTheProfilesModeWithWarning12()
     {
         BootToMenu();
