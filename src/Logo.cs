@@ -15,10 +15,11 @@ public class Logo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any click on the logo advances to the next logo.
+	/// A click on the logo advances to the next logo when the logos are skippable.
 	/// </summary>
 	private void OnPointerDown()
 	{
-		StartCoroutine(LogoManager.GetInstance().NextLogo());
+		if (LogoManager.GetInstance().Skippable)
+			StartCoroutine(LogoManager.GetInstance().NextLogo());
 	}
 }
