@@ -118,10 +118,8 @@ public class ResourceHint : MonoBehaviour
 		tk2dTextMesh mesh = null;
 		if(_resDic.TryGetValue(type, out mesh)) {
 			// Only the type that changed is checked again; the others keep the colour they already
-			// have. Workers and soldiers are checked against their totals, as when the hint was made.
-			ResourceManager.ResourceType total = type == ResourceManager.ResourceType.WORKER ? ResourceManager.ResourceType.TOTAL_WORKER
-				: type == ResourceManager.ResourceType.SOLDIER ? ResourceManager.ResourceType.TOTAL_SOLDIER : type;
-			mesh.color = IsAvailable(total, _valDic[type]) ? colorAvailable : colorUnavailable;
+			// have.
+			mesh.color = IsAvailable(type, _valDic[type]) ? colorAvailable : colorUnavailable;
 			bool flag = false;
 			// The caption turns red as soon as any listed amount is red and goes back to black
 			// only when none are left.
@@ -646,14 +644,8 @@ public class ResourceHint : MonoBehaviour
 				continue;
 			}
 
-			ResourceManager.ResourceType type = res.Key;
-			if (type == ResourceManager.ResourceType.WORKER)
-				type = ResourceManager.ResourceType.TOTAL_WORKER;
-			if (type == ResourceManager.ResourceType.SOLDIER)
-				type = ResourceManager.ResourceType.TOTAL_SOLDIER;
-
 			// Resources the object gives are never shown in red, whatever the player holds.
-			bool isAva = IsAvailable (type, res.Value) || (text == "hint.give");
+			bool isAva = IsAvailable (res.Key, res.Value) || (text == "hint.give");
 			if (!isAva) {
 				IsResourcesEnough = false;
 			}
@@ -798,8 +790,15 @@ public class ResourceHint : MonoBehaviour
 		return IsResourcesEnough;
 	}
 	
+	/// <summary>
+	/// Workers and soldiers are checked against their totals.
+	/// </summary>
 	private static bool IsAvailable(ResourceManager.ResourceType type, int value)
 	{
+		if (type == ResourceManager.ResourceType.WORKER)
+			type = ResourceManager.ResourceType.TOTAL_WORKER;
+		if (type == ResourceManager.ResourceType.SOLDIER)
+			type = ResourceManager.ResourceType.TOTAL_SOLDIER;
 		return MainBuilding.GetInstance().HasResource(type, value);
 	}
 				
